@@ -1,0 +1,11 @@
+using Microsoft.EntityFrameworkCore.Migrations;
+
+#nullable disable
+
+namespace LibData.Migrations
+{
+    /// <inheritdoc />
+    public partial class Initial : Migration
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace QUANOLIO_RICH.BackgroundServices
+{
+    /// <summary>
+    /// A worker that repeats its work at the given interval.
+    /// </summary>
+    public interface IWebServiceUpdater : IServiceWorker
+    {
+        int Interval { get; set; }
+    }
+}

@@ -1,0 +1,42 @@
+using System.Collections.Generic;
+
+namespace QUANOLIO_RICH.Providers
+{
+    /// <summary>
+    /// Keys for program settings. Each one should have an entry in ZendeNoSettingsProvider.Defaults.
+    /// </summary>
+    public enum RichSettingKey
+    {
+        ProgramBehaviorConfirmClosing,
+        DataUpdateHistoryMonth,
+        DataUpdateHistoryFromDate,
+        TermineWochenVoraus,
+        DocumentInitialZoom,
+        AttachmentsInVorlage,
+        TermineFilterNurEigene,
+        TermineFilterGremium,
+        TermineFilterFraktionen,
+        TermineFilterSonstige,
+        AkteInPapers,
+        DocumentsPapersBeschluesseUmfang,
+        NotizenUebersichtChannelCount
+    }
+
+    /// <summary>
+    /// Typed access to settings. Get and Set for one key must use the same type, because Defaults
+    /// stores values as object.
+    /// </summary>
+    public interface ZendeNoSettingsProvider
+    {
+        int GetInt(RichSettingKey key);
+        bool GetBoolean(RichSettingKey key);
+        string GetValue(RichSettingKey key);
+        void SetInt(RichSettingKey key, int value);
+        void SetBoolean(RichSettingKey key, bool value);
+        void SetValue(RichSettingKey key, string value);
+        /// <summary>
+        /// Holds the default value for each key.
+        /// </summary>
+        Dictionary<RichSettingKey, object> Defaults { get; }
+    }
+}

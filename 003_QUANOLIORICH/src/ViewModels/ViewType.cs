@@ -1,0 +1,11 @@
+namespace QUANOLIO_RICH.ViewModels
+{
+    /// <summary>
+    /// Whether a dialog adds or deletes.
+    /// </summary>
+    public enum ViewType
+    {
+        DELETE,
+        ADD
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Media;
+using DevExpress.Pdf;
+
+namespace QUANOLIO_RICH.Views.Behaviors;
+
+public class PdfInkAnnotationCreatedEventArgs : EventArgs {
+	public IList<IList<PdfPoint>> Points { get; }
+	public Color Color { get; }
+	public double Strengh { get; }
+	/// <summary>
+	/// points is kept by reference, not copied.
+	/// </summary>
+	public PdfInkAnnotationCreatedEventArgs(IList<IList<PdfPoint>> points, Color color, double strength) {
+		Points = points;
+		Color = color;
+		Strengh = strength;
+	}
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace QUANOLIO_RICH.classes.Adapters;
+
+public interface IApplicationDispatcherAdapter
+{
+    void RunAsync(Action action);
+}

@@ -1,0 +1,10 @@
+using System.Collections.ObjectModel;
+using System.Windows;
+
+namespace QUANOLIO_RICH.classes.Adapters
+{
+    public interface IResourcesAdapter
+    {
+        Collection<ResourceDictionary> GetMergedDictionaries();
+    }
+}

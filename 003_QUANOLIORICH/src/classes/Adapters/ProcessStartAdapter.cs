@@ -1,0 +1,16 @@
+using System.Diagnostics;
+
+namespace QUANOLIO_RICH.classes.Adapters;
+
+public class ProcessStartAdapter : IProcessStartAdapter
+{
+    public void Start(string processName)
+    {
+        Process.Start(processName);
+    }
+
+    public void Start(ProcessStartInfo processStartInfo)
+    {
+        Process.Start(processStartInfo);
+    }
+}
