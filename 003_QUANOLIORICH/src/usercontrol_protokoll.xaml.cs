@@ -4,7 +4,6 @@ using LibData.classes.dao;
 using LibData.classes.zendeno;
 using LibData.classes.Providers;
 using LibData.Tools;
-using S24Server;
 using System;
 using System.Collections.Generic;
 using System.Linq;

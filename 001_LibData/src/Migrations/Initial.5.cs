@@ -7,5 +7,6 @@ namespace LibData.Migrations
     /// <inheritdoc />
     public partial class Initial : Migration
     {
+        protected override void Up(MigrationBuilder migrationBuilder) { }
     }
 }

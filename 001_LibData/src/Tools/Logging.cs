@@ -1,4 +1,3 @@
-using LibData.classes.tools.models;
 using System;
 using System.IO;
 
@@ -9,7 +8,6 @@ namespace LibData.Tools
         private static StreamWriter StreamWriter;
         private static Object LogLock = new Object();
 
-        public static TenantModel SelectedTenant = null;
 
         public enum LogLevel
         {
@@ -81,7 +79,7 @@ namespace LibData.Tools
 
             lock (LogLock)
             {
-                string filename = (SelectedTenant == null) ? "winrich.log" : "tenant_" + SelectedTenant.GetPath(false) + ".log";
+                string filename = "winrich.log";
                 StreamWriter = new StreamWriter(Path.Combine(LogPath, filename), true, CurrentEncoding);
                 if (newline)
                 {

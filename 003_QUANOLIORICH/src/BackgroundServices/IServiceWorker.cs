@@ -12,3 +12,9 @@ namespace QUANOLIO_RICH.BackgroundServices
         Task Stop();
     }
 }
+
+namespace QUANOLIO_RICH.BackgroundServices
+{
+    public interface IDataServiceWorker : IServiceWorker { }
+    public interface IDocsServiceWorker : IServiceWorker { }
+}

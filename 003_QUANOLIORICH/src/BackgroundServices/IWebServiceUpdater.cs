@@ -8,3 +8,9 @@ namespace QUANOLIO_RICH.BackgroundServices
         int Interval { get; set; }
     }
 }
+
+namespace QUANOLIO_RICH.BackgroundServices
+{
+    public interface IFavoritenWebserviceUpdater : IWebServiceUpdater { }
+    public interface IChatWebserviceUpdater : IWebServiceUpdater { }
+}

@@ -1,4 +1,3 @@
-using LibData.Structures;
 using Microsoft.EntityFrameworkCore;
 using QUANOLIO_RICH.Database;
 using QUANOLIO_RICH.Models;

@@ -3,7 +3,6 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using RimHttpClient;
 using RimHttpClient.Models;
-using QUANOLIO_RICH.Abstractions;
 using QUANOLIO_RICH.Database;
 using QUANOLIO_RICH.Messages;
 using QUANOLIO_RICH.Models.dao;

@@ -6,7 +6,6 @@ using RimHttpClient.Models.News;
 using Serilog;
 using QUANOLIO_RICH.Database;
 using QUANOLIO_RICH.Models.dao;
-using QUANOLIO_RICH.Objects.Actions.Room;
 using QUANOLIO_RICH.Services;
 using QUANOLIO_RICH.Utils;
 using System;

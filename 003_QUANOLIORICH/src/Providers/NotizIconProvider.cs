@@ -1,7 +1,6 @@
 using Microsoft.Extensions.DependencyInjection;
 using QUANOLIO_RICH.Controls;
 using QUANOLIO_RICH.Models.dao;
-using QUANOLIO_RICH.Objects.Actions.Room;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,3 @@
-using LibData.classes.av_localization;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -6,7 +6,6 @@ using Microsoft.Extensions.DependencyInjection;
 using RimHttpClient;
 using QUANOLIO_RICH.BackgroundServices.Tasks;
 using QUANOLIO_RICH.Database;
-using QUANOLIO_RICH.Globals;
 using QUANOLIO_RICH.Messages;
 using QUANOLIO_RICH.Models.dao;
 using QUANOLIO_RICH.Providers;

@@ -1,8 +1,5 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using Serilog.Formatting.Display;
-using QUANOLIO_RICH.Commands.Annotation;
-using QUANOLIO_RICH.Globalization;
-using QUANOLIO_RICH.Helpers;
 using QUANOLIO_RICH.Providers;
 
 namespace QUANOLIO_RICH.ViewModels;

@@ -1,4 +1,3 @@
-using CommonAkteComands;
 using CommunityToolkit.Mvvm.Input;
 using DevExpress.Mvvm;
 using FontAwesome6;
@@ -7,10 +6,8 @@ using LibData.classes.Adapters;
 using LibData.classes.zendeno;
 using LibData.classes.Providers;
 using LibData.Data;
-using LibData.Exceptions;
 using LibData.zendeNo;
 using LibData.zendeNo.DAO;
-using LibData.zendeNo.DAO.Extensions;
 using LibData.Service;
 using LibData.Tools;
 using Microsoft.EntityFrameworkCore;

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using QUANOLIO_RICH.Commands;
 using QUANOLIO_RICH.Controls;
 using QUANOLIO_RICH.DocumentComposer;
-using QUANOLIO_RICH.Extensions;
 using QUANOLIO_RICH.Messages;
 using QUANOLIO_RICH.Models.dao;
 using QUANOLIO_RICH.Providers;

@@ -7,7 +7,6 @@ using LibData.classes.zendeno;
 using LibData.classes.Providers;
 using LibData.Data;
 using LibData.zendeNo.DAO;
-using LibData.Properties;
 using LibData.Service;
 using LibData.Tools;
 using Microsoft.EntityFrameworkCore;

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using DevExpress.Xpf.Core;
 using QUANOLIO_RICH.Models.dao;
 using CommunityToolkit.Mvvm.ComponentModel;
-using QUANOLIO_RICH.Constants;
 using QUANOLIO_RICH.ViewModels;
 
 namespace QUANOLIO_RICH.Windows

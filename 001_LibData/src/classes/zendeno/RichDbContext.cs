@@ -12,10 +12,14 @@ namespace LibData.classes.zendeno
         protected const string SQLCIPHER_LICENSE = "YOUR_SQLCIPHER_LICENSE";
         protected string DbPath;
         public static string DbPassword;
+        /// <summary>
+        /// The old app's client folder (it was SC.ClientPath, which is not built).
+        /// </summary>
+        public static string ClientPath;
 
         public RichDbContext() {
             // Database file in the data folder under the client path.
-            DbPath = Path.Combine(SC.ClientPath, "data", "RICH.sqlite");
+            DbPath = Path.Combine(ClientPath, "data", "RICH.sqlite");
             var connection = Database.GetDbConnection();
             connection.Open();
 

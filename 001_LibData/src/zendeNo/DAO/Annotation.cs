@@ -2,7 +2,6 @@ using LibData.classes.zendeno;
 using LibData.classes.Providers;
 using LibData.classes.tools;
 using LibData.Data;
-using LibData.g2g;
 using LibData.Service;
 using LibData.Tools;
 using Microsoft.EntityFrameworkCore;
@@ -152,23 +151,6 @@ namespace LibData.zendeNo.DAO
             Parameter = new ParametersCollection();
         }
 
-        /// <summary>
-        /// SC.ID is used as the creating user.
-        /// </summary>
-        public static Annotation CreateAnnotation(Media media)
-        {
-            var typIdHerkunft = GetKeyValueByMedia(media);
-
-            return new Annotation(typIdHerkunft.Key, typIdHerkunft.Value, SC.ID);
-        }
-
-        public static Annotation CreateSideAnnotation(Media media)
-        {
-            var typeIdHerkunft = GetSideNoteKeyValueByMedia(media);
-
-            return new Annotation(typeIdHerkunft.Key, typeIdHerkunft.Value, SC.ID);
-        }
-
         public void Update(AnnotationsModel model)
         {
             Idrich = model.Idrich;
@@ -182,19 +164,6 @@ namespace LibData.zendeNo.DAO
             Erstelltvonid = model.Erstelltvon;
             Geaendertam = model.Geaendertam;
             Geaendertvonid = model.Geaendertvon;
-        }
-
-        public void Delete()
-        {
-            using (var _context = RichDbContextProvider.CreateContext())
-            {
-                _context.Annotations.Remove(this);
-                _context.SaveChanges();
-            }
-
-            // The delete is queued as a task after the local row is removed. The label is the note
-            // cut to 50 characters.
-            TasksManager.AddTask(TasksManager.TaskType.DeleteAnnotation, Utils.Substring(Notiz, 50, true), new string[] { $"idrich={Idrich}" });
         }
 
         /// <summary>

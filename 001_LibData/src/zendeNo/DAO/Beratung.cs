@@ -8,7 +8,6 @@ using LibData.zendeNo.DAO;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using RimHttpClient.Models.Vorgang;
-using RimHttpClient.Models.Shared;
 
 namespace LibData.zendeNo.DAO
 {

@@ -59,12 +59,6 @@ namespace LibData.zendeNo.DAO
                 }
             }
         }
-        /// <summary>
-        /// Compares the owner with SC.ID; a channel with no owner is never owned by the current
-        /// user.
-        /// </summary>
-        [NotMapped]
-        public bool CurrentUserIsOwner { get { return IdBesitzer == SC.ID; } }
         [NotMapped]
         public bool IsCustomChannel { get { return IdSystemgroup == null; } } //null bedeutet eigener Channel
         /// <summary>

@@ -159,7 +159,7 @@ namespace LibData.zendeNo.DAO {
 #pragma warning disable CS0612 // Typ bzw. Element ist veraltet
             // Null server parameters become an empty list, so Parameter is never null after this
             // constructor.
-            Parameter = new ParametersCollection(Utils.EmptyListIfNothing(model.Parameter));
+            Parameter = new ParametersCollection(model.Parameter ?? new List<KeyValueModel>());
 #pragma warning restore CS0612 // Typ bzw. Element ist veraltet
 
             Link = model.Link;

@@ -132,11 +132,11 @@ namespace LibData.zendeNo.DAO {
             Inhalt = rx.Replace(model.Inhalt, "\n");
 
             Gelesen = model.Gelesen;
-            GueltigVon = model.Gueltigvon;
+            GueltigVon = model.Gueltigvon.GetValueOrDefault();
             GueltigBis = model.Gueltigbis;
-            Erstelltam = model.Erstelltam;
+            Erstelltam = model.Erstelltam.GetValueOrDefault();
             Geaendertam = model.Geaendertam;
-            ArchivierenAb = model.ArchivierenAb;
+            ArchivierenAb = model.ArchivierenAb.GetValueOrDefault();
 
             Author = model.Author;
             Sortierung = model.Sortierung;
@@ -179,11 +179,11 @@ namespace LibData.zendeNo.DAO {
             Inhalt = rx.Replace(model.Inhalt, "\n");
 
             Gelesen = model.Gelesen;
-            GueltigVon = model.Gueltigvon;
+            GueltigVon = model.Gueltigvon.GetValueOrDefault();
             GueltigBis = model.Gueltigbis;
-            Erstelltam = model.Erstelltam;
+            Erstelltam = model.Erstelltam.GetValueOrDefault();
             Geaendertam = model.Geaendertam;
-            ArchivierenAb = model.ArchivierenAb;
+            ArchivierenAb = model.ArchivierenAb.GetValueOrDefault();
 
             Author = model.Author;
             Sortierung = model.Sortierung;

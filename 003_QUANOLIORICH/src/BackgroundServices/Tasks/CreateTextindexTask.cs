@@ -2,7 +2,6 @@ using CommunityToolkit.Mvvm.Messaging;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using QUANOLIO_RICH.Database;
-using QUANOLIO_RICH.Interfaces;
 using QUANOLIO_RICH.Messages;
 using QUANOLIO_RICH.Models.dao;
 using QUANOLIO_RICH.Providers;

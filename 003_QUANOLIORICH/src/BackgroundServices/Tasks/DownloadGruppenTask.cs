@@ -1,7 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using QUANOLIO_RICH.Database;
-using QUANOLIO_RICH.Interfaces;
 using QUANOLIO_RICH.Models.dao;
 using QUANOLIO_RICH.Providers;
 using RimHttpClient.Models.Frakte;

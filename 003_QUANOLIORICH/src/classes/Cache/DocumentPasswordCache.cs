@@ -1,16 +1,19 @@
 using System.Collections.Generic;
 using System.Linq;
 
-namespace QUANOLIO_RICH.classes.Cache;
+namespace QUANOLIO_RICH.Cache;
 
-internal class DocumentPasswordCache
+/// <summary>
+/// The PDF passwords are kept under the type "pdf".
+/// </summary>
+public class PdfPasswordCache : IPdfPasswordCache
 {
     #region Properties and Variables
     private List<DocumentPassword> Passwords;
     #endregion
 
     #region Constructor and Methods
-    public DocumentPasswordCache()
+    public PdfPasswordCache()
     {
         Passwords = new List<DocumentPassword>();
     }
@@ -35,6 +38,10 @@ internal class DocumentPasswordCache
     {
         Passwords.Clear();
     }
+
+    public string GetPassword(int mediaId) => GetPassword("pdf", mediaId);
+    public void SetPassword(int mediaId, string password) => AddPassword("pdf", mediaId, password);
+    public void ClearCache() => Clear();
 
     private class DocumentPassword
     {

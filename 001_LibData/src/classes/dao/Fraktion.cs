@@ -1,0 +1,14 @@
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace LibData.classes.dao {
+    public class Fraktion {
+        [Key]
+        [DatabaseGenerated(DatabaseGeneratedOption.None)]
+        public int Id { get; set; }
+        public string Bezeichnung { get; set; }
+        public int Gruppierung { get; set; }
+        public int Sortierung { get; set; }
+        public bool Eigene { get; set; }
+    }
+}

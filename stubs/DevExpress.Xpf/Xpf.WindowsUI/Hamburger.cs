@@ -1,0 +1,26 @@
+// Stand-in for DevExpress.Xpf.WindowsUI (not the maker's code): the hamburger-menu item contract
+// the project's HamburgerStackPanel implements.
+using System.Windows;
+
+namespace DevExpress.Xpf.WindowsUI;
+
+public enum HamburgerMenuItemPlacement
+{
+    Top,
+    Bottom,
+}
+
+public enum HamburgerItemCompactModeVisibility
+{
+    Visible,
+    Hidden,
+}
+
+public interface IHamburgerMenuItem
+{
+    HamburgerMenuItemPlacement Placement { get; }
+
+    HamburgerItemCompactModeVisibility CompactModeVisibility { get; }
+
+    UIElement Visual { get; }
+}

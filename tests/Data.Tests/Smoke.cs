@@ -1,0 +1,3 @@
+using Xunit;
+namespace Data.Tests;
+public class Smoke { [Fact] public void Builds() { } }
