@@ -1,9 +1,10 @@
+using CommunityToolkit.Mvvm.Messaging;
 using DevExpress.Xpf.Editors.Settings;
-using LibData.Data.Settings;
-using LibData.zendeNo.DAO;
-using LibData.Service;
-using LibData.Tools;
+using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
+using QUANOLIO_RICH.Messages;
+using QUANOLIO_RICH.Providers;
+using Serilog;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -48,27 +49,31 @@ namespace QUANOLIO_RICH
         List<FilterComboBoxItem> CbiFraktionen = new List<FilterComboBoxItem>();
         List<FilterComboBoxItem> CbiSonstige = new List<FilterComboBoxItem>();
 
+        private readonly ZendeNoSettingsProvider settings;
+        private readonly IStringsProvider strings;
+        private readonly IGremienProvider gremienProvider;
+        private readonly IFraktionProvider fraktionProvider;
+        private readonly ITermineProvider termineProvider;
+        private readonly ILogger logger;
+        private readonly IMessenger messenger;
+
         public TermineFilterDialog()
         {
+            IServiceProvider services = App.ServiceProvider;
+            settings = services.GetRequiredService<ZendeNoSettingsProvider>();
+            strings = services.GetRequiredService<IStringsProvider>();
+            gremienProvider = services.GetRequiredService<IGremienProvider>();
+            fraktionProvider = services.GetRequiredService<IFraktionProvider>();
+            termineProvider = services.GetRequiredService<ITermineProvider>();
+            logger = services.GetRequiredService<ILogger>();
+            messenger = services.GetRequiredService<IMessenger>();
+
             // Subscribed before InitializeComponent so the handler is attached before the window
             // can load.
             Loaded += TermineFilterDialog_Loaded;
             InitializeComponent();
 
-            DevExpress.Xpf.Core.ThemeManager.SetThemeName(this, 
-                Application.TouchMode ? Application.DxThemeName + ";Touch" : Application.DxThemeName );
-
-            // Touch mode makes the window 175 taller, the button row 70 high and the buttons as
-            // wide as their text. Every row hidden later takes 55 off in touch mode and 22
-            // otherwise.
-            if (Application.TouchMode)
-            {
-                Height = Height + 175;
-                RdButtons.Height = new GridLength(70);
-                ButtonOk.Width = Double.NaN;
-                ButtonCancel.Width = Double.NaN;
-            }
-
+            // Every row hidden later takes 22 off the height.
             CbeGremien.CustomDisplayText += CbeGremien_CustomDisplayText;
             CbeFraktionen.CustomDisplayText += CbeFraktionen_CustomDisplayText;
             CbeSonstige.CustomDisplayText += CbeSonstige_CustomDisplayText;
@@ -99,7 +104,7 @@ namespace QUANOLIO_RICH
             var cb = sender as DevExpress.Xpf.Editors.ComboBoxEdit;
             if (cb.EditValue == null)
             {
-                e.DisplayText = Application.GetString("None");
+                e.DisplayText = strings.GetString("None");
                 cb.SeparatorString = "";
                 e.Handled = true;
             }
@@ -114,11 +119,11 @@ namespace QUANOLIO_RICH
                 }
                 else if (n == max) // Alle Elmente in der Liste sind ausgewählt
                 {
-                    e.DisplayText = Application.GetString("All");
+                    e.DisplayText = strings.GetString("All");
                 }
                 else if (n > 1)
                 {
-                    e.DisplayText = Application.GetString("Mehrere");
+                    e.DisplayText = strings.GetString("Mehrere");
                 }
                 cb.SeparatorString = "";
             }
@@ -132,76 +137,46 @@ namespace QUANOLIO_RICH
 
         public void TermineFilterDialog_Loaded(object sender, RoutedEventArgs e)
         {
-            DateTime bis;
+            DateTime? bis;
             // A negative setting means no upper date limit. Example: 2 gives today plus 14 days.
-            var woche = LibData.Data.Settings.SettingsManager.GetInteger(RichSetting.TerminRelevanterZeitraum);
+            var woche = settings.GetInt(RichSettingKey.TermineWochenVoraus);
             if (woche >= 0)
             {
                 bis = DateTime.Today.AddDays(woche * 7);
             }
             else
             {
-                bis = DateTime.MaxValue;
+                bis = null;
             }
 
-            // welche Elemente von welchem Typ sind in den Terminen enthalten?
-            var termintypen = Termin.GetTermineTypen(bis);
+            // Only Gremien and Fraktionen that occur in appointments are listed.
+            CbiGremien = gremienProvider.GetGremienWithTermine(bis)
+                .Select(g => new FilterComboBoxItem(g.Id, g.Bezeichnung, "Normal")).ToList();
+            CbiFraktionen = fraktionProvider.GetFraktionenWithTermine(bis)
+                .Select(f => new FilterComboBoxItem(f.Id, f.Bezeichnung, "Normal")).ToList();
 
-            using (var db = LibData.classes.Providers.RichDbContextProvider.CreateContext())
-            {
-                CbiGremien = new List<FilterComboBoxItem>();
-                foreach (var g in db.Gremien.AsNoTracking()
-                    .OrderBy(g => g.Gruppierung)
-                    .ThenBy(g => g.Sortierung))
-                {
-                    // Only Gremien that occur in appointments under key 1 are listed. Fraktionen
-                    // use key 2 below.
-                    if (termintypen.ContainsKey(1) && termintypen[1].Contains(g.Id))
-                    {
-                        CbiGremien.Add(new FilterComboBoxItem(g.Id, g.Bezeichnung, "Normal"));
-                    }
-                }
-
-                CbiFraktionen = new List<FilterComboBoxItem>();
-                foreach (var f in db.Fraktionen.AsNoTracking()
-                    .OrderBy(g => g.Gruppierung)
-                    .ThenBy(g => g.Sortierung))
-                {
-                    if (termintypen.ContainsKey(2) && termintypen[2].Contains(f.Id))
-                    {
-                        CbiFraktionen.Add(new FilterComboBoxItem(f.Id, f.Bezeichnung, "Normal"));
-                    }
-                }
-            }
-
-            CbiSonstige = new List<FilterComboBoxItem>();
             // Sonstige entries use the type key as their Id, so their saved list holds 9 and 8
             // rather than record ids. Externe comes before Interne.
-            if (termintypen.ContainsKey(9))
-            {
-                CbiSonstige.Add(new FilterComboBoxItem(9, Application.GetString("LocalAttachmentsExterne"), "Normal"));
-            }
-            if (termintypen.ContainsKey(8))
-            {
-                CbiSonstige.Add(new FilterComboBoxItem(8, Application.GetString("LocalAttachmentsInterne"), "Normal"));
-            }
+            CbiSonstige = termineProvider.GetSonstigeTerminTypen(bis)
+                .OrderByDescending(t => t.Item1)
+                .Select(t => new FilterComboBoxItem(t.Item1, t.Item2, "Normal")).ToList();
 
-            // Each hidden row takes 22 (touch 55) off the height set in XAML.
+            // Each hidden row takes 22 off the height set in XAML.
             if (CbiSonstige.Count < 1)
             {
                 SpSonstige.Visibility = Visibility.Collapsed;
-                Height = Height - (Application.TouchMode ? 55 : 22);
+                Height = Height - 22;
             }
 
             // ist die Liste der eigenen Gremien gefüllt? Dann diese anwenden (Haken in der Filter-Checkbox setzen)
-            if (LibData.Data.Settings.SettingsManager.GetInteger(RichSetting.TermineLaden_EigeneGremien_EigeneFraktionen) > 0)
+            if (settings.GetBoolean(RichSettingKey.TermineFilterNurEigene))
             {
-                // A value above 0 means checked. Both filter rows are hidden at once, so 44 (touch
-                // 110) is two rows, whether or not the lists have entries.
+                // Both filter rows are hidden at once, so 44 is two rows, whether or not the
+                // lists have entries.
                 CbxEigene.IsChecked = true;
                 SpGremienFilter.Visibility = Visibility.Collapsed;
                 SpFraktionenFilter.Visibility = Visibility.Collapsed;
-                Height = Height - (Application.TouchMode ? 110 : 44);
+                Height = Height - 44;
             }
             else
             {
@@ -209,7 +184,7 @@ namespace QUANOLIO_RICH
                 if (CbiGremien.Count < 1)
                 {
                     SpGremienFilter.Visibility = Visibility.Collapsed;
-                    Height = Height - (Application.TouchMode ? 55 : 22);
+                    Height = Height - 22;
                 }
                 else
                 {
@@ -219,7 +194,7 @@ namespace QUANOLIO_RICH
                 if (CbiFraktionen.Count < 1)
                 {
                     SpFraktionenFilter.Visibility = Visibility.Collapsed;
-                    Height = Height - (Application.TouchMode ? 55 : 22);
+                    Height = Height - 22;
                 }
                 else
                 {
@@ -240,8 +215,8 @@ namespace QUANOLIO_RICH
                 // so every entry is checked. Otherwise every entry not in the list is checked. A
                 // list that parses empty leaves the box unchecked. Any exception, such as
                 // unparsable JSON, checks every entry.
-                String s = LibData.Data.Settings.SettingsManager.GetSetting(RichSetting.TermineLaden_GremienIDsAUS).Value;
-                if (s.Equals(LibData.Data.Settings.SettingsManager.Defaults[RichSetting.TermineLaden_GremienIDsAUS]))
+                String s = settings.GetValue(RichSettingKey.TermineFilterGremium);
+                if (s.Equals(settings.Defaults[RichSettingKey.TermineFilterGremium]))
                 {
                     foreach (FilterComboBoxItem g in CbiGremien)
                     {
@@ -266,7 +241,7 @@ namespace QUANOLIO_RICH
             }
             catch (Exception i)
             {
-                Logging.Debug("Fehler beim Auswählen der selektierten Gremien: " + i.Message);
+                logger.Debug(i, "Fehler beim Auswählen der selektierten Gremien");
                 foreach (FilterComboBoxItem g in CbiGremien)
                 {
                     CbeGremien.SelectedItems.Add(g);
@@ -278,8 +253,8 @@ namespace QUANOLIO_RICH
             {
                 // Same rule as for Gremien: the default string or an error checks all, an empty
                 // parsed list checks none.
-                String s = LibData.Data.Settings.SettingsManager.GetSetting(RichSetting.TermineLaden_FraktionenIDsAUS).Value;
-                if (s.Equals(LibData.Data.Settings.SettingsManager.Defaults[RichSetting.TermineLaden_FraktionenIDsAUS]))
+                String s = settings.GetValue(RichSettingKey.TermineFilterFraktionen);
+                if (s.Equals(settings.Defaults[RichSettingKey.TermineFilterFraktionen]))
                 {
                     foreach (FilterComboBoxItem f in CbiFraktionen)
                     {
@@ -304,7 +279,7 @@ namespace QUANOLIO_RICH
             }
             catch (Exception i)
             {
-                Logging.Debug("Fehler beim Auswählen der selektierten Fraktionen: " + i.Message);
+                logger.Debug(i, "Fehler beim Auswählen der selektierten Fraktionen");
                 foreach (FilterComboBoxItem f in CbiFraktionen)
                 {
                     CbeFraktionen.SelectedItems.Add(f);
@@ -315,8 +290,8 @@ namespace QUANOLIO_RICH
             try
             {
                 // Same rule as for Gremien, applied to the type keys 9 and 8.
-                String s = LibData.Data.Settings.SettingsManager.GetSetting(RichSetting.TermineLaden_SonstigeAUS).Value;
-                if (s.Equals(LibData.Data.Settings.SettingsManager.Defaults[RichSetting.TermineLaden_SonstigeAUS]))
+                String s = settings.GetValue(RichSettingKey.TermineFilterSonstige);
+                if (s.Equals(settings.Defaults[RichSettingKey.TermineFilterSonstige]))
                 {
                     foreach (FilterComboBoxItem item in CbiSonstige)
                     {
@@ -341,7 +316,7 @@ namespace QUANOLIO_RICH
             }
             catch (Exception i)
             {
-                Logging.Debug("Fehler beim Auswählen der selektierten Sonstigen Termine: " + i.Message);
+                logger.Debug(i, "Fehler beim Auswählen der selektierten Sonstigen Termine");
                 foreach (FilterComboBoxItem item in CbiSonstige)
                 {
                     CbeSonstige.SelectedItems.Add(item);
@@ -353,7 +328,7 @@ namespace QUANOLIO_RICH
         {
             // Only rows that have entries count, so checking and unchecking change Height by the
             // same amount. Example, not touch, both lists filled: 44.
-            var hoeheComboboxen = (CbiGremien.Count > 0 ? (Application.TouchMode ? 55 : 22) : 0) + (CbiFraktionen.Count > 0 ? (Application.TouchMode ? 55 : 22) : 0);
+            var hoeheComboboxen = (CbiGremien.Count > 0 ? 22 : 0) + (CbiFraktionen.Count > 0 ? 22 : 0);
             if (CbxEigene.IsChecked.Value)
             {
                 SpGremienFilter.Visibility = Visibility.Collapsed;
@@ -430,58 +405,44 @@ namespace QUANOLIO_RICH
                     sonstigeIDs.Add(f.Id);
                 }
             }
-            // All four values are written while SaveLock is set. The lock is cleared before the
-            // single Save call.
-            LibData.Data.Settings.SettingsManager.SaveLock = true;
-
             // Einträge der ausgewählten Gremien aus der aktuellen Liste löschen
             if (gIDs.Count == 0)
             {
                 // "Nothing switched off" is stored as the default, not "[]". On loading, the
                 // default checks every entry while an empty list checks none.
-                LibData.Data.Settings.SettingsManager.SetValue(RichSetting.TermineLaden_GremienIDsAUS, LibData.Data.Settings.SettingsManager.Defaults[RichSetting.TermineLaden_GremienIDsAUS]);
+                settings.SetValue(RichSettingKey.TermineFilterGremium, (string)settings.Defaults[RichSettingKey.TermineFilterGremium]);
             }
             else
             {
-                LibData.Data.Settings.SettingsManager.SetValue(RichSetting.TermineLaden_GremienIDsAUS, JsonConvert.SerializeObject(gIDs));
+                settings.SetValue(RichSettingKey.TermineFilterGremium, JsonConvert.SerializeObject(gIDs));
             }
 
             // Einträge der ausgewählten Fraktionen aus der aktuellen Liste löschen
             if (fIDs.Count == 0)
             {
                 // Same default rule as for Gremien.
-                LibData.Data.Settings.SettingsManager.SetValue(RichSetting.TermineLaden_FraktionenIDsAUS, LibData.Data.Settings.SettingsManager.Defaults[RichSetting.TermineLaden_FraktionenIDsAUS]);
+                settings.SetValue(RichSettingKey.TermineFilterFraktionen, (string)settings.Defaults[RichSettingKey.TermineFilterFraktionen]);
             }
             else
             {
-                LibData.Data.Settings.SettingsManager.SetValue(RichSetting.TermineLaden_FraktionenIDsAUS, JsonConvert.SerializeObject(fIDs));
+                settings.SetValue(RichSettingKey.TermineFilterFraktionen, JsonConvert.SerializeObject(fIDs));
             }
 
             // Einträge der ausgewählten Sonstigen Termine aus der aktuellen Liste löschen
             if (sonstigeIDs.Count == 0)
             {
                 // Same default rule as for Gremien.
-                LibData.Data.Settings.SettingsManager.SetValue(RichSetting.TermineLaden_SonstigeAUS, LibData.Data.Settings.SettingsManager.Defaults[RichSetting.TermineLaden_SonstigeAUS]);
+                settings.SetValue(RichSettingKey.TermineFilterSonstige, (string)settings.Defaults[RichSettingKey.TermineFilterSonstige]);
             }
             else
             {
-                LibData.Data.Settings.SettingsManager.SetValue(RichSetting.TermineLaden_SonstigeAUS, JsonConvert.SerializeObject(sonstigeIDs));
+                settings.SetValue(RichSettingKey.TermineFilterSonstige, JsonConvert.SerializeObject(sonstigeIDs));
             }
 
-            if (CbxEigene.IsChecked.Value)
-            {
-                // Stored as 1 or 0. The Loaded handler treats anything above 0 as checked.
-                LibData.Data.Settings.SettingsManager.SetInteger(RichSetting.TermineLaden_EigeneGremien_EigeneFraktionen, 1);
-            }
-            else
-            {
-                LibData.Data.Settings.SettingsManager.SetInteger(RichSetting.TermineLaden_EigeneGremien_EigeneFraktionen, 0);
-            }
+            settings.SetBoolean(RichSettingKey.TermineFilterNurEigene, CbxEigene.IsChecked.Value);
 
-            LibData.Data.Settings.SettingsManager.SaveLock = false;
-            LibData.Data.Settings.SettingsManager.Save();
-            // Raised after Save, so views that reload read the new settings.
-            Broadcaster.Raise_UpdatedTermin(-1);
+            // Sent after the settings are stored, so views that reload read the new settings.
+            messenger.Send(new TerminUpdatedMessage(-1));
             DialogResult = true;
             Close();
         }

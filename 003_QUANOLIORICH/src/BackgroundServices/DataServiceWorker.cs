@@ -120,7 +120,7 @@ namespace QUANOLIO_RICH.BackgroundServices
                         }
                     }
                 }
-            }, TaskCreationOptions.LongRunning);
+            }, TaskCreationOptions.LongRunning).Unwrap();
         }
 
         /// <summary>

@@ -38,7 +38,7 @@ namespace QUANOLIO_RICH.BackgroundServices
         private bool IsOnline => !offline;
 
         private Task runningTask;
-        private Task<Task> Run(CancellationToken cancellationToken)
+        private Task Run(CancellationToken cancellationToken)
         {
             return Task.Factory.StartNew(async () =>
             {
@@ -52,12 +52,13 @@ namespace QUANOLIO_RICH.BackgroundServices
                     {
                         logger.Information(ex, "DocsServiceWorker abgebrochen");
                     }
-                    catch (HttpRequestException)
+                    catch (HttpRequestException ex)
                     {
-                        await Run(cancellationToken);
+                        // The loop itself starts the next pass.
+                        logger.Information(ex, "DocsServiceWorker Verbindungsprobleme");
                     }
                 }
-            }, TaskCreationOptions.LongRunning);
+            }, TaskCreationOptions.LongRunning).Unwrap();
         }
 
         /// <summary>

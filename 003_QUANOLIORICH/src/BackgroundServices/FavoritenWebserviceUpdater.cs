@@ -67,18 +67,19 @@ namespace QUANOLIO_RICH.BackgroundServices
 
         public void Start()
         {
-            // StartNew with an async lambda returns a Task of Task; runningTask finishes at the
-            // first await, not when the loop ends.
-            runningTask = Task.Factory.StartNew(async () =>
+            // Each loop keeps the token it was started with, so a restart cannot revive a stopped
+            // loop.
+            CancellationToken token = cancellationTokenSource.Token;
+            runningTask = Task.Run(async () =>
             {
-                while (!cancellationTokenSource.IsCancellationRequested)
+                while (!token.IsCancellationRequested)
                 {
-                    await Run(cancellationTokenSource.Token);
+                    await Run(token);
                     // The delay comes after each run, so the first sync starts at once and later
                     // ones follow the interval; cancelling ends the wait with an exception.
-                    await Task.Delay(Interval * 1000, cancellationTokenSource.Token);
+                    await Task.Delay(Interval * 1000, token);
                 }
-            }, TaskCreationOptions.LongRunning);
+            });
         }
 
         public async Task Stop()
@@ -86,8 +87,15 @@ namespace QUANOLIO_RICH.BackgroundServices
             await cancellationTokenSource.CancelAsync();
             if (runningTask != null)
             {
-                // WaitAsync with CancellationToken.None waits with no timeout of its own.
-                await runningTask.WaitAsync(CancellationToken.None);
+                // WaitAsync with CancellationToken.None waits with no timeout of its own; the loop
+                // ends cancelled.
+                try
+                {
+                    await runningTask.WaitAsync(CancellationToken.None);
+                }
+                catch (OperationCanceledException)
+                {
+                }
             }
         }
 

@@ -13,5 +13,10 @@ namespace QUANOLIO_RICH.Controls
         OwnDocs = 0x5,
         SharedDocs = 0x6,
         OwnSharedDocs = 0x7,
+        Local = Own,
+        Global = Shared,
+        Note = Own,
+        Channel = Shared,
+        Annotation = Docs,
     }
 }

@@ -1,7 +1,11 @@
 using System.IO;
 
 using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.ChangeTracking;
 using Microsoft.EntityFrameworkCore.Design;
+using Microsoft.EntityFrameworkCore.Metadata.Builders;
+
+using Newtonsoft.Json;
 
 using QUANOLIO_RICH.Models.dao;
 
@@ -102,6 +106,11 @@ public class RichDbContextBase : DbContext
 
         modelBuilder.Entity<Media>( e =>
         {
+            // Both lists are unnamed many-to-many links: MediaMedia (AnlagenMediaId, MediaId) and
+            // KoerperschaftMedia (KoerperschaftenId, MediaId).
+            e.HasMany( m => m.Anlagen ).WithMany();
+            e.HasMany( m => m.Koerperschaften ).WithMany();
+            Json( e.Property( m => m.Parameters ) );
 		} );
 
         // explicit setting vorgang key nazls to "Vorgaenge" table instead of "Vorgangs" by pluaralizer
@@ -115,8 +124,9 @@ public class RichDbContextBase : DbContext
 
 		modelBuilder.Entity<RichTask>( e =>
 		{
-			// The task recipients join table is named explicitly so it keeps a fixed name.
-			e.HasMany( t => t.Recipients ).WithMany().UsingEntity( u => u.ToTable( "TaskRecipients" ) );
+			// Plain JSON, so numbers come back as long and lists as JArray; the type is stored by name.
+			Json( e.Property( t => t.Parameters ) );
+			e.Property( t => t.Type ).HasConversion<string>();
 		} );
 
 		modelBuilder.Entity<Volltextindex>().ToTable( "Volltextindizes" );
@@ -132,18 +142,18 @@ public class RichDbContextBase : DbContext
         modelBuilder.Entity<Gremium>().ToTable( "Gremien" );
         modelBuilder.Entity<Koerperschaft>( e =>
         {
-            e.HasMany( k => k.Members ).WithMany();
-            e.HasMany( k => k.Vorgaenge ).WithMany(); 
+            Json( e.Property( k => k.Rights ) );
         } );
         // Vorgang is mapped to the same table name as above; both calls must agree.
         modelBuilder.Entity<Vorgang>().ToTable( "Vorgaenge" );
         modelBuilder.Entity<Genehmigungsvermerk>().ToTable( "Genehmigungsvermerke" );
-        modelBuilder.Entity<Beratung>().ToTable( "Beratungen" );
+        // Required as in the schema: deleting a Vorgang deletes its Beratungen.
+        modelBuilder.Entity<Beratung>().ToTable( "Beratungen" ).Property( b => b.VorgangGuid ).IsRequired();
         modelBuilder.Entity<Volltextindex>().ToTable( "Volltextindizes" );
 
 		modelBuilder.Entity<Annotation>( e =>
 		{
-			e.HasOne( t => t.AnnotationUser ).WithMany();
+			Json( e.Property( a => a.Parameters ) );
 		} );
 
 		modelBuilder.Entity<UserSetting>().ToTable( "UserSettings" );
@@ -176,6 +186,18 @@ public class RichDbContextBase : DbContext
 		modelBuilder.Entity<RimProperty>().ToTable( "RimProperties" );
 		modelBuilder.Entity<RichSetting>().ToTable( "RichSettings" );
 	}
+
+	/// <summary>
+	/// Stores the value as JSON text in its TEXT column. The comparer compares the JSON, so a
+	/// dictionary changed in place is saved too.
+	/// </summary>
+	private static void Json<T>( PropertyBuilder<T> property ) where T : class => property.HasConversion(
+		v => JsonConvert.SerializeObject( v ),
+		v => JsonConvert.DeserializeObject<T>( v )!,
+		new ValueComparer<T>(
+			( a, b ) => JsonConvert.SerializeObject( a ) == JsonConvert.SerializeObject( b ),
+			v => JsonConvert.SerializeObject( v ).GetHashCode(),
+			v => JsonConvert.DeserializeObject<T>( JsonConvert.SerializeObject( v ) )! ) );
 }
 
 public class RichDbContextFactoryMigration : IDesignTimeDbContextFactory<RichDbContext>

@@ -549,7 +549,6 @@ public class UpdateInteractor : IUpdateInteractor
         userSettings.Write("fraktionsarbeit", fraktionsarbeit);
         userSettings.Write("fraktionsadmin", fraktionsadmin);
         userSettings.Write("favorites", favorites);
-        userSettings.Write("Chat", chat);
 
         userSettings.Write("DocumentsPapersBeschluesseAbweichend", userInformation.DocumentsPapersBeschluesseAbweichend);
         userSettings.Write("DocumentsPapersBeschluesseUmfang", userInformation.DocumentsPapersBeschluesseUmfang);
@@ -593,6 +592,7 @@ public class UpdateInteractor : IUpdateInteractor
             userSettings.Write("chat.offline.messages.counter", int.MinValue);
             userSettings.Write("chat.offline.channels.counter", int.MinValue);
         }
+        userSettings.Write("Chat", chat);
 
         userSettings.Delete("menu.", true);
         if (userInformation.Menuitems != null && userInformation.Menuitems.Count > 0)

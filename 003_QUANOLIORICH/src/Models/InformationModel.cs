@@ -9,7 +9,7 @@ public class InformationModel
     public Mode Mode { get; }
 
     /// <summary>
-    /// The two constructors fix the mode: this one gives Copy or Normal and leaves link and tooltip
+    /// The two constructors fix the mode: this one gives Markable or Normal and leaves link and tooltip
     /// empty.
     /// </summary>
     public InformationModel(string label, string value, bool markable = false)
@@ -18,7 +18,7 @@ public class InformationModel
         Value = value;
         Link = string.Empty;
         Tooltip = string.Empty;
-        Mode = markable ? Mode.Copy : Mode.Normal;
+        Mode = markable ? Mode.Markable : Mode.Normal;
     }
 
     /// <summary>

@@ -20,7 +20,7 @@ public class AkteProvider : IAkteProvider
     {
         using var context = dbFactory.CreateDbContext();
 
-        var result = context.Medias.Include(m => m.Koerperschaften).Where(m => m.Typ == "RIM" && m.Doktyp == "AK" && m.TypHerkunft == (int)Media.Enums.Herkunft.Termin)
+        var result = context.Medias.Include(m => m.Koerperschaften).Where(m => m.Typ == "RIM" && m.Doktyp == "AK" && m.TypHerkunft == 100 /* Termin */)
              .Join(context.Termine, m => m.Idherkunft, t => t.Id, (m, t) => new TerminTopMedia(t, m)).AsNoTracking().ToList();
 
         return result;
@@ -43,7 +43,7 @@ public class AkteProvider : IAkteProvider
 
         // Files from agenda items match Idherkunft against Idsitzung, and each item is then joined
         // to its meeting through Idtermin.
-        return context.Medias.Include(m => m.Koerperschaften).Where(m => m.Typ == "RIM" && m.Doktyp == "AK" && m.TypHerkunft == (int)Media.Enums.Herkunft.Tagesordnungspunkt)
+        return context.Medias.Include(m => m.Koerperschaften).Where(m => m.Typ == "RIM" && m.Doktyp == "AK" && m.TypHerkunft == 200 /* Tagesordnungspunkt */)
              .Join(context.Tops, m => m.Idherkunft, to => to.Idsitzung, (m, to) => new { Top = to, Media = m })
              .Join(context.Termine, a => a.Top.Idtermin, t => t.Id, (a, t) => new TerminTopMedia(t, a.Top, a.Media)).AsNoTracking().ToList();
     }
@@ -64,7 +64,7 @@ public class AkteProvider : IAkteProvider
 
         // Procedure files match Idherkunft against Idtop and are joined through the agenda item to
         // its meeting.
-        return context.Medias.Include(m => m.Koerperschaften).Where(m => m.Typ == "RIM" && m.Doktyp == "AK" && m.TypHerkunft == (int)Media.Enums.Herkunft.Vorgang)
+        return context.Medias.Include(m => m.Koerperschaften).Where(m => m.Typ == "RIM" && m.Doktyp == "AK" && m.TypHerkunft == 505 /* Vorgang */)
              .Join(context.Tops, m => m.Idherkunft, to => to.Idtop, (m, to) => new { Top = to, Media = m })
              .Join(context.Termine, a => a.Top.Idtermin, t => t.Id, (a, t) => new TerminTopMedia(t, a.Top, a.Media)).AsNoTracking().ToList();
     }

@@ -19,7 +19,9 @@ public class ChatProvider : IChatProvider
         vorgangProvider = services.GetRequiredService<IVorgangProvider>();
         mediaProvider = services.GetRequiredService<IMediaProvider>();
         koerperschaftenProvider = services.GetRequiredService<IKoerperschaftenProvider>();
+        userSettings = services.GetRequiredService<IUserSettingsProvider>();
     }
+    private readonly IUserSettingsProvider userSettings;
     private readonly IStringsProvider strings;
     private readonly IDbContextFactory<RichDbContextBase> dbFactory;
     private readonly ITermineProvider termineProvider;
@@ -504,4 +506,66 @@ public class ChatProvider : IChatProvider
         }
     }
 
+    public Channel CreateLocalChannel(int typHerkunft, int idHerkunft, int idSystemgroup)
+    {
+        lock (channelWriteLock)
+        {
+            // Local ids count down from -1, so they never meet a server id.
+            int id = userSettings.ReadInt("chat.offline.channels.counter", 0) - 1;
+            userSettings.Write("chat.offline.channels.counter", id);
+            var channel = Channel.Create(string.Empty, typHerkunft, idHerkunft, userSettings.ReadInt("userid", 0), idSystemgroup);
+            channel.Id = id;
+            channel.Erstellt = DateTime.Now;
+            channel.Geaendert = DateTime.Now;
+            using var db = dbFactory.CreateDbContext();
+            db.Channels.Add(channel);
+            db.SaveChanges();
+            return channel;
+        }
+    }
+
+    public Message CreateLocalMessage(int idChannel, string text, int? idParent)
+    {
+        lock (messagelWriteLock)
+        {
+            int id = userSettings.ReadInt("chat.offline.messages.counter", 0) - 1;
+            userSettings.Write("chat.offline.messages.counter", id);
+            var message = new Message
+            {
+                Id = id,
+                IdChannel = idChannel,
+                IdParent = idParent,
+                IdKoerperschaft = userSettings.ReadInt("userid", 0),
+                Text = text,
+                Erstellt = DateTime.Now,
+                Geaendert = DateTime.Now
+            };
+            using var db = dbFactory.CreateDbContext();
+            db.Messages.Add(message);
+            db.SaveChanges();
+            return message;
+        }
+    }
+
+    public void SetMessageDeleted(int idMessage)
+    {
+        lock (messagelWriteLock)
+        {
+            using var db = dbFactory.CreateDbContext();
+            var now = DateTime.Now;
+            foreach (var message in db.Messages.Where(m => m.Id == idMessage || m.IdParent == idMessage))
+            {
+                // A message the server never got is simply dropped; its queued post then finds nothing.
+                if (idMessage < 0)
+                {
+                    db.Messages.Remove(message);
+                }
+                else
+                {
+                    message.Geloescht = now;
+                }
+            }
+            db.SaveChanges();
+        }
+    }
 }

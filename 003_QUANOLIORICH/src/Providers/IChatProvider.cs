@@ -53,5 +53,14 @@ namespace QUANOLIO_RICH.Providers
         /// </summary>
         void CreateOrUpdateChannel(ChannelModel channelModel);
         void CreateOrUpdateMessage(MessageModel messageModel);
+        /// <summary>
+        /// Offline writes: stored under the next negative id until the queued task sends them.
+        /// </summary>
+        Channel CreateLocalChannel(int typHerkunft, int idHerkunft, int idSystemgroup);
+        Message CreateLocalMessage(int idChannel, string text, int? idParent);
+        /// <summary>
+        /// Marks a message (and its replies) deleted locally.
+        /// </summary>
+        void SetMessageDeleted(int idMessage);
     }
 }

@@ -12,6 +12,11 @@ namespace QUANOLIO_RICH.Providers
     {
         bool HasTermin(int idTermin);
         List<Termin> GetTermine(DateTime? dateTill = null);
+        /// <summary>
+        /// The meetings list: GetTermine up to the weeks ahead in the settings, without the
+        /// committees, factions and other types the filter settings switch off.
+        /// </summary>
+        List<Termin> GetFilteredTermine();
         Termin GetTermin(int id);
         /// <summary>
         /// Each tuple pairs a type id with its display name. A null dateTill sets no upper bound.

@@ -27,7 +27,7 @@ namespace QUANOLIO_RICH.Providers
         public NotizIcon GetNotizIcon(Media media)
         {
             NotizIcon result = NotizIcon.None;
-            if (userSettings.ReadBool("Chat", defaultValue: false))
+            if (userSettings.ReadBool("Chat", fallback: false))
             {
                 // If no private group exists, privateGroup is null and each comparison is made
                 // against a null id.

@@ -23,7 +23,7 @@ namespace QUANOLIO_RICH.Providers
         public Dictionary<RichSettingKey, object> Defaults { get; } = new()
         {
             {RichSettingKey.ProgramBehaviorConfirmClosing, true},
-            {RichSettingKey.DocumentsPapersSitzungenAb, DateTime.Now.AddMonths(-6).ToString()},
+            {RichSettingKey.DataUpdateHistoryFromDate, DateTime.Now.AddMonths(-6).ToString()},
             {RichSettingKey.TermineWochenVoraus, 8},
             {RichSettingKey.AttachmentsInVorlage, false},
             {RichSettingKey.DocumentInitialZoom, "fitvisible" },
@@ -43,7 +43,7 @@ namespace QUANOLIO_RICH.Providers
 
             // Replaces the six-months-back default with the current tenant's TermineAb; Single
             // throws if CurrentTenantId matches no tenant or more than one.
-            Defaults[RichSettingKey.DocumentsPapersSitzungenAb] = tenantProvider.GetTenants().Single(t => t.Id == tenantProvider.CurrentTenantId).TermineAb.ToString();
+            Defaults[RichSettingKey.DataUpdateHistoryFromDate] = tenantProvider.GetTenants().Single(t => t.Id == tenantProvider.CurrentTenantId).TermineAb.ToString();
             // This key's default comes from user settings, not from the table.
             Defaults.Add(RichSettingKey.DocumentsPapersBeschluesseUmfang, userSettings.ReadInt("DocumentsPapersBeschluesseUmfang", (int)EnumBeschluesseUmfang.Gesamt)); //neuer key, wird noch nicht in der Datenbank verwendet
         }

@@ -1,5 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
+using Newtonsoft.Json;
 using RimHttpClient;
 using RimHttpClient.Exceptions;
 using RimHttpClient.Models;
@@ -19,6 +20,9 @@ public class TermineProvider : ITermineProvider
     private readonly IStringsProvider strings;
     private readonly IRimHttpClient rimHttpClient;
     private readonly IVorgangProvider vorgangProvider;
+    private readonly ZendeNoSettingsProvider settings;
+    private readonly IGremienProvider gremienProvider;
+    private readonly IFraktionProvider fraktionProvider;
 
     public TermineProvider(IServiceProvider services)
     {
@@ -26,6 +30,9 @@ public class TermineProvider : ITermineProvider
         this.strings = services.GetRequiredService<IStringsProvider>();
         this.rimHttpClient = services.GetRequiredService<IRimHttpClient>();
         this.vorgangProvider = services.GetRequiredService<IVorgangProvider>();
+        this.settings = services.GetRequiredService<ZendeNoSettingsProvider>();
+        this.gremienProvider = services.GetRequiredService<IGremienProvider>();
+        this.fraktionProvider = services.GetRequiredService<IFraktionProvider>();
     }
 
     public Termin GetTermin(int id)
@@ -58,6 +65,48 @@ public class TermineProvider : ITermineProvider
             .AsNoTracking()
             .OrderByDescending(t => t.Beginn)
             .ToList();
+    }
+
+    public List<Termin> GetFilteredTermine()
+    {
+        // A negative number of weeks means no upper limit.
+        int weeks = this.settings.GetInt(RichSettingKey.TermineWochenVoraus);
+        DateTime? dateTill = weeks < 0 ? null : DateTime.Today.AddDays(weeks * 7);
+
+        // With "only own" set, committee (type 1) and faction (type 2) meetings show only when
+        // the committee or faction is one's own, and their switched-off lists do not count.
+        bool nurEigene = this.settings.GetBoolean(RichSettingKey.TermineFilterNurEigene);
+        List<int> gremien = nurEigene
+            ? this.gremienProvider.GetGremienWithTermine(dateTill).Where(g => g.Eigenes).Select(g => g.Id).ToList()
+            : ReadSwitchedOff(RichSettingKey.TermineFilterGremium);
+        List<int> fraktionen = nurEigene
+            ? this.fraktionProvider.GetFraktionenWithTermine(dateTill).Where(f => f.Eigene).Select(f => f.Id).ToList()
+            : ReadSwitchedOff(RichSettingKey.TermineFilterFraktionen);
+        List<int> sonstige = ReadSwitchedOff(RichSettingKey.TermineFilterSonstige);
+
+        return GetTermine(dateTill).Where(t => t.Idtermintyp switch
+        {
+            1 => gremien.Contains(t.Idgremium ?? -1) == nurEigene,
+            2 => fraktionen.Contains(t.Idfraktion ?? -1) == nurEigene,
+            8 or 9 => !sonstige.Contains(t.Idtermintyp),
+            _ => true
+        }).ToList();
+    }
+
+    /// <summary>
+    /// A filter setting holds the switched-off ids as a JSON list; the default (empty) or an
+    /// unreadable value switches nothing off, as in the filter dialog.
+    /// </summary>
+    private List<int> ReadSwitchedOff(RichSettingKey key)
+    {
+        try
+        {
+            return JsonConvert.DeserializeObject<List<int>>(this.settings.GetValue(key)) ?? [];
+        }
+        catch (JsonException)
+        {
+            return [];
+        }
     }
 
     public bool HasTermin(int idTermin)

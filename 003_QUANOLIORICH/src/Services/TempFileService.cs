@@ -50,7 +50,7 @@ namespace QUANOLIO_RICH.Services
         public void DeleteTempFiles()
         {
             foreach(TenantModel tenant in tenantProvider.GetTenants()) {
-                string tempPath = Path.Combine(dataPathService.TenantDocsPath(this.tenantProvider.CurrentTenantId), "tmp");
+                string tempPath = Path.Combine(dataPathService.TenantDocsPath(tenant.Id), "tmp");
                 if (filesystem.Directory.Exists(tempPath))
                 {
                     try

@@ -1,4 +1,3 @@
-using DevExpress.Xpf.Utils;
 using QUANOLIO_RICH.Providers;
 using System.Collections.Generic;
 using System.Data;

@@ -57,7 +57,7 @@ namespace QUANOLIO_RICH.Services
                     );
                 });
 
-                if (result == MessageResult.Retry) return;
+                if (result != MessageResult.Yes) return;
                 await mgr.DownloadUpdatesAsync(newVersion);
                 // Applies the update and restarts the process, so nothing after this call is
                 // expected to run.

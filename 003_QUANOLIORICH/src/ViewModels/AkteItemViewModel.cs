@@ -245,10 +245,7 @@ public partial class AkteItemViewModel : ObservableObject, IDisposable
     [RelayCommand]
     private Task RenameAkte()
     {
-        // Task.Factory.StartNew with an async lambda returns a Task<Task>; the returned task
-        // completes at the first await, not when the rename finishes, so callers awaiting this
-        // command do not wait for the server call or the save.
-        return Task.Factory.StartNew(async () =>
+        return Task.Run(async () =>
         {
             if (onlineStatusService.ForceOfflineMode)
             {
@@ -331,9 +328,7 @@ public partial class AkteItemViewModel : ObservableObject, IDisposable
     [RelayCommand]
     private Task TrashAkte()
     {
-        // As with rename, the returned outer task completes at the first await inside the lambda;
-        // the confirmation dialog and server calls continue afterwards.
-        return Task.Factory.StartNew(async () =>
+        return Task.Run(async () =>
         {
             string msg;
             string title;
@@ -406,9 +401,7 @@ public partial class AkteItemViewModel : ObservableObject, IDisposable
                 // The fallback reads from the in-memory Akte, not from the freshly loaded row.
                 a.Aktualisiert = akte.Geaendertam ?? Akte.Aktualisiert;
                 a.Papierkorb = akte.Papierkorb == 1;
-                // Clears the sharing list on the in-memory Akte, not on the tracked row a, so
-                // SaveChanges does not write this change.
-                Akte.Koerperschaften.Clear();
+                a.Koerperschaften.Clear();
                 db.SaveChanges();
             }
             catch (RimException ex)
@@ -440,9 +433,7 @@ public partial class AkteItemViewModel : ObservableObject, IDisposable
     [RelayCommand]
     private Task RestoreAkte()
     {
-        // The returned outer task completes at the first await; the restore keeps running after
-        // the command reports completion.
-        return Task.Factory.StartNew(async () =>
+        return Task.Run(async () =>
         {
             if (onlineStatusService.ForceOfflineMode)
             {

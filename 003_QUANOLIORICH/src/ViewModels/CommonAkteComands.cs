@@ -4,6 +4,7 @@ using FontAwesome6;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using RimHttpClient;
+using RimHttpClient.Exceptions;
 using QUANOLIO_RICH.BackgroundServices.Tasks;
 using QUANOLIO_RICH.Database;
 using QUANOLIO_RICH.Messages;
@@ -72,7 +73,7 @@ namespace QUANOLIO_RICH.ViewModels
         /// </summary>
         public Task UploadAkte(AkteUploadParameters parameters)
         {
-            return Task.Factory.StartNew(async () =>
+            return Task.Run(async () =>
             {
                 // In forced offline mode, stops before the file dialog opens, so nothing is
                 // uploaded or stored.

@@ -22,6 +22,7 @@ public partial class MainWindowViewModel
 {
     private readonly ITenantProvider tenantsProvider;
     private readonly IUpdateService updateService;
+    private readonly IStoreMigrationService storeMigrationService;
     /// <summary>
     /// Resolved on each access, not stored at construction.
     /// </summary>
@@ -43,6 +44,7 @@ public partial class MainWindowViewModel
         // A missing registration throws here, during construction.
         this.tenantsProvider = services.GetRequiredService<ITenantProvider>();
         this.updateService = services.GetRequiredService<IUpdateService>();
+        this.storeMigrationService = services.GetRequiredService<IStoreMigrationService>();
     }
 
     [RelayCommand]
@@ -51,6 +53,9 @@ public partial class MainWindowViewModel
         // Awaited before routing, so no view opens until the update step finishes; if it throws,
         // neither navigation runs.
         await updateService.UpdateApp();
+
+        // Tenants of an older store installation are copied over before they are counted.
+        await storeMigrationService.MigrateFromStore();
 
         // An empty tenant list routes to tenant setup; any other count goes to login.
         if (tenantsProvider.GetTenants().Count == 0)

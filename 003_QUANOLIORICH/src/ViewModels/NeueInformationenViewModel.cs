@@ -30,6 +30,8 @@ namespace QUANOLIO_RICH.ViewModels
         [ObservableProperty]
         private bool isEditMode;
 
+        public string Title => strings.GetString("NeueInformationen");
+
         /// <summary>
         /// True only when every item in all four groups is ticked; also true when all groups are
         /// empty, since All on an empty sequence returns true.

@@ -138,7 +138,7 @@ namespace QUANOLIO_RICH.ViewModels
                     // reading the parameters must use the same spelling.
                     if (vorgangProvider.HasTopByIdItSitzung(idHerkunft))
                         messenger.Send(new OpenNewTabMessage(new TabInfo(typeof(VorgangView),
-                            new Dictionary<string, int> { { "iditsitung", idHerkunft } }, $"top iditsitung={idHerkunft}")));
+                            new Dictionary<string, int> { { "iditsitzung", idHerkunft } }, $"top iditsitung={idHerkunft}")));
                     break;
 
                 case 505:

@@ -42,7 +42,7 @@ public abstract partial class RechercheContainerBase : ObservableObject, ISearch
 				foreach (string term in Terms)
 				{
 					Match match = RechercheViewModel.CreateRegex(term, exact).Match(Volltext);
-					termPos = match.Success ? match.Index : termPos;
+					termPos = match.Success ? match.Index : -1;
 					if (foundPos == -1 || termPos < foundPos)
 					{
 						if (termPos > -1)

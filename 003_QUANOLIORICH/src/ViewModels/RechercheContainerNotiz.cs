@@ -50,7 +50,7 @@ public partial class RechercheContainerNotiz : RechercheContainerBase
 	public RechercheContainerNotiz(MessageChannel messageChannel, bool exact, System.Collections.Generic.List<string> terms, IServiceProvider services) : base(messageChannel.Message.Text, exact, terms, services)
 	{
 		var chatProvider = services.GetRequiredService<IChatProvider>();
-		idUser = userSettings.ReadInt("userud", 0);
+		idUser = userSettings.ReadInt("userid", 0);
 		idFraktion = userSettings.ReadInt("idfraktion", 0);
 		// Must be assigned before betreff is built, or IdHerkunftChat and TypHerkunftChat read -1.
 		this.messageChannel = messageChannel;
@@ -61,7 +61,7 @@ public partial class RechercheContainerNotiz : RechercheContainerBase
 
 	public RechercheContainerNotiz(AnnotationTopTermin annotationTop, bool exact, System.Collections.Generic.List<string> terms, IServiceProvider services) : base(annotationTop.Annotation.Notiz, exact, terms, services)
 	{
-		idUser = userSettings.ReadInt("userud", 0);
+		idUser = userSettings.ReadInt("userid", 0);
 		idFraktion = userSettings.ReadInt("idfraktion", 0);
 		// Must precede the betreff build, because GetAnnotTypeDescription reads annotationTop
 		// together with idUser and idFraktion.

@@ -169,7 +169,7 @@ public partial class TopProxy : ObservableObject, IDisposable
 					// We should have at least one not empty channel (except the private channel)
 					if (channels.Where(c => c.IdSystemgroup != privateGroup?.Id).Any(c => chatProvider.ChannelHasMessages(c.Id)))
 					{
-						icon += ((int) NotizIcon.IconChat);
+						icon += ((int) NotizIcon.Channel);
 					}
 
 					// let's take the letest note. if that fails, fall back to emty string
@@ -187,13 +187,13 @@ public partial class TopProxy : ObservableObject, IDisposable
 					Notiz = annotationProvider.GetSideAnnotation(GetTypHerkunft(), GetIdHerkunft())?.Notiz ?? string.Empty;
 					if (annotationProvider.GetFactionAnnotations(GetTypHerkunft(), GetIdHerkunft()).Count > 0 || annotationProvider.GetFactionAnnotation(GetTypHerkunft(), GetIdHerkunft()) != null)
 					{
-						icon += ((int) NotizIcon.IconChat);
+						icon += ((int) NotizIcon.Channel);
 					}
 				}
 
 				if (Notiz != string.Empty)
 				{
-					icon += ((int) NotizIcon.IconNotiz);
+					icon += ((int) NotizIcon.Note);
 				}
 
 				// prepare medias for annotations
@@ -212,7 +212,7 @@ public partial class TopProxy : ObservableObject, IDisposable
 
 				if (annotationProvider.MediasHaveAnnotations(medias))
 				{
-					icon += ((int) NotizIcon.IconAnnotation);
+					icon += ((int) NotizIcon.Annotation);
 				}
 
 				NotizIcon = (NotizIcon) icon;

@@ -14,6 +14,7 @@ namespace QUANOLIO_RICH.Views
             DataContext = new AkteFreigabenViewModel(akte);
 
             InitializeComponent();
+            ((AkteFreigabenViewModel)DataContext).LoadKoerperschaftenCommand.Execute(null);
         }
 
         private void CollectionViewSource_Filter(object sender, FilterEventArgs e)

@@ -15,6 +15,14 @@ public partial class CheckLoginView : UserControl
     }
 
     /// <summary>
+    /// The login checks start as soon as the view is shown.
+    /// </summary>
+    private void UserControl_Loaded(object sender, RoutedEventArgs e)
+    {
+        ((ViewModels.CheckLoginViewModel)DataContext).LoginCommand.Execute(null);
+    }
+
+    /// <summary>
     /// Enter only moves focus to the button; it does not start the re-encryption itself.
     /// </summary>
     private void TbxReEncryptPassword_KeyDown(object sender, KeyEventArgs e)

@@ -1,5 +1,8 @@
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using QUANOLIO_RICH.ViewModels;
+using QUANOLIO_RICH.windows.dialogs;
 
 namespace QUANOLIO_RICH.Views;
 
@@ -11,5 +14,17 @@ public partial class NotizenUebersichtView : UserControl
     public NotizenUebersichtView()
     {
         InitializeComponent();
+    }
+
+    /// <summary>
+    /// Reloads only when the dialog was saved.
+    /// </summary>
+    private void OpenSettings_Click(object sender, RoutedEventArgs e)
+    {
+        var dialog = new NotizenUebersichtSettingsDialog { Owner = Window.GetWindow(this) };
+        if (dialog.DisplayDialog() == NotizenUebersichtSettingsDialog.NotizenUebersichtSettingsDialogResult.Save)
+        {
+            ((NotizenUebersichtViewModel)DataContext).LoadCommand.Execute(null);
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Windows;
 using System.Windows.Controls;
 using QUANOLIO_RICH.ViewModels;
 
@@ -7,7 +8,7 @@ namespace QUANOLIO_RICH.Views
     /// <summary>
     /// Interaktionslogik für RimView.xaml
     /// </summary>
-    public partial class RimView : UserControl
+    public partial class RimView : UserControl, IDisposable
     {
         public RimView()
         {
@@ -22,6 +23,34 @@ namespace QUANOLIO_RICH.Views
         {
             DataContext = new RimViewModel(endpoint);
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Signs the browser in with a new RIM session, then opens the function. Without a
+        /// connection the page opens without the session. Runs once: Loaded comes again on every
+        /// tab switch.
+        /// </summary>
+        private async void RimView_Loaded(object sender, RoutedEventArgs e)
+        {
+            Loaded -= RimView_Loaded;
+            RimViewModel viewModel = (RimViewModel)DataContext;
+            await WebView.EnsureCoreWebView2Async();
+            WebView.CoreWebView2.Settings.AreDevToolsEnabled = false;
+            WebView.CoreWebView2.Settings.IsStatusBarEnabled = false;
+            try
+            {
+                var cookieManager = WebView.CoreWebView2.CookieManager;
+                cookieManager.AddOrUpdateCookie(cookieManager.CreateCookieWithSystemNetCookie(await viewModel.CreateSessionCookie()));
+            }
+            catch (Exception ex) when (ex is HttpRequestException or RimHttpClient.Exceptions.RimException)
+            {
+            }
+            WebView.Source = viewModel.Url;
+        }
+
+        public void Dispose()
+        {
+            WebView.Dispose();
         }
 
         /// <summary>

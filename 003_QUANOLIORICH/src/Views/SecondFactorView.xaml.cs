@@ -12,6 +12,14 @@ public partial class SecondFactorView : UserControl
         InitializeComponent();
     }
 
+    /// <summary>
+    /// The second factor is prepared (QR code or e-mail) as soon as the view is shown.
+    /// </summary>
+    private void UserControl_Loaded(object sender, System.Windows.RoutedEventArgs e)
+    {
+        ((ViewModels.SecondFactorViewModel)DataContext).StartCommand.Execute(null);
+    }
+
 #pragma warning disable //WPF2001
 
     /// <summary>

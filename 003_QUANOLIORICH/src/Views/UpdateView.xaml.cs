@@ -9,4 +9,12 @@ public partial class UpdateView : System.Windows.Controls.UserControl
     {
         InitializeComponent();
     }
+
+    /// <summary>
+    /// The update starts as soon as the view is shown.
+    /// </summary>
+    private void UserControl_Loaded(object sender, System.Windows.RoutedEventArgs e)
+    {
+        ((ViewModels.UpdateViewModel)DataContext).UpdateCommand.Execute(null);
+    }
 }

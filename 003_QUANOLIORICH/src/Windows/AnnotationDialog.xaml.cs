@@ -29,5 +29,13 @@ namespace QUANOLIO_RICH.Windows
         {
             this.Close();
         }
+
+        /// <summary>
+        /// Leaving either note saves what changed.
+        /// </summary>
+        private void TextBox_LostFocus(object sender, RoutedEventArgs e)
+        {
+            ((AnnotationDialogViewModel)DataContext).TextBoxUnfocusedCommand.Execute(null);
+        }
     }
 }

@@ -20,7 +20,7 @@ namespace LibData.zendeNo.DAO
     /// <summary>
     /// Ergänzt Annotationen (Anmerkungen) in PDF-Dateien um RIM-Spezifische Informationen
     /// </summary>
-    public class Annotation
+    public partial class Annotation
     {
         public int? Id { get; set; }
 

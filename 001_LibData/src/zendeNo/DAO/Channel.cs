@@ -15,7 +15,7 @@ namespace LibData.zendeNo.DAO
     /// Chat channel. A channel without a system group is a user's own channel; the origin fields
     /// link it to a record such as a session or an agenda item.
     /// </summary>
-    public class Channel
+    public partial class Channel
     {
         public enum TypHerkunftValue
         {

@@ -1,6 +1,7 @@
 using CommunityToolkit.Mvvm.Messaging;
 
 using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
 
 using Newtonsoft.Json.Linq;
 
@@ -18,6 +19,17 @@ namespace QUANOLIO_RICH.BackgroundServices.Tasks
 
         private readonly List<int> idSitzungs;
         private readonly List<int> idTops;
+
+        /// <summary>
+        /// Read back from the stored JSON, each list comes as a JArray; a missing key gives an
+        /// empty list.
+        /// </summary>
+        public DownloadVorgangTask(IServiceProvider services, Dictionary<string, object> parameters, int id) : base(services, parameters, id)
+        {
+            messenger = services.GetRequiredService<IMessenger>();
+            idTops = parameters.TryGetValue("idTops", out object? tops) ? JArray.FromObject(tops).ToObject<List<int>>()! : [];
+            idSitzungs = parameters.TryGetValue("idSitzungs", out object? sitzungs) ? JArray.FromObject(sitzungs).ToObject<List<int>>()! : [];
+        }
 
         /// <summary>
         /// A parameter key is only added when its list is non-empty, so a task can carry just one

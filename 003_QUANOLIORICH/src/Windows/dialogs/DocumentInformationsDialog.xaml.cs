@@ -1,5 +1,4 @@
 using DevExpress.Xpf.Core;
-using LibData.Tools;
 using System;
 using System.Windows;
 
@@ -22,10 +21,10 @@ namespace QUANOLIO_RICH.windows.dialogs
 
     public DocumentInformationsDialog(long size, DateTime exported, DateTime? updated)
     {
-      DocSize = Utils.FormatFilesize(size);
-      DocExported = Utils.FormatDate(exported, "dd.MM.yyyy HH:mm");
+      DocSize = Utils.FormatUtils.FormatFilesize(size);
+      DocExported = exported.ToString("dd.MM.yyyy HH:mm");
       // A missing update date falls back to the export date.
-      DocUpdated = Utils.FormatDate(updated ?? exported, "dd.MM.yyyy HH:mm");
+      DocUpdated = (updated ?? exported).ToString("dd.MM.yyyy HH:mm");
 
       // Properties are filled before InitializeComponent and DataContext, so the bindings read
       // final values; none raise change notifications.

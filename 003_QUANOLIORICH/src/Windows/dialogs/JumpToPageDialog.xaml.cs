@@ -19,7 +19,7 @@ namespace QUANOLIO_RICH.windows.dialogs
     {
       InitializeComponent();
       PageCount = pageCount;
-      TbPageDescription.Text = $"{Application.GetString("DocumentPleaseEnterPageNumber")} (1 – {PageCount}):";
+      TbPageDescription.Text = $"{Application.Current.Resources["DocumentPleaseEnterPageNumber"]} (1 – {PageCount}):";
     }
 
     public int DisplayDialog()
@@ -35,7 +35,7 @@ namespace QUANOLIO_RICH.windows.dialogs
       if (!int.TryParse(TbPage.Text, out Result) || Result < 1 || Result > PageCount)
       {
         Result = -1;
-        DXMessageBox.Show($"{Application.GetString("DocumentPleaseEnterValidPageNumber")} (1 – {PageCount}):");
+        DXMessageBox.Show($"{Application.Current.Resources["DocumentPleaseEnterValidPageNumber"]} (1 – {PageCount}):");
       }
       else
       {

@@ -1,5 +1,6 @@
 using DevExpress.Xpf.Core;
-using LibData.Data.Settings;
+using Microsoft.Extensions.DependencyInjection;
+using QUANOLIO_RICH.Providers;
 using System;
 using System.Windows;
 
@@ -22,12 +23,14 @@ namespace QUANOLIO_RICH.windows.dialogs
     /// </summary>
     public NotizenUebersichtSettingsDialogResult Result = NotizenUebersichtSettingsDialogResult.Cancel;
 
+    private readonly ZendeNoSettingsProvider settings = App.ServiceProvider.GetRequiredService<ZendeNoSettingsProvider>();
+
     public NotizenUebersichtSettingsDialog()
     {
       InitializeComponent();
 
       // The editor starts from the stored integer setting.
-      SeChannelCount.Value = SettingsManager.GetInteger(RichSetting.ChatNotizen);
+      SeChannelCount.Value = settings.GetInt(RichSettingKey.NotizenUebersichtChannelCount);
     }
 
     public NotizenUebersichtSettingsDialogResult DisplayDialog()
@@ -38,9 +41,7 @@ namespace QUANOLIO_RICH.windows.dialogs
 
     private void ButtonSave_Click(object sender, RoutedEventArgs e)
     {
-      // The spin value is stored as a string, because SetValue takes the text form here.
-      var value = Convert.ToString(SeChannelCount.Value);
-      SettingsManager.SetValue(RichSetting.ChatNotizen, value);
+      settings.SetInt(RichSettingKey.NotizenUebersichtChannelCount, Convert.ToInt32(SeChannelCount.Value));
 
       Result = NotizenUebersichtSettingsDialogResult.Save;
       Close();

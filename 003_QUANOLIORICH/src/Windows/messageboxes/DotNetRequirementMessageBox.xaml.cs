@@ -1,4 +1,6 @@
 using DevExpress.Xpf.Core;
+using Microsoft.Extensions.DependencyInjection;
+using QUANOLIO_RICH.Providers;
 using System.Windows;
 
 namespace QUANOLIO_RICH.windows.messageboxes
@@ -24,7 +26,8 @@ namespace QUANOLIO_RICH.windows.messageboxes
     public DotNetRequirementMessageBox()
     {
       InitializeComponent();
-      UpdateMessage.Text = Application.GetString("DotNetRequirement");
+      var strings = App.ServiceProvider.GetRequiredService<IStringsProvider>();
+      UpdateMessage.Text = strings.GetString("DotNetRequirement");
     }
 
     /// <summary>

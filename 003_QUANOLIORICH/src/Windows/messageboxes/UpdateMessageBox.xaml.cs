@@ -1,4 +1,6 @@
 using DevExpress.Xpf.Core;
+using Microsoft.Extensions.DependencyInjection;
+using QUANOLIO_RICH.Providers;
 using System.Windows;
 
 namespace QUANOLIO_RICH.windows.messageboxes
@@ -25,15 +27,16 @@ namespace QUANOLIO_RICH.windows.messageboxes
     public UpdateMessageBox(bool firstLogin = false)
     {
       InitializeComponent();
+      var strings = App.ServiceProvider.GetRequiredService<IStringsProvider>();
       if (firstLogin)
-        UpdateMessage.Text = Application.GetString("ProgrammUpdateMessageFirstLogin");
+        UpdateMessage.Text = strings.GetString("ProgrammUpdateMessageFirstLogin");
       else
-        UpdateMessage.Text = Application.GetString("ProgrammUpdateMessageFurtherLogin");
+        UpdateMessage.Text = strings.GetString("ProgrammUpdateMessageFurtherLogin");
 
       // The antivirus and admin notices are appended after the login-specific text, separated by a
       // blank line and a line break.
-      UpdateMessage.Text += "\r\n\r\n" + Application.GetString("ProgrammUpdateMessageAVNotice");
-      UpdateMessage.Text += "\r\n" + Application.GetString("ProgrammUpdateMessageAdminNotice");
+      UpdateMessage.Text += "\r\n\r\n" + strings.GetString("ProgrammUpdateMessageAVNotice");
+      UpdateMessage.Text += "\r\n" + strings.GetString("ProgrammUpdateMessageAdminNotice");
 
     }
 

@@ -1,35 +1,16 @@
-using System;
-using QUANOLIO_RICH.classes.Adapters;
+using QUANOLIO_RICH.Models.dao;
+using QUANOLIO_RICH.Providers;
 
-namespace QUANOLIO_RICH.classes.utils
+namespace QUANOLIO_RICH.Utils
 {
     public class LinguisticUtils
     {
-	    private readonly IStringsAdapter Strings;
+	    private readonly IStringsProvider Strings;
 
-	    public LinguisticUtils() : this(new StringsAdapter())
-	    {
-	    }
-
-	    public LinguisticUtils(IStringsAdapter strings)
+	    public LinguisticUtils(IStringsProvider strings)
 	    {
 		    Strings = strings;
 	    }
-
-        public enum Gender
-        {
-            MALE,
-            FEMALE,
-            NEUTRAL
-        }
-
-        public enum LingCase
-        {
-            NOMINATIV,
-            AKKUSATIV,
-            GENITIV,
-            DATIV
-        }
 
         /// <summary>
         /// Counts 0 to 12 come back as localised words and anything above as digits. The plural
@@ -156,13 +137,13 @@ namespace QUANOLIO_RICH.classes.utils
         /// "mit" and the dative count, e.g. 1 gives " mit einer Anlage" and 3 gives " mit
         /// &lt;NummerDrei&gt; Anlagen".
         /// </summary>
-        public string WithAttachmentsText(LibData.zendeNo.DAO.Media parent)
+        public string WithAttachmentsText(Media parent)
         {
-            if ((parent != null) && (parent.MediaMedias != null) &&
-                (parent.MediaMedias.Count > 0))
+            if ((parent != null) && (parent.Anlagen != null) &&
+                (parent.Anlagen.Count > 0))
             {
                 return " " + Strings.GetString("mit") + " " +
-                       FormatNumber(parent.MediaMedias.Count, Strings.GetString("Anlage"), Strings.GetString("Anlagen"),
+                       FormatNumber(parent.Anlagen.Count, Strings.GetString("Anlage"), Strings.GetString("Anlagen"),
                            Gender.FEMALE, LingCase.DATIV);
             }
 

@@ -1,3 +1,0 @@
-using Xunit;
-namespace Data.Tests;
-public class Smoke { [Fact] public void Builds() { } }

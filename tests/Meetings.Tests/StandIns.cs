@@ -1,0 +1,37 @@
+// Stand-ins for the WPF types the linked view models name: the views only as tab types, the notes
+// window as a dialog, App as the service locator.
+namespace QUANOLIO_RICH
+{
+    public static class App
+    {
+        public static IServiceProvider ServiceProvider { get; set; } = null!;
+    }
+}
+
+namespace QUANOLIO_RICH.Views
+{
+    public class TagesordnungView;
+    public class VorgangView;
+    public class ChatView;
+    public class RimView;
+}
+
+namespace QUANOLIO_RICH.Windows
+{
+    public class AnnotationDialog(int typHerkunft, int idHerkunft)
+    {
+        public static List<(int Typ, int Id)> Shown { get; } = [];
+
+        public bool? ShowDialog()
+        {
+            Shown.Add((typHerkunft, idHerkunft));
+            return true;
+        }
+    }
+}
+
+// IDocumentsProvider imports the FontAwesome6 namespace (the stub of that library is WPF-only).
+namespace FontAwesome6
+{
+    internal enum EFontAwesomeIcon;
+}
