@@ -1,4 +1,3 @@
-using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using QUANOLIO_RICH.Database;
@@ -10,55 +9,6 @@ using System.Reflection;
 using Xunit;
 
 namespace Main.Tests;
-
-/// <summary>
-/// A temp folder with a database built by the program's migrations, opened as the program opens it.
-/// </summary>
-public sealed class TempDatabase : IDisposable, IDbContextFactory<RichDbContextBase>
-{
-    private static readonly byte[] Key = Enumerable.Range(1, 32).Select(i => (byte)i).ToArray();
-    public string Dir { get; } = Directory.CreateTempSubdirectory("mainview").FullName;
-
-    public TempDatabase()
-    {
-        using var db = CreateDbContext();
-        db.Database.Migrate();
-    }
-
-    public RichDbContextBase CreateDbContext() => new RichDbContext(Dir, Key);
-
-    public void Dispose()
-    {
-        SqliteConnection.ClearAllPools();
-        Directory.Delete(Dir, true);
-    }
-}
-
-/// <summary>Settings kept in memory, with the program's defaults for the meeting filters.</summary>
-public sealed class MemorySettings : ZendeNoSettingsProvider
-{
-    private readonly Dictionary<RichSettingKey, string> values = [];
-    public Dictionary<RichSettingKey, object> Defaults { get; } = new()
-    {
-        { RichSettingKey.TermineWochenVoraus, 8 },
-        { RichSettingKey.TermineFilterNurEigene, false },
-        { RichSettingKey.TermineFilterGremium, string.Empty },
-        { RichSettingKey.TermineFilterFraktionen, string.Empty },
-        { RichSettingKey.TermineFilterSonstige, string.Empty },
-    };
-    public string GetValue(RichSettingKey key) => values.TryGetValue(key, out var v) ? v : (string)Defaults[key];
-    public int GetInt(RichSettingKey key) => values.TryGetValue(key, out var v) ? int.Parse(v) : (int)Defaults[key];
-    public bool GetBoolean(RichSettingKey key) => values.TryGetValue(key, out var v) ? bool.Parse(v) : (bool)Defaults[key];
-    public void SetValue(RichSettingKey key, string value) => values[key] = value;
-    public void SetInt(RichSettingKey key, int value) => values[key] = value.ToString();
-    public void SetBoolean(RichSettingKey key, bool value) => values[key] = value.ToString();
-}
-
-/// <summary>A dependency the tested path never calls.</summary>
-public class Unused : DispatchProxy
-{
-    protected override object? Invoke(MethodInfo? targetMethod, object?[]? args) => throw new NotSupportedException(targetMethod?.Name);
-}
 
 public sealed class MeetingsListTests : IDisposable
 {

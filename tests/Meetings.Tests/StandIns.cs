@@ -35,3 +35,15 @@ namespace FontAwesome6
 {
     internal enum EFontAwesomeIcon;
 }
+
+// CreateTextindexTask (linked with the task layer CommitAnnotationTask needs) names the PDF
+// processor; its DevExpress stub is WPF-only. Not run here.
+namespace DevExpress.Pdf
+{
+    internal sealed class PdfDocumentProcessor : IDisposable
+    {
+        public string Text => throw new NotSupportedException();
+        public void LoadDocument(Stream stream) => throw new NotSupportedException();
+        public void Dispose() { }
+    }
+}

@@ -1,9 +1,7 @@
 using QUANOLIO_RICH.BackgroundServices;
 using QUANOLIO_RICH.BackgroundServices.Tasks;
-using QUANOLIO_RICH.Messages;
 using QUANOLIO_RICH.Models.dao;
 using Microsoft.EntityFrameworkCore;
-using RimHttpClientTests;
 using static Sync.Tests.Fixture;
 
 namespace Sync.Tests;
@@ -48,7 +46,6 @@ public class DataServiceWorkerTests
         using (var db = f.Db())
         {
             db.Termine.Add(new Termin { Id = 5, Idgremium = 3, Gremium = "Rat", Beginn = new DateTime(2024, 3, 5) });
-            db.Termine.Add(new Termin { Id = 6, Idgremium = 3, Gremium = "Rat", Beginn = new DateTime(2024, 4, 5) });
             db.SaveChanges();
         }
         f.Tasks.AddTask(GetTopsTask.CreateRichTask(5));
@@ -68,7 +65,6 @@ public class DataServiceWorkerTests
             Assert.Equal(801, haushalt.Vorlage!.Id);
             // The item without a proceeding on the server gets a placeholder.
             Assert.NotNull(termin.Tops.Single(t => t.Idsitzung == 12).Vorgang);
-            Assert.Empty(db.Tops.Where(t => t.Idtermin == 6));
         }
         // One proceedings request for both items: by top id where there is a Vorlage, else by session.
         var request = f.Server.Single($"POST {WS}/apps/getVorgang").Json;

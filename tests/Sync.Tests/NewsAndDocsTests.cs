@@ -9,12 +9,7 @@ namespace Sync.Tests;
 
 public class NewsAndDocsTests
 {
-    private static async Task RunQueued(Fixture f, TaskType type)
-    {
-        foreach (TaskBase task in f.Tasks.GetTasks(type)) await task.Run(CancellationToken.None);
-    }
-
-    private static object Item(int id, string betreff, object? extra = null) => new { id, betreff, inhalt = "Text", erstelltam = "2024-04-01T08:00:00" };
+    private static object Item(int id, string betreff) => new { id, betreff, inhalt = "Text", erstelltam = "2024-04-01T08:00:00" };
 
     [Fact]
     public async Task News_TheServerVersionPicksIncrementalOrMultiCategory_AndEachKeepsTheStoreInStep()
@@ -30,8 +25,11 @@ public class NewsAndDocsTests
             serverDateTime = "2024-05-01T12:00:00"
         });
         f.Settings.Write("rimversion", "24.1.0");
-        f.Tasks.AddTask(DownloadNewsTaskIncremental.CreateRichTask());
-        await RunQueued(f, TaskType.DownloadNewsTask);
+        for (int run = 0; run < 2; run++) // the second run gets the same items again
+        {
+            f.Tasks.AddTask(DownloadNewsTaskIncremental.CreateRichTask());
+            await f.RunQueued(TaskType.DownloadNewsTask);
+        }
 
         Assert.True(f.Log.Errors().Length == 0, string.Join("\n", f.Log.Errors()));
         using (var db = f.Db())
@@ -56,7 +54,7 @@ public class NewsAndDocsTests
             });
         f.Settings.Write("rimversion", "25.1.0");
         f.Tasks.AddTask(DownloadNewsTaskMultiCategory.CreateRichTask());
-        await RunQueued(f, TaskType.DownloadNewsTask);
+        await f.RunQueued(TaskType.DownloadNewsTask);
 
         Assert.StartsWith("1970-01-01", f.Server.Single($"GET {WS}/apps/news/items").Query["dateFrom"]);
         using (var db = f.Db())

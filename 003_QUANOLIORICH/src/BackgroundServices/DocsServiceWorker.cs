@@ -52,10 +52,9 @@ namespace QUANOLIO_RICH.BackgroundServices
                     {
                         logger.Information(ex, "DocsServiceWorker abgebrochen");
                     }
-                    catch (HttpRequestException ex)
+                    catch (HttpRequestException)
                     {
                         // The loop itself starts the next pass.
-                        logger.Information(ex, "DocsServiceWorker Verbindungsprobleme");
                     }
                 }
             }, TaskCreationOptions.LongRunning).Unwrap();

@@ -193,7 +193,7 @@ public class CheckLoginInteractor : ICheckLoginInteractor
 
     public bool CheckOfflinePassword(string username, string password)
     {
-        return userSettings.ReadString("LockedUser", "") == username && userSettings.ReadString("Password", "") == password;
+        return userSettings.ReadString("LockedUser", "") == username.ToLower() && userSettings.ReadString("Password", "") == password;
     }
 
     public void CreateOrMigrateDatabase()

@@ -556,7 +556,7 @@ public class UpdateInteractor : IUpdateInteractor
         {
             settingsProvider.SetInt(RichSettingKey.DocumentsPapersBeschluesseUmfang, 0);
         }
-        settingsProvider.SetBoolean(RichSettingKey.DocumentsPapersAkten, userInformation.DocumentsPapersAkten ?? false);
+        settingsProvider.SetBoolean(RichSettingKey.AkteInPapers, userInformation.DocumentsPapersAkten ?? false);
 
         if (userInformation.PersDatenGeloeschtAmAnnotations is DateTime persDatenGeloeschtAmAnnotations)
         {

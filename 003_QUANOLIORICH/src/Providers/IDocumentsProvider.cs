@@ -1,4 +1,3 @@
-using FontAwesome6;
 using QUANOLIO_RICH.Models.dao;
 using System.IO;
 

@@ -1,4 +1,3 @@
-using DevExpress.Office.Utils;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using RimHttpClient;

@@ -23,6 +23,16 @@ namespace QUANOLIO_RICH.Providers
     }
 
     /// <summary>
+    /// How many earlier Beschlüsse the papers take in: none, only the deviating ones, or all.
+    /// </summary>
+    public enum EnumBeschluesseUmfang
+    {
+        Keine,
+        Abweichend,
+        Gesamt
+    }
+
+    /// <summary>
     /// Typed access to settings. Get and Set for one key must use the same type, because Defaults
     /// stores values as object.
     /// </summary>

@@ -44,7 +44,10 @@ namespace QUANOLIO_RICH.Services
             EncryptionKey = null;
         }
 
-        public string GetCurrentTenantId() => tenantId?.ToString();
+        /// <summary>
+        /// Three digits, as the log file names use it ("tenant_007").
+        /// </summary>
+        public string GetCurrentTenantId() => tenantId?.ToString("d3");
 
         public int GetCurrentTenantTimetout() => timeout;
 

@@ -24,7 +24,7 @@ namespace QUANOLIO_RICH.ViewModels
     /// </summary>
     public partial class ChatViewModel : ObservableObject, IDisposable
     {
-        private enum DisplayMode
+        public enum DisplayMode
         {
             Overview,
             Channel,

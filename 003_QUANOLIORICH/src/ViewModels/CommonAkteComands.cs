@@ -191,7 +191,7 @@ namespace QUANOLIO_RICH.ViewModels
                                     }
                                     db.SaveChanges();
                                     // Indexing is queued only after the link was saved.
-                                    richTaskProvider.AddTask(CreateTextindexTask.CreateRichTask("RIM", string.Empty, response.Id));
+                                    richTaskProvider.AddTask(CreateTextindexTask.CreateRichTask("RIM", "AK", response.Id));
                                 }
                             }
                             catch (RimException ex)

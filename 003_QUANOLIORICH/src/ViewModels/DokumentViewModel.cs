@@ -92,15 +92,16 @@ public partial class DokumentViewModel : ObservableObject, IDisposable
         CurrentPageNumber = 1;
         SearchResults.Clear();
         // A protected document waits for its password unless one was entered before in this session.
-        if (media.PdfPasswordProtection && string.IsNullOrEmpty(passwordCache.GetPassword(media.Id)))
+        if (media.PdfPasswordProtection && string.IsNullOrEmpty(passwordCache.GetPassword(media.MediaId)))
         {
             ViewMode = DokumentViewMode.Passwort;
             DocumentSource = null;
             return;
         }
-        Password = media.PdfPasswordProtection ? passwordCache.GetPassword(media.Id) : string.Empty;
+        Password = media.PdfPasswordProtection ? passwordCache.GetPassword(media.MediaId) : string.Empty;
         ViewMode = DokumentViewMode.Dokument;
-        DocumentSource = documentsProvider.ReadDocument(media);
+        // A document not downloaded yet shows an empty viewer.
+        DocumentSource = documentsProvider.DocumentExists(media) ? documentsProvider.ReadDocument(media) : null;
         LoadAnnotations();
         UpdateBookmarkSelection();
     }
@@ -142,7 +143,7 @@ public partial class DokumentViewModel : ObservableObject, IDisposable
     {
         if (CurrentMedia is null || string.IsNullOrEmpty(Password))
             return;
-        passwordCache.SetPassword(CurrentMedia.Id, Password);
+        passwordCache.SetPassword(CurrentMedia.MediaId, Password);
         ShowMedia(CurrentMedia);
     }
 
@@ -154,7 +155,7 @@ public partial class DokumentViewModel : ObservableObject, IDisposable
     private void Search()
     {
         SearchResults.Clear();
-        if (CurrentMedia is null || ViewMode != DokumentViewMode.Dokument || string.IsNullOrWhiteSpace(SearchText))
+        if (CurrentMedia is null || ViewMode != DokumentViewMode.Dokument || string.IsNullOrWhiteSpace(SearchText) || !documentsProvider.DocumentExists(CurrentMedia))
             return;
         KebabMenuState = PdfKebabMenuState.Search;
 
@@ -196,13 +197,6 @@ public partial class DokumentViewModel : ObservableObject, IDisposable
         }
     }
 
-    [RelayCommand]
-    private void ToggleThumbs()
-    {
-        if (ViewMode != DokumentViewMode.Passwort)
-            ViewMode = ViewMode == DokumentViewMode.Thumbs ? DokumentViewMode.Dokument : DokumentViewMode.Thumbs;
-    }
-
     /// <summary>
     /// Stores the strokes drawn with the ink behaviour as one annotation on the current page.
     /// </summary>
@@ -219,12 +213,6 @@ public partial class DokumentViewModel : ObservableObject, IDisposable
             { "color", AnnotationHelper.FormatColorPt(color) },
             { "width", args.Strengh.ToString(System.Globalization.CultureInfo.InvariantCulture) }
         });
-        AnnotationsChanged();
-    }
-
-    public void ChangeAnnotationText(PdfTextAnnotationTextChangedEventArgs args)
-    {
-        annotationProvider.SaveAnnotation(args.IdRich, args.Text);
         AnnotationsChanged();
     }
 

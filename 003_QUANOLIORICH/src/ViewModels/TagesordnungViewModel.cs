@@ -3,6 +3,7 @@ using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
 using DevExpress.Mvvm;
 using Microsoft.Extensions.DependencyInjection;
+using QUANOLIO_RICH.BackgroundServices.Tasks;
 using QUANOLIO_RICH.Commands;
 using QUANOLIO_RICH.DocumentComposer;
 using QUANOLIO_RICH.Exceptions;
@@ -11,6 +12,7 @@ using QUANOLIO_RICH.Models;
 using QUANOLIO_RICH.Models.dao;
 using QUANOLIO_RICH.Providers;
 using QUANOLIO_RICH.Proxies;
+using QUANOLIO_RICH.Services;
 using QUANOLIO_RICH.Utils;
 using QUANOLIO_RICH.Views;
 using Serilog;
@@ -35,6 +37,9 @@ public partial class TagesordnungViewModel : ObservableObject, IDisposable
 	private readonly IBeschlussComposer beschlussComposer;
 	private readonly IVorgangDocumentComposer vorgangComposer;
 	private readonly IMessageBoxService messageBoxService;
+	private readonly IOnlineStatusService onlineStatusService;
+	private readonly ZendeNoTaskProvider taskProvider;
+	private readonly IDocumentsProvider documentsProvider;
 	private readonly IMessenger messenger;
 	private readonly ILogger logger;
 	private readonly int idTermin;
@@ -57,6 +62,9 @@ public partial class TagesordnungViewModel : ObservableObject, IDisposable
 		beschlussComposer = services.GetRequiredService<IBeschlussComposer>();
 		vorgangComposer = services.GetRequiredService<IVorgangDocumentComposer>();
 		messageBoxService = services.GetRequiredService<IMessageBoxService>();
+		onlineStatusService = services.GetRequiredService<IOnlineStatusService>();
+		taskProvider = services.GetRequiredService<ZendeNoTaskProvider>();
+		documentsProvider = services.GetRequiredService<IDocumentsProvider>();
 		messenger = services.GetRequiredService<IMessenger>();
 		logger = services.GetRequiredService<ILogger>();
 
@@ -279,6 +287,33 @@ public partial class TagesordnungViewModel : ObservableObject, IDisposable
 			messenger.Send(new OpenNewTabMessage(new TabInfo(typeof(VorgangView),
 				new Dictionary<string, int> { { "idtop", vorlage.Vorlage.Idherkunft } }, $"vorgang idtop={vorlage.Vorlage.Idherkunft}")));
 		}
+	}
+
+	/// <summary>
+	/// Fetches the meeting anew: every document of it is flagged for download, files no longer
+	/// referenced are removed and the agenda is queued. Refused offline and while other updates
+	/// are queued, so two refreshes never flag and delete files at the same time.
+	/// </summary>
+	[RelayCommand]
+	private void Aktualisieren()
+	{
+		if (!onlineStatusService.IsOnline)
+		{
+			messageBoxService.ShowMessage(strings.GetString("AlertNoConnectionToServerConnectionDisabled"), strings.GetString("Aktualisierung"));
+			return;
+		}
+		if (taskProvider.HasRichTasks())
+		{
+			messageBoxService.ShowMessage(strings.GetString("AlertWaitForUpdateRunning"), strings.GetString("Aktualisierung"));
+			return;
+		}
+
+		termineProvider.ResetTermin(idTermin);
+		documentsProvider.DeleteUnrefFilesOfType("D", "docs");
+		documentsProvider.DeleteUnrefFilesOfType("A", "atts");
+		documentsProvider.DeleteUnrefFilesOfType("RIM", "files");
+		taskProvider.AddTask(GetTopsTask.CreateRichTask(idTermin));
+		messenger.Send(new RestartDataServiceWorkerMessage());
 	}
 
 	/// <summary>Only absolute http or https links are started.</summary>

@@ -372,7 +372,8 @@ public partial class TenantViewModel : ObservableObject, ISupportParameter
 
             try
             {
-                var model = tenant ?? new TenantModel { Id = id, Login = Username, Url = verified.Url, Info = [] };
+                // The server version is kept from the start, as the password reset link needs it.
+                var model = tenant ?? new TenantModel { Id = id, Login = Username, Url = verified.Url, Info = new() { ["rimVersion"] = verified.Serverinformation.RimVersion } };
                 model.Name = Name;
                 model.Selected = true;
                 model.Settings = [settings];

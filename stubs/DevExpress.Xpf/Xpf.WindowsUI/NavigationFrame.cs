@@ -20,6 +20,12 @@ public class NavigationFrame : ContentControl
 
     public void Navigate(string viewType, object param = null, bool saveToJournal = true)
     {
+        // Views are created on the frame's own thread, whichever thread asks.
+        if (!Dispatcher.CheckAccess())
+        {
+            Dispatcher.Invoke(() => Navigate(viewType, param, saveToJournal));
+            return;
+        }
         object view = CreateView(viewType, param);
         if (saveToJournal && Content != null)
             journal.Push(Content);
@@ -28,6 +34,11 @@ public class NavigationFrame : ContentControl
 
     public void GoBack()
     {
+        if (!Dispatcher.CheckAccess())
+        {
+            Dispatcher.Invoke(GoBack);
+            return;
+        }
         if (journal.Count > 0)
             Content = journal.Pop();
     }

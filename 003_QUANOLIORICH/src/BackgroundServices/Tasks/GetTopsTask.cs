@@ -174,7 +174,10 @@ namespace QUANOLIO_RICH.BackgroundServices.Tasks
                     }
                     idTops.AddRange(termin.Vorlagen.Select(v => v.Idherkunft));
 
-                    richTaskProvider.AddTask(DownloadVorgangTask.CreateRichTask(idTops.Distinct().ToList(), idSitzungs.Distinct().ToList()));
+                    if (idTops.Count > 0 || idSitzungs.Count > 0)
+                    {
+                        richTaskProvider.AddTask(DownloadVorgangTask.CreateRichTask(idTops.Distinct().ToList(), idSitzungs.Distinct().ToList()));
+                    }
 
                     foreach (Media media in mediasToDownload.Where(m => m.Id > 0 && m.Existiert))
                     {
