@@ -129,7 +129,7 @@ public sealed class LoginFlowTests : IDisposable
         Assert.Equal("CheckLoginView", navigation.Visited.Single().View);
         var credentials = Get<ICredentialsServiceRich>();
         var tenant = login.SelectedTenant!;
-        Assert.Equal((server.Url, "ratsmitglied", "geheim", tenant.Id.ToString()), (credentials.RimUrl, credentials.Login, credentials.Password, credentials.GetCurrentTenantId()));
+        Assert.Equal((server.Url, "ratsmitglied", "geheim", tenant.Id.ToString("d3")), (credentials.RimUrl, credentials.Login, credentials.Password, credentials.GetCurrentTenantId()));
         Get<IEncryptionService>().ReadTenantKey(Get<IDataPathService>().TenantDataPath(tenant.Id), credentials.Password);
         Assert.Equal(32, credentials.EncryptionKey.Length);
     }

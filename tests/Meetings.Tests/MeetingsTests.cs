@@ -145,11 +145,14 @@ public sealed class MeetingsTests : IDisposable
     }
 
     [Fact]
-    public void AnItemOpensItsProceedingAndTheMeetingLinksBack()
+    public void AnAgendaItemOpensItsProceedingOrItself()
     {
         SeedMeeting();
         using var vm = new TagesordnungViewModel(services, 7);
 
+        // A proceeding not yet downloaded cannot be opened.
+        Assert.False(vm.Tops[1].OpenTopCommand.CanExecute(null));
+        Assert.True(vm.Tops[2].OpenTopCommand.CanExecute(null));
         vm.Tops[1].OpenTopCommand.Execute(null);
         vm.Tops[2].OpenTopCommand.Execute(null);
         Assert.Equal(typeof(VorgangView), tabs[0].Type);

@@ -134,8 +134,7 @@ namespace QUANOLIO_RICH.ViewModels
                     break;
 
                 case 205:
-                    // The parameter key is spelled "iditsitung" here and in the title; a view
-                    // reading the parameters must use the same spelling.
+                    // The title keeps the spelling "iditsitung" that TopProxy uses for the same tab.
                     if (vorgangProvider.HasTopByIdItSitzung(idHerkunft))
                         messenger.Send(new OpenNewTabMessage(new TabInfo(typeof(VorgangView),
                             new Dictionary<string, int> { { "iditsitzung", idHerkunft } }, $"top iditsitung={idHerkunft}")));
