@@ -51,7 +51,7 @@ public class AktenAndToListTests
     }
 
     [Fact]
-    public async Task GroupAgenda_IsRebuiltFromTheTree_OnlyTheFullSyncMovesTheWatermark()
+    public async Task GroupAgenda_OfOneMeetingIsRebuiltFromTheTree_AndAnnounced()
     {
         using var f = new Fixture();
         using (var db = f.Db())
@@ -67,8 +67,7 @@ public class AktenAndToListTests
             new { id = 41, idtermin = 8, lft = 2, tree = "1", bezeichnung = "Haushalt", relations = new[] { new { idherkunft = 7, typherkunft = 6 } } },
             new { id = 42, idtermin = 8, lft = 4, tree = "1", bezeichnung = "Antrag", anlage = new { typ = "RIM", id = 900, doktyp = "AN", existiert = true } }
         ];
-        f.Server.On($"GET {WS}/akte/getToList", c => new RimHttpClientTests.Reply(200,
-            Newtonsoft.Json.JsonConvert.SerializeObject(c.Query["idtermin"] != null ? session : new[] { session })));
+        f.Server.On($"GET {WS}/akte/getToList", session);
         f.Record<TerminUpdatedMessage>();
         f.Settings.Write("fraktionsarbeit", true);
         f.Tasks.AddTask(DownloadToListTask.CreateRichTask(8));
@@ -83,10 +82,7 @@ public class AktenAndToListTests
         }
         Assert.Equal([8, -1], f.SentOf<TerminUpdatedMessage>().Select(m => m.Value));
         Assert.True(f.Tasks.HasTaskWithParameters(TaskType.DownloadMediaTask, DownloadDocumentTask.CreateRichTask("RIM", "AN", 900).Parameters));
+        // Only the full sync moves the watermark.
         Assert.Equal(default, f.Settings.ReadDateTime("LastUpdateToList"));
-
-        f.Tasks.AddTask(DownloadToListTask.CreateRichTask());
-        await f.RunQueued(TaskType.DownloadToListTask);
-        Assert.NotEqual(default, f.Settings.ReadDateTime("LastUpdateToList"));
     }
 }

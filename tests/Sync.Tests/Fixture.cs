@@ -28,7 +28,7 @@ namespace Sync.Tests
         public readonly List<object> Sent = [];
         public readonly LogSink Log = new();
 
-        public Fixture(Action<IServiceCollection>? more = null)
+        public Fixture()
         {
             SQLitePCL.Batteries_V2.Init();
             Credentials.RimUrl = Server.Url;
@@ -37,9 +37,7 @@ namespace Sync.Tests
             var db = new DbFactory(paths.TenantDataPath(0), RandomNumberGenerator.GetBytes(32));
             using (var context = db.CreateDbContext()) context.Database.Migrate();
 
-            var services = new ServiceCollection();
-            more?.Invoke(services);
-            Services = services
+            Services = new ServiceCollection()
                 .AddSingleton<ICredentialsServiceRich>(Credentials)
                 .AddSingleton<IRimHttpClient>(new RimHttpClient.RimHttpClient(Credentials, 5, "SyncTests/1.0", null))
                 .AddSingleton<IDbContextFactory<RichDbContextBase>>(db)
@@ -53,10 +51,11 @@ namespace Sync.Tests
                 .AddTransient<ZendeNoTaskProvider, RichTaskProvider>()
                 .AddTransient<IUserSettingsProvider, UserSettingsProvider>()
                 .AddTransient<IChatProvider, ChatProvider>()
+                .AddSingleton<ZendeNoSettingsProvider>(new SettingsStub())
                 .AddSingleton(Empty<ITenantProvider>()).AddSingleton(Empty<IStringsProvider>())
                 .AddSingleton(Empty<ITermineProvider>()).AddSingleton(Empty<IVorgangProvider>())
                 .AddSingleton(Empty<IMediaProvider>()).AddSingleton(Empty<IKoerperschaftenProvider>())
-                .AddSingleton(Empty<IUpdateInteractor>()).AddSingleton(Empty<DevExpress.Mvvm.IMessageBoxService>())
+                .AddTransient<IUpdateInteractor, UpdateInteractor>().AddSingleton(Empty<DevExpress.Mvvm.IMessageBoxService>())
                 .AddSingleton(Empty<DevExpress.Mvvm.IDispatcherService>())
                 .BuildServiceProvider();
         }
@@ -96,6 +95,18 @@ namespace Sync.Tests
     {
         protected override object? Invoke(MethodInfo? m, object?[]? args)
             => m!.ReturnType.IsValueType && m.ReturnType != typeof(void) ? Activator.CreateInstance(m.ReturnType) : null;
+    }
+
+    /// <summary>Settings table stand-in: meetings from 2024 on.</summary>
+    public sealed class SettingsStub : ZendeNoSettingsProvider
+    {
+        public Dictionary<RichSettingKey, object> Defaults { get; } = [];
+        public int GetInt(RichSettingKey key) => 0;
+        public bool GetBoolean(RichSettingKey key) => false;
+        public string GetValue(RichSettingKey key) => "2024-01-01";
+        public void SetInt(RichSettingKey key, int value) { }
+        public void SetBoolean(RichSettingKey key, bool value) { }
+        public void SetValue(RichSettingKey key, string value) { }
     }
 
     public sealed class LogSink : Serilog.Core.ILogEventSink

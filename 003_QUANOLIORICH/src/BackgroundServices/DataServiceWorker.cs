@@ -152,10 +152,12 @@ namespace QUANOLIO_RICH.BackgroundServices
                 await DeleteMessages(cancellationToken);
             }
 
-            // While offline, a pass does nothing but probe the server.
+            // While offline, a pass does nothing but probe the server, once a second.
             if (!IsOnline)
             {
                 await CheckServerConnection();
+                if (!IsOnline)
+                    await Task.Delay(1000, cancellationToken);
             }
             else if (!richTaskProvider.HasRichTasksWithoutDocs())
             {
