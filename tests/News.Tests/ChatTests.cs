@@ -82,10 +82,10 @@ public class ChatTests
 
     /// <summary>
     /// An edit made offline (the edit dialog saves the text locally) is queued and patched; the
-    /// server's copy is stored. A deletion made offline is queued and sent, and the message and its
-    /// replies read as deleted.
+    /// server's copy is stored. A deletion made offline reads as deleted, is queued and sent, and
+    /// then leaves the local store.
     /// </summary>
-    [Fact(Skip = "PatchMessageTask adds a second tracked Message with the same key (the server copy is never stored); DeleteMessageTask removes the row locally and never calls DELETE /chat/messages/{id}. Both in BackgroundServices/Tasks, reported.")]
+    [Fact]
     public async Task OfflineEditAndDelete_AreQueuedAndSent()
     {
         using var env = WithPrivateChannel();
@@ -111,7 +111,7 @@ public class ChatTests
         Assert.All(chat.GetChildrenMessages(77), m => Assert.NotNull(m.Geloescht));
         await RunQueued(env, TaskType.DeleteMessageTask);
         env.Server.Single($"DELETE {Messages}/77");
-        Assert.NotNull(chat.GetMessage(77).Geloescht);
+        Assert.Empty(chat.GetMessages(40).Where(m => m.Id == 77));
     }
 
     [Fact]

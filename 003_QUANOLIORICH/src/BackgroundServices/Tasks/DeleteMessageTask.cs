@@ -8,7 +8,8 @@ using task = System.Threading.Tasks.Task;
 namespace QUANOLIO_RICH.BackgroundServices.Tasks
 {
     /// <summary>
-    /// Removes one chat message from the local database when the chat setting is on.
+    /// Deletes one chat message on the server and then in the local database when the chat
+    /// setting is on.
     /// </summary>
     public class DeleteMessageTask : TaskBase
     {
@@ -45,6 +46,8 @@ namespace QUANOLIO_RICH.BackgroundServices.Tasks
                 }
                 try
                 {
+                    // The server call comes first, so a failure there leaves the local message.
+                    await rimHttpClient.DeleteMessage(messageId);
                     using (RichDbContextBase db = dbFactory.CreateDbContext())
                     {
                         Message? dbmsg = await db.Messages.SingleOrDefaultAsync(m => m.Id == messageId);

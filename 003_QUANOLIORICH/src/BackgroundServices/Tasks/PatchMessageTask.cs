@@ -60,9 +60,8 @@ namespace QUANOLIO_RICH.BackgroundServices.Tasks
                 // Throws when the message is no longer stored locally; the general catch below
                 // logs that and counts a failed attempt.
                 var dbMessage = await db.Messages.SingleAsync(m => m.Id == this.messageId, cancellationToken);
-                var wsMessage = Message.CreateFromModel(await this.rimHttpClient.PatchMessage(dbMessage.Id, dbMessage.Text));
-
-                db.Messages.Add(wsMessage);
+                // The stored row takes the server's copy; it is already tracked under the same id.
+                dbMessage.Update(await this.rimHttpClient.PatchMessage(dbMessage.Id, dbMessage.Text));
 
                 // The token is not passed, so a cancellation after the server accepted the edit
                 // cannot skip the local save.
