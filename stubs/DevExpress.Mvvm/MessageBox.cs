@@ -2,11 +2,11 @@
 // its enums and the ShowMessage helpers the project calls.
 namespace DevExpress.Mvvm;
 
-public enum MessageResult { None, OK, Cancel, Yes, No, Abort, Retry }
+public enum MessageResult { None, OK, Cancel, Yes, No, Abort }
 
 public enum MessageButton { OK, OKCancel, YesNo, YesNoCancel }
 
-public enum MessageIcon { None, Error, Question, Warning, Information }
+public enum MessageIcon { None }
 
 public interface IMessageBoxService
 {

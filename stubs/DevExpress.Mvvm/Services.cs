@@ -26,7 +26,7 @@ public interface INavigationService
 
 public static class NavigationServiceExtensions
 {
-    public static void Navigate(this INavigationService service, string viewType, object param = null, object parentViewModel = null)
+    public static void Navigate(this INavigationService service, string viewType, object param, object parentViewModel)
         => service.Navigate(viewType, param, parentViewModel, true);
 }
 
@@ -60,8 +60,6 @@ public interface IOpenFileDialogService
 public interface ISaveFileDialogService
 {
     string Filter { get; set; }
-
-    int FilterIndex { get; set; }
 
     string DefaultFileName { get; set; }
 

@@ -1,18 +1,16 @@
 // Stand-in for the FontAwesome6 WPF icon library (not the maker's code): the icon enum with
-// only the values this project uses, plus None.
+// only the values this project uses, plus None (ImageAwesome's default: no icon).
 namespace FontAwesome6
 {
     public enum EFontAwesomeIcon
     {
         None,
         Regular_Building,
-        Regular_File,
         Regular_People_Group,
         Regular_User,
         Solid_Anchor,
         Solid_Bars,
         Solid_Building,
-        Solid_BuildingUser,
         Solid_Comments,
         Solid_File,
         Solid_FileExcel,
@@ -28,7 +26,6 @@ namespace FontAwesome6
         Solid_Scroll,
         Solid_Table,
         Solid_Truck,
-        Solid_User,
         Solid_Users,
         Solid_UsersRectangle,
         Solid_UsersSlash,

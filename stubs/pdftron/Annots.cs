@@ -1,15 +1,11 @@
-// Stand-in for the pdftron PDF engine (not the maker's code): an ink annotation as a list of
-// paths of points, read by index.
-using System.Collections.Generic;
-
+// Stand-in for the pdftron PDF engine (not the maker's code; no registry serves it): a plain
+// stand-in that does no PDF work. An ink annotation here has no paths.
 namespace pdftron.PDF.Annots
 {
     public class Ink
     {
-        private readonly List<List<Point>> paths = new List<List<Point>>();
-
-        public int GetPathCount() => paths.Count;
-        public int GetPointCount(int pathIndex) => paths[pathIndex].Count;
-        public Point GetPoint(int pathIndex, int pointIndex) => paths[pathIndex][pointIndex];
+        public int GetPathCount() => 0;
+        public int GetPointCount(int pathIndex) => 0;
+        public Point GetPoint(int pathIndex, int pointIndex) => default;
     }
 }

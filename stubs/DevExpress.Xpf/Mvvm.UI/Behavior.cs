@@ -11,32 +11,30 @@ public abstract class Behavior : Freezable
 {
     private DependencyObject associatedObject;
 
-    protected Behavior(Type associatedType)
-    {
-        AssociatedType = associatedType;
-    }
-
     /// <summary>The type of element this behavior can attach to.</summary>
-    protected Type AssociatedType { get; }
+    private readonly Type associatedType;
+
+    private protected Behavior(Type associatedType)
+    {
+        this.associatedType = associatedType;
+    }
 
     public DependencyObject AssociatedObject => associatedObject;
 
-    public bool IsAttached => associatedObject != null;
-
-    public void Attach(DependencyObject obj)
+    internal void Attach(DependencyObject obj)
     {
         if (ReferenceEquals(obj, associatedObject))
             return;
         if (associatedObject != null)
             throw new InvalidOperationException("The behavior is already attached to another element.");
         ArgumentNullException.ThrowIfNull(obj);
-        if (!AssociatedType.IsInstanceOfType(obj))
-            throw new InvalidOperationException($"{GetType().Name} cannot attach to {obj.GetType().Name}; it needs {AssociatedType.Name}.");
+        if (!associatedType.IsInstanceOfType(obj))
+            throw new InvalidOperationException($"{GetType().Name} cannot attach to {obj.GetType().Name}; it needs {associatedType.Name}.");
         associatedObject = obj;
         OnAttached();
     }
 
-    public void Detach()
+    internal void Detach()
     {
         if (associatedObject == null)
             return;

@@ -30,8 +30,6 @@ public class OpenFileDialogService : IOpenFileDialogService
         var dialog = new Microsoft.Win32.OpenFileDialog { Filter = Filter ?? string.Empty, FilterIndex = FilterIndex };
         bool chosen = dialog.ShowDialog() == true;
         File = chosen ? new DialogFile(dialog.FileName) : null;
-        if (chosen)
-            FilterIndex = dialog.FilterIndex;
         return chosen;
     }
 }
@@ -39,8 +37,6 @@ public class OpenFileDialogService : IOpenFileDialogService
 public class SaveFileDialogService : ISaveFileDialogService
 {
     public string Filter { get; set; } = string.Empty;
-
-    public int FilterIndex { get; set; } = 1;
 
     public string DefaultFileName { get; set; } = string.Empty;
 
@@ -51,13 +47,10 @@ public class SaveFileDialogService : ISaveFileDialogService
         var dialog = new Microsoft.Win32.SaveFileDialog
         {
             Filter = Filter ?? string.Empty,
-            FilterIndex = FilterIndex,
             FileName = DefaultFileName ?? string.Empty,
         };
         bool chosen = dialog.ShowDialog() == true;
         File = chosen ? new DialogFile(dialog.FileName) : null;
-        if (chosen)
-            FilterIndex = dialog.FilterIndex;
         return chosen;
     }
 }

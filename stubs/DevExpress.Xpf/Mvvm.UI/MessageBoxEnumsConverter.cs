@@ -33,13 +33,4 @@ public static class MessageBoxEnumsConverter
         MessageBoxResult.No => MessageResult.No,
         _ => MessageResult.None,
     };
-
-    public static MessageBoxImage ToMessageBoxImage(this MessageIcon icon) => icon switch
-    {
-        MessageIcon.Error => MessageBoxImage.Error,
-        MessageIcon.Question => MessageBoxImage.Question,
-        MessageIcon.Warning => MessageBoxImage.Warning,
-        MessageIcon.Information => MessageBoxImage.Information,
-        _ => MessageBoxImage.None,
-    };
 }

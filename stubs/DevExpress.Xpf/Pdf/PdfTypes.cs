@@ -1,5 +1,6 @@
 // Stand-in for DevExpress.Pdf (not the maker's code): the plain PDF value types the project uses
-// (points, quadrilaterals, colours, rectangles, positions, search results, destinations).
+// (points, quadrilaterals, colours, rectangles, positions, search results, destinations), with
+// only the members it calls.
 using System.Collections.Generic;
 
 namespace DevExpress.Pdf;
@@ -13,9 +14,9 @@ public struct PdfPoint
         Y = y;
     }
 
-    public double X { get; set; }
+    public double X { get; }
 
-    public double Y { get; set; }
+    public double Y { get; }
 }
 
 public class PdfQuadrilateral
@@ -54,23 +55,12 @@ public class PdfRGBColor
     public double B { get; }
 }
 
+/// <summary>The project only creates rectangles and hands them on; their corners are not kept.</summary>
 public class PdfRectangle
 {
     public PdfRectangle(double left, double bottom, double right, double top)
     {
-        Left = left;
-        Bottom = bottom;
-        Right = right;
-        Top = top;
     }
-
-    public double Left { get; }
-
-    public double Bottom { get; }
-
-    public double Right { get; }
-
-    public double Top { get; }
 }
 
 /// <summary>A point on a page; pages are numbered from 1.</summary>
@@ -78,11 +68,8 @@ public class PdfDocumentPosition
 {
     public PdfDocumentPosition(int pageNumber, PdfPoint point)
     {
-        PageNumber = pageNumber;
         Point = point;
     }
-
-    public int PageNumber { get; }
 
     public PdfPoint Point { get; }
 }
@@ -90,12 +77,7 @@ public class PdfDocumentPosition
 /// <summary>A rectangle given by its corner points, in order around it.</summary>
 public class PdfOrientedRectangle
 {
-    public PdfOrientedRectangle(IList<PdfPoint> vertices)
-    {
-        Vertices = vertices;
-    }
-
-    public IList<PdfPoint> Vertices { get; }
+    public IList<PdfPoint> Vertices { get; } = new List<PdfPoint>();
 }
 
 /// <summary>One text search hit: its page (from 1) and the rectangles it covers.</summary>
@@ -115,10 +97,5 @@ public class PdfTextSearchResults
 /// <summary>A jump target; pages are indexed from 0.</summary>
 public class PdfDestination
 {
-    public PdfDestination(int pageIndex)
-    {
-        PageIndex = pageIndex;
-    }
-
     public int PageIndex { get; }
 }

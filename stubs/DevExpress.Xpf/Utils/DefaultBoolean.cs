@@ -1,9 +1,8 @@
-// Stand-in for DevExpress.Utils (not the maker's code): a three-state boolean.
+// Stand-in for DevExpress.Utils (not the maker's code): the boolean values the project sets.
 namespace DevExpress.Utils;
 
 public enum DefaultBoolean
 {
     True,
     False,
-    Default,
 }

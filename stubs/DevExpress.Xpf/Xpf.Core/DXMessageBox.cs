@@ -1,7 +1,7 @@
 // Stand-in for DevExpress.Xpf.Core (not the maker's code): message boxes shown with the WPF
-// MessageBox, and the IMessageBoxService built on it.
+// MessageBox. DXMessageBoxService is only the base class of the project's RichMessageBoxService,
+// which implements IMessageBoxService itself.
 using System.Windows;
-using DevExpress.Mvvm;
 
 namespace DevExpress.Xpf.Core;
 
@@ -9,12 +9,6 @@ public static class DXMessageBox
 {
     public static MessageBoxResult Show(string messageBoxText)
         => MessageBox.Show(messageBoxText);
-
-    public static MessageBoxResult Show(string messageBoxText, string caption)
-        => MessageBox.Show(messageBoxText, caption);
-
-    public static MessageBoxResult Show(string messageBoxText, string caption, MessageBoxButton button)
-        => MessageBox.Show(messageBoxText, caption, button);
 }
 
 public static class ThemedMessageBox
@@ -26,9 +20,6 @@ public static class ThemedMessageBox
             : MessageBox.Show(owner, text, title, messageBoxButtons, MessageBoxImage.None, defaultButton);
 }
 
-public class DXMessageBoxService : IMessageBoxService
+public class DXMessageBoxService
 {
-    public MessageResult Show(string messageBoxText, string caption, MessageButton button, MessageIcon icon, MessageResult defaultResult)
-        => MessageBox.Show(messageBoxText, caption, button.ToMessageBoxButton(), icon.ToMessageBoxImage(), defaultResult.ToMessageBoxResult())
-            .ToMessageResult();
 }

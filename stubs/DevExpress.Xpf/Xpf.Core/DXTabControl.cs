@@ -24,15 +24,13 @@ public class TabControlSelectionChangedEventArgs : EventArgs
     public object NewSelectedItem { get; }
 }
 
-public delegate void TabControlSelectionChangedEventHandler(object sender, TabControlSelectionChangedEventArgs e);
-
 public class DXTabControl : TabControl
 {
     /// <summary>Raised after the Items collection changed.</summary>
     public event NotifyCollectionChangedEventHandler ItemsChanged;
 
     /// <summary>Raised after the selected tab changed; either side may be null.</summary>
-    public new event TabControlSelectionChangedEventHandler SelectionChanged;
+    public new event EventHandler<TabControlSelectionChangedEventArgs> SelectionChanged;
 
     protected override void OnItemsChanged(NotifyCollectionChangedEventArgs e)
     {
@@ -58,7 +56,7 @@ public class DXTabItem : TabItem
         DependencyProperty.Register(nameof(CloseCommandParameter), typeof(object), typeof(DXTabItem), new PropertyMetadata(null));
 
     public static readonly DependencyProperty AllowHideProperty =
-        DependencyProperty.Register(nameof(AllowHide), typeof(DefaultBoolean), typeof(DXTabItem), new PropertyMetadata(DefaultBoolean.Default));
+        DependencyProperty.Register(nameof(AllowHide), typeof(DefaultBoolean), typeof(DXTabItem), new PropertyMetadata(DefaultBoolean.True));
 
     public DXTabItem()
     {

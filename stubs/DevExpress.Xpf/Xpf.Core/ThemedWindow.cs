@@ -1,5 +1,5 @@
 // Stand-in for DevExpress.Xpf.Core (not the maker's code): the themed window and button are the
-// plain WPF Window and Button; ThemeManager only records the theme name.
+// plain WPF Window and Button.
 using System.Windows;
 using System.Windows.Controls;
 
@@ -11,15 +11,4 @@ public class ThemedWindow : Window
 
 public class SimpleButton : Button
 {
-}
-
-public static class ThemeManager
-{
-    public static readonly DependencyProperty ThemeNameProperty =
-        DependencyProperty.RegisterAttached("ThemeName", typeof(string), typeof(ThemeManager),
-            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.Inherits));
-
-    public static string GetThemeName(DependencyObject obj) => (string)obj.GetValue(ThemeNameProperty);
-
-    public static void SetThemeName(DependencyObject obj, string value) => obj.SetValue(ThemeNameProperty, value);
 }

@@ -2,6 +2,7 @@
 // CheckedComboBoxStyleSettings it becomes a multi-select box: every entry is a check box, the
 // checked entries are SelectedItems (EditValue is a list of them, or null when none), and the box
 // shows their texts (asked through CustomDisplayText) joined with SeparatorString.
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -17,7 +18,7 @@ namespace DevExpress.Xpf.Editors;
 public class ComboBoxEdit : ComboBox
 {
     private readonly ObservableCollection<object> selectedItems = new();
-    private BaseEditStyleSettings styleSettings;
+    private CheckedComboBoxStyleSettings styleSettings;
     private string displayMember;
     private bool isTextEditable = true;
     private bool updating;
@@ -30,7 +31,7 @@ public class ComboBoxEdit : ComboBox
         Loaded += (_, _) => { if (IsCheckedMode) UpdateCheckedText(); };
     }
 
-    public event CustomDisplayTextEventHandler CustomDisplayText;
+    public event EventHandler<CustomDisplayTextEventArgs> CustomDisplayText;
 
     /// <summary>Name of the item property shown for each entry.</summary>
     public string DisplayMember
@@ -45,7 +46,7 @@ public class ComboBoxEdit : ComboBox
         set { isTextEditable = value; ApplyMode(); }
     }
 
-    public BaseEditStyleSettings StyleSettings
+    public CheckedComboBoxStyleSettings StyleSettings
     {
         get => styleSettings;
         set { styleSettings = value; ApplyMode(); }
@@ -75,7 +76,7 @@ public class ComboBoxEdit : ComboBox
         }
     }
 
-    private bool IsCheckedMode => styleSettings is CheckedComboBoxStyleSettings;
+    private bool IsCheckedMode => styleSettings != null;
 
     private void ApplyMode()
     {

@@ -3,20 +3,10 @@ using System;
 
 namespace DevExpress.Xpf.Editors;
 
+/// <summary>Raised by TextEdit on each text change.</summary>
 public class EditValueChangedEventArgs : EventArgs
 {
-    public EditValueChangedEventArgs(object oldValue, object newValue)
-    {
-        OldValue = oldValue;
-        NewValue = newValue;
-    }
-
-    public object OldValue { get; }
-
-    public object NewValue { get; }
 }
-
-public delegate void EditValueChangedEventHandler(object sender, EditValueChangedEventArgs e);
 
 /// <summary>Asks for the text shown for <see cref="EditValue"/>; set Handled to use DisplayText.</summary>
 public class CustomDisplayTextEventArgs : EventArgs
@@ -33,5 +23,3 @@ public class CustomDisplayTextEventArgs : EventArgs
 
     public bool Handled { get; set; }
 }
-
-public delegate void CustomDisplayTextEventHandler(object sender, CustomDisplayTextEventArgs e);

@@ -1,11 +1,7 @@
-// Stand-in for DevExpress.Xpf.Editors.Settings (not the maker's code): style settings that switch
-// a ComboBoxEdit's mode; CheckedComboBoxStyleSettings makes it a multi-select check-box list.
+// Stand-in for DevExpress.Xpf.Editors.Settings (not the maker's code): the style setting that
+// makes a ComboBoxEdit a multi-select check-box list.
 namespace DevExpress.Xpf.Editors.Settings;
 
-public abstract class BaseEditStyleSettings
-{
-}
-
-public class CheckedComboBoxStyleSettings : BaseEditStyleSettings
+public class CheckedComboBoxStyleSettings
 {
 }

@@ -7,12 +7,10 @@ namespace DevExpress.Xpf.WindowsUI;
 public enum HamburgerMenuItemPlacement
 {
     Top,
-    Bottom,
 }
 
 public enum HamburgerItemCompactModeVisibility
 {
-    Visible,
     Hidden,
 }
 

@@ -16,9 +16,7 @@ public class NavigationFrame : ContentControl
 {
     private readonly Stack<object> journal = new();
 
-    public bool CanGoBack => journal.Count > 0;
-
-    public void Navigate(string viewType, object param = null, bool saveToJournal = true)
+    public void Navigate(string viewType, object param, bool saveToJournal)
     {
         // Views are created on the frame's own thread, whichever thread asks.
         if (!Dispatcher.CheckAccess())
