@@ -18,7 +18,6 @@ namespace QUANOLIO_RICH.Windows
         public OpenOrSaveFileDialog(Media m)
         {
             InitializeComponent();
-            DataContext = this;
             if (m.Doktyp == "RIM") // messages
             {
                 Filename = m.Name;
@@ -36,6 +35,8 @@ namespace QUANOLIO_RICH.Windows
                     Filename += "." + extension;
                 }
             }
+            // Set last: Filename raises no change notice, so the binding must read it once filled.
+            DataContext = this;
         }
         private void Button_Click(object sender, RoutedEventArgs e)
         {
