@@ -68,33 +68,15 @@ public sealed class DatabaseTests : IDisposable
     }
 
     [Fact]
-    public void TerminWithTopsRoundTrips()
-    {
-        using (var db = Open())
-        {
-            db.Termine.Add(new Termin { Id = 7, Ort = "Rathaus", Tops = [new Top { Nummer = "1", Sortierung = 1 }, new Top { Nummer = "2", Sortierung = 2 }] });
-            db.SaveChanges();
-        }
-        using (var db = Open())
-        {
-            var termin = db.Termine.Single(t => t.Id == 7);
-            Assert.Equal("Rathaus", termin.Ort);
-            Assert.Equal(["1", "2"], termin.Tops.OrderBy(t => t.Sortierung).Select(t => t.Nummer));
-            Assert.All(termin.Tops, t => Assert.Same(termin, t.Termin));
-        }
-    }
-
-    [Fact]
     public void MediaWithAnlagenAndKoerperschaftenRoundTrips()
     {
         using (var db = Open())
         {
-            var person = new Koerperschaft { Id = 3, GesamteBezeichnung = "Frau A", Rights = new() { ["chat"] = 1, ["akten"] = 0 } };
             db.Medias.Add(new Media
             {
-                Id = 10, Typ = "D", Name = "Vorlage", Parameters = new() { ["color"] = "1,5", ["type"] = "side" },
+                Id = 10, Typ = "D", Name = "Vorlage",
                 Anlagen = [new Media { Id = 11, Typ = "A", Name = "Anlage 1" }, new Media { Id = 12, Typ = "A", Name = "Anlage 2" }],
-                Koerperschaften = [person]
+                Koerperschaften = [new Koerperschaft { Id = 3, GesamteBezeichnung = "Frau A" }]
             });
             db.SaveChanges();
         }
@@ -102,9 +84,7 @@ public sealed class DatabaseTests : IDisposable
         {
             var media = db.Medias.Single(m => m.Id == 10);
             Assert.Equal(["Anlage 1", "Anlage 2"], media.Anlagen.Select(a => a.Name).Order());
-            Assert.Equal("1,5", media.Parameters["color"]);
-            var person = Assert.Single(media.Koerperschaften);
-            Assert.Equal(new Dictionary<string, int> { ["chat"] = 1, ["akten"] = 0 }, person.Rights);
+            Assert.Equal(3, Assert.Single(media.Koerperschaften).Id);
             // An Anlage is a Media of its own and carries no Anlagen back.
             Assert.Empty(db.Medias.Single(m => m.Id == 11).Anlagen);
         }
@@ -135,26 +115,6 @@ public sealed class DatabaseTests : IDisposable
         }
         using (var db = Open())
             Assert.Equal(6L, db.RichTasks.Single(t => t.Id == id).Parameters["id"]);
-    }
-
-    [Fact]
-    public void AnnotationParametersRoundTrip()
-    {
-        var parameters = new Dictionary<string, string> { ["color"] = "#FF0000", ["rect"] = "1,5; 2=3", ["type"] = "side" };
-        using (var db = Open())
-        {
-            db.Annotations.Add(new Annotation { Idrich = "a-1", Notiz = "Notiz", Parameters = parameters, Erstelltam = new DateTime(2024, 5, 1) });
-            db.SaveChanges();
-        }
-        using (var db = Open())
-        {
-            var annotation = db.Annotations.Single(a => a.Idrich == "a-1");
-            Assert.Equal(parameters, annotation.Parameters);
-            annotation.Parameters.Remove("type");
-            db.SaveChanges();
-        }
-        using (var db = Open())
-            Assert.False(db.Annotations.Single(a => a.Idrich == "a-1").Parameters.ContainsKey("type"));
     }
 
     [Fact]

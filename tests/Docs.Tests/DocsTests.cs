@@ -9,8 +9,6 @@ using QUANOLIO_RICH.Models;
 using QUANOLIO_RICH.Models.dao;
 using QUANOLIO_RICH.Providers;
 using QUANOLIO_RICH.Services;
-using RimHttpClient.Models.Frakte;
-using RimHttpClientTests;
 using Serilog;
 using Xunit;
 
@@ -64,7 +62,7 @@ public sealed class DocsTests : IDisposable
     private RichDbContextBase Db() => Get<IDbContextFactory<RichDbContextBase>>().CreateDbContext();
 
     [Fact]
-    public void StoredEncryptedDocumentOpensAsDecryptedTempFileThatIsDeletedOnExit()
+    public void StoredEncryptedDocumentOpensAsDecryptedTempFileThatExitDeletesWhateverTenantIsCurrent()
     {
         Get<IDocumentsProvider>().WriteDocument("D", 12345, Pdf);
         string stored = Path.Combine(dir, "tenants", "1", "docs", "docs", "12", "12345.pdfx");
@@ -76,22 +74,10 @@ public sealed class DocsTests : IDisposable
         Assert.Equal(Path.Combine(dir, "tenants", "1", "docs", "tmp", "7.pdf"), temp);
         Assert.Equal(Pdf, File.ReadAllBytes(temp));
 
-        Get<ITempFileService>().DeleteTempFiles();
-        Assert.False(File.Exists(temp));
-        Assert.False(Directory.Exists(Path.GetDirectoryName(temp)));
-        Assert.True(File.Exists(stored));
-    }
-
-    [Fact]
-    public void ExitDeletesTheTempFilesOfEveryTenantNotOnlyTheCurrentOne()
-    {
-        Get<IDocumentsProvider>().WriteDocument("A", 5, Pdf);
-        string first = Get<ITempFileService>().DecryptMedia(new Media { MediaId = 1, Typ = "A", Id = 5, Dateiname = "a.pdf" });
-
         tenants.CurrentTenantId = 2;
         Get<ITempFileService>().DeleteTempFiles();
-
-        Assert.False(File.Exists(first));
+        Assert.False(Directory.Exists(Path.GetDirectoryName(temp)));
+        Assert.True(File.Exists(stored));
     }
 
     [Fact]
@@ -123,56 +109,24 @@ public sealed class DocsTests : IDisposable
     }
 
     [Fact]
-    public async Task UploadedAkteIsPostedAndShowsUnderItsMeeting()
-    {
-        using var server = new LoopbackServer().On("POST /webservice/akte/uploadFiles", new
-        {
-            id = 77, idbesitzer = 3, typ = "AK", idherkunft = 10, typherkunft = 100, bezeichnung = "Bericht.pdf",
-            datei = "", dateigroesse = Pdf.Length, papierkorb = 0, erstelltam = new DateTime(2026, 3, 1, 9, 0, 0)
-        });
-        using (var db = Db())
-        {
-            db.Termine.Add(new Termin { Id = 10, Gremium = "Rat", Beginn = new DateTime(2026, 3, 5, 18, 0, 0) });
-            db.SaveChanges();
-        }
-
-        // What the upload command does with the server's answer.
-        GetAktenModel response = await server.Client().UploadAkte(10, 100, "Bericht.pdf", new MemoryStream(Pdf));
-        Get<IDocumentsProvider>().WriteDocument("RIM", response.Id, Pdf);
-        using (var db = Db())
-        {
-            db.Termine.Include(t => t.Akten).Single(t => t.Id == 10).Akten.Add(Media.CreateMediaFromModel(response));
-            db.SaveChanges();
-        }
-
-        Call call = server.Single("POST /webservice/akte/uploadFiles");
-        Assert.Contains("filename=\"Bericht.pdf\"", call.Text);
-        Assert.Contains("vertrauliche Vorlage", call.Text);
-        var akte = Assert.Single(Get<IAkteProvider>().GetTerminAkten());
-        Assert.Equal((10, "Bericht.pdf"), (akte.Termin.Id, akte.Media.Name));
-        Assert.Null(akte.Top);
-        Assert.True(Get<IDocumentsProvider>().DocumentExists(akte.Media));
-        Assert.Empty(Get<IAkteProvider>().GetTopAkten());
-        Assert.Empty(Get<IAkteProvider>().GetVorgangAkten());
-    }
-
-    [Fact]
-    public void AktenOfAgendaItemsAndProceedingsJoinTheirMeeting()
+    public void AktenJoinTheirMeetingDirectlyOrThroughAgendaItemOrProceeding()
     {
         using (var db = Db())
         {
             db.Termine.Add(new Termin { Id = 10, Beginn = new DateTime(2026, 3, 5) });
             db.Tops.Add(new Top { TopId = 1, Idsitzung = 200, Idtop = 505, Idtermin = 10 });
-            db.Medias.Add(new Media { Typ = "RIM", Doktyp = "AK", Id = 1, TypHerkunft = 200, Idherkunft = 200, Name = "zum TOP" });
-            db.Medias.Add(new Media { Typ = "RIM", Doktyp = "AK", Id = 2, TypHerkunft = 505, Idherkunft = 505, Name = "zum Vorgang" });
+            db.Medias.Add(new Media { Typ = "RIM", Doktyp = "AK", Id = 1, TypHerkunft = 100, Idherkunft = 10, Name = "zum Termin" });
+            db.Medias.Add(new Media { Typ = "RIM", Doktyp = "AK", Id = 2, TypHerkunft = 200, Idherkunft = 200, Name = "zum TOP" });
+            db.Medias.Add(new Media { Typ = "RIM", Doktyp = "AK", Id = 3, TypHerkunft = 505, Idherkunft = 505, Name = "zum Vorgang" });
             db.SaveChanges();
         }
 
+        var termin = Assert.Single(Get<IAkteProvider>().GetTerminAkten());
         var top = Assert.Single(Get<IAkteProvider>().GetTopAkten());
         var vorgang = Assert.Single(Get<IAkteProvider>().GetVorgangAkten());
+        Assert.Equal(("zum Termin", 10, null), (termin.Media.Name, termin.Termin.Id, termin.Top));
         Assert.Equal(("zum TOP", 10, 1), (top.Media.Name, top.Termin.Id, top.Top!.TopId));
         Assert.Equal(("zum Vorgang", 10, 1), (vorgang.Media.Name, vorgang.Termin.Id, vorgang.Top!.TopId));
-        Assert.Empty(Get<IAkteProvider>().GetTerminAkten());
     }
 
     [Fact]

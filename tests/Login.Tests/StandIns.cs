@@ -18,8 +18,7 @@ namespace QUANOLIO_RICH.Windows
 {
     public class HtmlContentWindow(string title, string text)
     {
-        public static List<string> Shown { get; } = [];
-        public bool? ShowDialog() { Shown.Add(title + ": " + text); return true; }
+        public bool? ShowDialog() => true;
     }
 }
 
@@ -35,15 +34,14 @@ namespace QUANOLIO_RICH.Views
 
 namespace LoginTests
 {
-    /// <summary>Records every message and answers with a fixed result.</summary>
+    /// <summary>Records every message and answers No.</summary>
     public class TestMessageBox : IMessageBoxService
     {
         public List<string> Messages { get; } = [];
-        public MessageResult Answer { get; set; } = MessageResult.No;
         public MessageResult Show(string text, string caption, MessageButton button, MessageIcon icon, MessageResult defaultResult)
         {
             Messages.Add(text);
-            return Answer;
+            return MessageResult.No;
         }
     }
 

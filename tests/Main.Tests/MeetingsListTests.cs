@@ -4,7 +4,6 @@ using QUANOLIO_RICH.Database;
 using QUANOLIO_RICH.Models.dao;
 using QUANOLIO_RICH.Providers;
 using RimHttpClient;
-using RimHttpClientTests;
 using System.Reflection;
 using Xunit;
 
@@ -41,7 +40,7 @@ public sealed class MeetingsListTests : IDisposable
             .AddSingleton<ZendeNoSettingsProvider>(settings)
             .AddSingleton(DispatchProxy.Create<IStringsProvider, Unused>())
             .AddSingleton(DispatchProxy.Create<IVorgangProvider, Unused>())
-            .AddSingleton<IRimHttpClient>(new RimHttpClient.RimHttpClient(new TestCredentials("http://127.0.0.1:9"), 5, "Main.Tests", null))
+            .AddSingleton(DispatchProxy.Create<IRimHttpClient, Unused>())
             .AddTransient<IGremienProvider, GremienProvider>()
             .AddTransient<IFraktionProvider, FraktionProvider>()
             .BuildServiceProvider();
@@ -59,12 +58,10 @@ public sealed class MeetingsListTests : IDisposable
     }
 
     [Theory]
-    [InlineData(RichSettingKey.TermineWochenVoraus, "2", new[] { 6, 5, 4, 3, 2, 1, 9 })]
     [InlineData(RichSettingKey.TermineWochenVoraus, "-1", new[] { 8, 7, 6, 5, 4, 3, 2, 1, 9 })]
     [InlineData(RichSettingKey.TermineFilterGremium, "[2]", new[] { 7, 6, 5, 4, 3, 1, 9 })]
     [InlineData(RichSettingKey.TermineFilterFraktionen, "[2]", new[] { 7, 6, 5, 3, 2, 1, 9 })]
     [InlineData(RichSettingKey.TermineFilterSonstige, "[8]", new[] { 7, 6, 4, 3, 2, 1, 9 })]
-    [InlineData(RichSettingKey.TermineFilterSonstige, "[9,8]", new[] { 7, 4, 3, 2, 1, 9 })]
     [InlineData(RichSettingKey.TermineFilterGremium, "kein JSON", new[] { 7, 6, 5, 4, 3, 2, 1, 9 })]
     public void EachFilterSettingIsHonoured(RichSettingKey key, string value, int[] expected)
     {

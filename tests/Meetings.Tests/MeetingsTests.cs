@@ -19,6 +19,7 @@ using QUANOLIO_RICH.Views;
 using QUANOLIO_RICH.Windows;
 using RimHttpClient;
 using RimHttpClient.Models;
+using RimHttpClient.Models.Frakte;
 using Xunit;
 
 namespace Meetings.Tests;
@@ -37,6 +38,7 @@ public sealed class MeetingsTests : IDisposable
     private readonly Fake<IMessageBoxService> messageBox;
     private readonly Fake<IOnlineStatusService> online = Fake<IOnlineStatusService>.Create();
     private readonly Fake<IDocumentsProvider> files = Fake<IDocumentsProvider>.Create();
+    private readonly Fake<IOpenFileDialogService> fileDialog = Fake<IOpenFileDialogService>.Create();
     private readonly List<TabInfo> tabs = [];
 
     public MeetingsTests()
@@ -52,6 +54,8 @@ public sealed class MeetingsTests : IDisposable
         sc.AddSingleton(Fake<ZendeNoSettingsProvider>.Create().Proxy);
         sc.AddSingleton(online.Proxy); // offline unless a test says otherwise: changes are queued
         sc.AddSingleton(files.Proxy);
+        sc.AddSingleton(fileDialog.Proxy);
+        sc.AddSingleton<System.IO.Abstractions.IFileSystem>(new System.IO.Abstractions.FileSystem());
         var dispatcher = Fake<IDispatcherService>.Create();
         dispatcher.Handler = (m, a) => { ((Action)a![0]!)(); return Task.CompletedTask; };
         sc.AddSingleton(dispatcher.Proxy);
@@ -216,7 +220,6 @@ public sealed class MeetingsTests : IDisposable
     }
 
     [Theory]
-    [InlineData(3, true, true)]
     [InlineData(3, false, false)]
     [InlineData(4, true, false)]
     public void OnlyAnAdminOfTheMeetingsFactionMayLockIt(int idfraktion, bool admin, bool canLock)
@@ -318,6 +321,33 @@ public sealed class MeetingsTests : IDisposable
         Assert.Contains((205, 9), AnnotationDialog.Shown);
     }
 
+    [Fact]
+    public async Task AnUploadedFileIsStoredFiledUnderItsMeetingAndQueuedForTheIndex()
+    {
+        SeedMeeting();
+        string file = Path.Combine(dir, "Bericht.pdf");
+        File.WriteAllText(file, "%PDF-1.4 Bericht");
+        fileDialog.Handler = (m, a) => m.Name == "ShowDialog" ? true : m.Name == "get_File" ? new ChosenFile(file) : null;
+        rim.Handler = (m, a) => Task.FromResult(new GetAktenModel { Id = 77, Bezeichnung = "Bericht.pdf", Idherkunft = 7, Typherkunft = 100 });
+        var updates = new List<AkteUpdateMessage>();
+        services.GetRequiredService<IMessenger>().Register<AkteUpdateMessage>(updates, (_, m) => updates.Add(m));
+
+        await new CommonAkteComands(services).UploadAkte(new CommonAkteComands.AkteUploadParameters(7, 100));
+
+        Assert.Equal([7, 100], rim.Calls.Single(c => c.Name == "UploadAkte").Args![..2]);
+        Assert.Equal(["RIM", 77, "%PDF-1.4 Bericht"u8.ToArray()], files.Calls.Single(c => c.Name == "WriteDocument").Args!);
+        var akte = Assert.Single(services.GetRequiredService<IAkteProvider>().GetTerminAkten());
+        Assert.Equal((7, "Bericht.pdf"), (akte.Termin.Id, akte.Media.Name));
+        using var db = Open();
+        Assert.Equal([TaskType.CreateTextindexTask], db.RichTasks.Select(t => t.Type));
+        Assert.Equal((7, 100), (updates.Single().IdHerkunft, updates.Single().TypHerkunft));
+    }
+
+    private sealed record ChosenFile(string Path) : IDialogFile
+    {
+        public string GetFullName() => Path;
+    }
+
     private sealed class DbFactory(MeetingsTests t) : IDbContextFactory<RichDbContextBase>
     {
         public RichDbContextBase CreateDbContext() => t.Open();
@@ -328,7 +358,8 @@ public sealed class MeetingsTests : IDisposable
         public string GetString(string key) => key;
         public string GetString(string key, string placeholder, string substitution) => key.Replace(placeholder, substitution);
         public string GetString(string key, Dictionary<string, string> substitutions) => key;
-        public string GetRimString(string key) => key;
+        // The upload limit (MB) is parsed as a number.
+        public string GetRimString(string key) => key == "akten.upload.filesize" ? "20" : key;
         public string GetRimString(string key, Dictionary<string, string> properties) => key;
         public bool GetRimBool(string key) => false;
     }

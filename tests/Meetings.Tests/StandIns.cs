@@ -30,12 +30,6 @@ namespace QUANOLIO_RICH.Windows
     }
 }
 
-// IDocumentsProvider imports the FontAwesome6 namespace (the stub of that library is WPF-only).
-namespace FontAwesome6
-{
-    internal enum EFontAwesomeIcon;
-}
-
 // CreateTextindexTask (linked with the task layer CommitAnnotationTask needs) names the PDF
 // processor; its DevExpress stub is WPF-only. Not run here.
 namespace DevExpress.Pdf

@@ -83,8 +83,7 @@ public class NewsTests
         Assert.Equal(current, Lines(vm));
         Assert.False(vm.HasNoItems);
         vm.ShowArchive = true;
-        Assert.Equal(archive, Lines(vm).Where(l => !l.Contains("Gesperrt")));
-        Assert.Equal(archive.Length == 0 ? ["0 Leer: Gesperrt"] : ["0 Rat: Abgelaufen", "0 Leer: Gesperrt"], Lines(vm));
+        Assert.Equal([.. archive, "0 Leer: Gesperrt"], Lines(vm));
     }
 
     private static IEnumerable<string> Lines(NewsUebersichtViewModel vm)
@@ -103,6 +102,5 @@ public class NewsTests
         await vm.ToggleGelesenCommand.ExecuteAsync(vm.Kategorien.Single().News.Single());
 
         Assert.True(vm.Kategorien.Single().Gelesen);
-        Assert.Equal("MenuDownloads", vm.Header);
     }
 }

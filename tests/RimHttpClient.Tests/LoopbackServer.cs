@@ -25,16 +25,22 @@ public record Reply(int Status, string Body, int DelayMs = 0, string? Location =
 /// </summary>
 public sealed class LoopbackServer : IDisposable
 {
-    private readonly HttpListener listener = new();
+    private readonly HttpListener listener;
     private readonly ConcurrentDictionary<string, Func<Call, Reply>> routes = new();
     public ConcurrentQueue<Call> Calls { get; } = new();
     public string Url { get; }
 
     public LoopbackServer()
     {
-        Url = $"http://127.0.0.1:{FreePort()}";
-        listener.Prefixes.Add(Url + "/");
-        listener.Start();
+        // The free port may be taken by someone else before the listener binds it: try another.
+        for (int attempt = 1; ; attempt++)
+        {
+            Url = $"http://127.0.0.1:{FreePort()}";
+            listener = new HttpListener();
+            listener.Prefixes.Add(Url + "/");
+            try { listener.Start(); break; }
+            catch (HttpListenerException) when (attempt < 5) { listener.Close(); }
+        }
         _ = Task.Run(Loop);
     }
 

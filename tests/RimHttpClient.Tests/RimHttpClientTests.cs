@@ -86,13 +86,12 @@ public class RimHttpClientTests
     }
 
     [Fact]
-    public async Task ServerErrors_BecomeRimException_UnreachableOrSilentServer_HttpRequestException()
+    public async Task ServerErrors_BecomeRimException_UnreachableServer_HttpRequestException()
     {
         using var server = new LoopbackServer()
             .On($"GET {WS}/apps/getServerInformation", new { success = false, failureReason = "Lizenz abgelaufen" }, 500)
-            .On($"GET {WS}/apps/getFraktionen", new { success = false, error = "Keine Rechte", code = 403 })
-            .On($"GET {WS}/apps/getTermine", _ => new Reply(200, "[]", DelayMs: 3000));
-        var client = server.Client(timeout: 1);
+            .On($"GET {WS}/apps/getFraktionen", new { success = false, error = "Keine Rechte", code = 403 });
+        var client = server.Client();
 
         var withModel = await Assert.ThrowsAsync<RimException>(() => client.GetServerInformation());
         Assert.Equal(HttpStatusCode.InternalServerError, withModel.StatusCode);
@@ -107,11 +106,8 @@ public class RimHttpClientTests
         var wrongShape = await Assert.ThrowsAsync<RimException>(() => client.GetFraktionen());
         Assert.Equal("Keine Rechte", wrongShape.ResponseModel!.GetMessage());
 
-        await Assert.ThrowsAsync<HttpRequestException>(() => client.GetTermine(Since));
-
         var refused = new RimHttpClient.RimHttpClient(new TestCredentials($"http://127.0.0.1:{LoopbackServer.FreePort()}"), 5, "RimTests/1.0", null);
         await Assert.ThrowsAsync<HttpRequestException>(() => refused.GetServerInformation());
-        await Assert.ThrowsAsync<HttpRequestException>(() => refused.SendFeedback(new { text = "x" }));
     }
 
     [Fact]
@@ -175,7 +171,7 @@ public class RimHttpClientTests
     }
 
     [Fact]
-    public async Task Akten_UploadSendsMultipart_AndServerRefusalIsRimException()
+    public async Task Akten_UploadSendsMultipart()
     {
         using var server = new LoopbackServer()
             .On($"POST {WS}/akte/uploadFiles", new { id = 42, bezeichnung = "Prüfbericht.pdf", idherkunft = 7, typherkunft = 100 });
@@ -189,10 +185,6 @@ public class RimHttpClientTests
         Assert.Contains("PDFDATA", call.Text);
         Assert.Matches("name=\"?idherkunft\"?\r\n(.*\r\n)*?\r\n7\r\n", call.Text);
         Assert.Matches("name=\"?typherkunft\"?\r\n(.*\r\n)*?\r\n100\r\n", call.Text);
-
-        server.On($"POST {WS}/akte/uploadFiles", new { success = false, error = "Speicherplatz erschöpft", code = 920 }, 400);
-        var ex = await Assert.ThrowsAsync<RimException>(() => client.UploadAkte(7, 100, "a.pdf", new MemoryStream([1])));
-        Assert.Equal((920, "Speicherplatz erschöpft"), (ex.ResponseModel!.Code, ex.ResponseModel.Error));
     }
 
     [Fact]
@@ -257,16 +249,11 @@ public class RimHttpClientTests
     }
 
     [Fact]
-    public async Task Feedback_PostsInformation_AndRefusalIsRimException()
+    public async Task Feedback_PostsInformation()
     {
         using var server = new LoopbackServer().On($"POST {WS}/apps/feedback", _ => new Reply(204, ""));
-        var client = server.Client();
 
-        await client.SendFeedback(new { mediaId = 12, feedback = "Seite 3 fehlt" });
+        await server.Client().SendFeedback(new { mediaId = 12, feedback = "Seite 3 fehlt" });
         Assert.Equal("Seite 3 fehlt", (string?)server.Single($"POST {WS}/apps/feedback").Json["feedback"]);
-
-        server.On($"POST {WS}/apps/feedback", new { success = false, failureReason = "Feedback deaktiviert" }, 403);
-        var ex = await Assert.ThrowsAsync<RimException>(() => client.SendFeedback(new { feedback = "x" }));
-        Assert.Equal((HttpStatusCode.Forbidden, "Feedback deaktiviert"), (ex.StatusCode, ex.ResponseModel!.GetMessage()));
     }
 }

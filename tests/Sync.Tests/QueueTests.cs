@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using QUANOLIO_RICH.BackgroundServices;
 using QUANOLIO_RICH.BackgroundServices.Tasks;
 using QUANOLIO_RICH.Messages;
@@ -87,17 +86,20 @@ public class QueueTests
     {
         using var f = new Fixture();
         AddTermin(f, 5);
-        f.Server.On($"GET {WS}/apps/getTops", _ => new Reply(200, "[]", DelayMs: 1500));
+        using var answer = new ManualResetEventSlim();
+        f.Server.On($"GET {WS}/apps/getTops", _ => { answer.Wait(TimeSpan.FromSeconds(20)); return new Reply(200, "[]"); });
         f.Tasks.AddTask(GetTopsTask.CreateRichTask(5));
 
         var worker = new DataServiceWorker(f.Services);
         worker.Start();
         await Until(() => f.Server.Calls.Any(c => c.Path == $"{WS}/apps/getTops"));
-        var watch = Stopwatch.StartNew();
-        await worker.Stop();
+        var stop = worker.Stop();
+        await Task.Delay(300);
+        Assert.False(stop.IsCompleted, "Stop kam zurück, bevor der Server antwortete");
+        answer.Set();
+        await stop;
         worker.Dispose();
 
-        Assert.True(watch.ElapsedMilliseconds > 1000, $"Stop kam nach {watch.ElapsedMilliseconds} ms zurück");
         Assert.True(f.Tasks.HasRichTasks(TaskType.GetToTask));
         Assert.Single(f.Server.Calls, c => c.Path == $"{WS}/apps/getTops");
     }

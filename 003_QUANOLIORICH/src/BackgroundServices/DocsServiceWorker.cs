@@ -54,7 +54,8 @@ namespace QUANOLIO_RICH.BackgroundServices
                     }
                     catch (HttpRequestException)
                     {
-                        // The loop itself starts the next pass.
+                        // The loop itself starts the next pass, a second later.
+                        await Task.Delay(1_000, CancellationToken.None);
                     }
                 }
             }, TaskCreationOptions.LongRunning).Unwrap();

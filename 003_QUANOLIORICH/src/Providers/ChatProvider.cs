@@ -510,9 +510,7 @@ public class ChatProvider : IChatProvider
     {
         lock (channelWriteLock)
         {
-            // Local ids count down from -1, so they never meet a server id.
-            int id = userSettings.ReadInt("chat.offline.channels.counter", 0) - 1;
-            userSettings.Write("chat.offline.channels.counter", id);
+            int id = NextLocalId("chat.offline.channels.counter");
             var channel = Channel.Create(string.Empty, typHerkunft, idHerkunft, userSettings.ReadInt("userid", 0), idSystemgroup);
             channel.Id = id;
             channel.Erstellt = DateTime.Now;
@@ -528,8 +526,7 @@ public class ChatProvider : IChatProvider
     {
         lock (messagelWriteLock)
         {
-            int id = userSettings.ReadInt("chat.offline.messages.counter", 0) - 1;
-            userSettings.Write("chat.offline.messages.counter", id);
+            int id = NextLocalId("chat.offline.messages.counter");
             var message = new Message
             {
                 Id = id,
@@ -545,6 +542,19 @@ public class ChatProvider : IChatProvider
             db.SaveChanges();
             return message;
         }
+    }
+
+    /// <summary>
+    /// Local ids count down from -1, so they never meet a server id. The counter's reset value
+    /// int.MinValue (written when chat is switched on) and the older app's upward count from it
+    /// start the count afresh, as one less would wrap to a positive id.
+    /// </summary>
+    private int NextLocalId(string counterKey)
+    {
+        int last = userSettings.ReadInt(counterKey, 0);
+        int id = (last < int.MinValue / 2 ? 0 : last) - 1;
+        userSettings.Write(counterKey, id);
+        return id;
     }
 
     public void SetMessageDeleted(int idMessage)

@@ -37,7 +37,6 @@ public partial class SecondFactorViewModel : ObservableObject, ISupportParameter
 
     [ObservableProperty] private bool isSetup;
     [ObservableProperty] private bool isEmail;
-    [ObservableProperty] private bool isBusy;
     [ObservableProperty] private string inputCodeDescription = string.Empty;
     [ObservableProperty] private string code = string.Empty;
     [ObservableProperty] private string secret = string.Empty;
@@ -105,7 +104,6 @@ public partial class SecondFactorViewModel : ObservableObject, ISupportParameter
         InputCodeDescription = IsEmail ? Text("auth.email.form.description") : strings.GetString("TotpAuthenticatorInputCodeDescription");
         try
         {
-            IsBusy = true;
             if (IsSetup)
             {
                 var texts = await rimHttpClient.GetStrings("totp");
@@ -134,10 +132,6 @@ public partial class SecondFactorViewModel : ObservableObject, ISupportParameter
             messageBoxService.ShowMessage(IsEmail ? Text("auth.email.error.new.code") : strings.GetString("ErrorOccured"), strings.GetString("Error"));
             Logout();
         }
-        finally
-        {
-            IsBusy = false;
-        }
     }
 
     [RelayCommand]
@@ -152,7 +146,6 @@ public partial class SecondFactorViewModel : ObservableObject, ISupportParameter
         SecondFactorResponseModel response;
         try
         {
-            IsBusy = true;
             response = await rimHttpClient.ValidateSecondFactor(Code, IsEmail ? "email" : "totp");
         }
         catch (Exception e)
@@ -160,10 +153,6 @@ public partial class SecondFactorViewModel : ObservableObject, ISupportParameter
             logger.Error(e, "Fehler beim Senden des zweiten Faktors");
             messageBoxService.ShowMessage(strings.GetString("ErrorOccured"), strings.GetString("Error"));
             return;
-        }
-        finally
-        {
-            IsBusy = false;
         }
 
         if (IsEmail && response.Expired)

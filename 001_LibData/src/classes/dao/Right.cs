@@ -9,12 +9,5 @@ namespace LibData.classes.dao {
         public int Id { get; set; }
         public string Name { get; set; }
         public bool HasRight { get; set; }
-
-        public Right() { }
-
-        public Right(string name, bool hasRight) {
-            Name = name;
-            HasRight = hasRight;
-        }
     }
 }

@@ -1,4 +1,6 @@
 using DevExpress.Xpf.Core;
+using Microsoft.Extensions.DependencyInjection;
+using QUANOLIO_RICH.Providers;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -10,6 +12,7 @@ namespace QUANOLIO_RICH.windows.dialogs
   public partial class JumpToPageDialog : ThemedWindow
   {
     private readonly int PageCount;
+    private readonly IStringsProvider strings = App.ServiceProvider.GetRequiredService<IStringsProvider>();
     /// <summary>
     /// -1 means no valid page; Cancel and closing the window return it.
     /// </summary>
@@ -19,7 +22,7 @@ namespace QUANOLIO_RICH.windows.dialogs
     {
       InitializeComponent();
       PageCount = pageCount;
-      TbPageDescription.Text = $"{Application.Current.Resources["DocumentPleaseEnterPageNumber"]} (1 – {PageCount}):";
+      TbPageDescription.Text = $"{strings.GetString("DocumentPleaseEnterPageNumber")} (1 – {PageCount}):";
     }
 
     public int DisplayDialog()
@@ -35,7 +38,7 @@ namespace QUANOLIO_RICH.windows.dialogs
       if (!int.TryParse(TbPage.Text, out Result) || Result < 1 || Result > PageCount)
       {
         Result = -1;
-        DXMessageBox.Show($"{Application.Current.Resources["DocumentPleaseEnterValidPageNumber"]} (1 – {PageCount}):");
+        DXMessageBox.Show($"{strings.GetString("DocumentPleaseEnterValidPageNumber")} (1 – {PageCount}):");
       }
       else
       {
