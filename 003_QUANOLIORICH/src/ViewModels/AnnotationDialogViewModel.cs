@@ -179,6 +179,7 @@ public partial class AnnotationDialogViewModel : ObservableObject
         // The local store is always written first, so the note survives even when the server call
         // fails or the client is offline; the queued task refers to it by Idrich.
         annotationProvider.SaveAnnotation(annot.Idrich, note);
+        annot.Notiz = note;
         if (onlineStatusService.IsOnline)
         {
             var annotationsModel = new AnnotationsModel

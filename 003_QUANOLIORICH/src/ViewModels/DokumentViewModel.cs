@@ -2,8 +2,11 @@ using System.Collections.ObjectModel;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
+using DevExpress.Mvvm;
 using DevExpress.Pdf;
+using DevExpress.Xpf.DocumentViewer;
 using Microsoft.Extensions.DependencyInjection;
+using QUANOLIO_RICH.BackgroundServices.Tasks;
 using QUANOLIO_RICH.Cache;
 using QUANOLIO_RICH.Messages;
 using QUANOLIO_RICH.Models.dao;
@@ -27,6 +30,9 @@ public partial class DokumentViewModel : ObservableObject, IDisposable
     private readonly IPdfPasswordCache passwordCache;
     private readonly IStringsProvider strings;
     private readonly IMessenger messenger;
+    private readonly IMessageBoxService messageBoxService;
+    private readonly ZendeNoSettingsProvider richSettings;
+    private readonly ZendeNoTaskProvider taskProvider;
     private readonly Dictionary<PdfBookmarkProxy, Media> bookmarkMedias = [];
 
     public Media? Media { get; }
@@ -46,6 +52,7 @@ public partial class DokumentViewModel : ObservableObject, IDisposable
     [ObservableProperty] private string password = string.Empty;
     [ObservableProperty] private string searchText = string.Empty;
     [ObservableProperty] private bool isInkEnabled;
+    [ObservableProperty] private ZoomMode zoomMode;
 
     public DokumentViewModel(Media media) : this(App.ServiceProvider, media) { }
     public DokumentViewModel(Uri uri) : this(App.ServiceProvider, uri) { }
@@ -54,14 +61,15 @@ public partial class DokumentViewModel : ObservableObject, IDisposable
     public DokumentViewModel(IServiceProvider services, Media media, List<string>? searchTerms = null) : this(services)
     {
         Media = media;
-        // An assembled document has no file of its own; each attachment becomes a bookmark.
-        foreach (Media anlage in media.Anlagen)
+        // Only an assembled document (a bookmark built by the composers) has no file of its own: its
+        // tree of attachments becomes the bookmarks and its first document is shown. A stored
+        // document is shown as itself; its attachments are not loaded.
+        if (media.Typ == "B")
         {
-            var bookmark = new PdfBookmarkProxy(anlage.Name, false, anlage, null, []);
-            bookmarkMedias.Add(bookmark, anlage);
-            Bookmarks.Add(bookmark);
+            foreach (PdfBookmarkProxy bookmark in CreateBookmarks(media.Anlagen))
+                Bookmarks.Add(bookmark);
         }
-        ShowMedia(media.Anlagen.FirstOrDefault() ?? media);
+        ShowMedia(bookmarkMedias.Values.FirstOrDefault() ?? media);
 
         if (searchTerms is { Count: > 0 })
         {
@@ -83,6 +91,32 @@ public partial class DokumentViewModel : ObservableObject, IDisposable
         passwordCache = services.GetRequiredService<IPdfPasswordCache>();
         strings = services.GetRequiredService<IStringsProvider>();
         messenger = services.GetRequiredService<IMessenger>();
+        messageBoxService = services.GetRequiredService<IMessageBoxService>();
+        richSettings = services.GetRequiredService<ZendeNoSettingsProvider>();
+        taskProvider = services.GetRequiredService<ZendeNoTaskProvider>();
+    }
+
+    /// <summary>
+    /// A document becomes a bookmark; an assembled node becomes a bookmark holding its children,
+    /// or only its children where the composer marked it to skip.
+    /// </summary>
+    private List<PdfBookmarkProxy> CreateBookmarks(List<Media> medias)
+    {
+        List<PdfBookmarkProxy> bookmarks = [];
+        foreach (Media media in medias)
+        {
+            if (media.Typ != "B")
+            {
+                var bookmark = new PdfBookmarkProxy(media.Name, false, media, null, []);
+                bookmarkMedias.Add(bookmark, media);
+                bookmarks.Add(bookmark);
+            }
+            else if (media.Parameters.GetValueOrDefault("skipBookmark") == true.ToString())
+                bookmarks.AddRange(CreateBookmarks(media.Anlagen));
+            else
+                bookmarks.Add(new PdfBookmarkProxy(media.Name, true, null, null, CreateBookmarks(media.Anlagen)));
+        }
+        return bookmarks;
     }
 
     private void ShowMedia(Media media)
@@ -100,10 +134,26 @@ public partial class DokumentViewModel : ObservableObject, IDisposable
         }
         Password = media.PdfPasswordProtection ? passwordCache.GetPassword(media.MediaId) : string.Empty;
         ViewMode = DokumentViewMode.Dokument;
+        ZoomMode = richSettings.GetValue(RichSettingKey.DocumentInitialZoom) switch { "fitwidth" => ZoomMode.FitToWidth, "100" => ZoomMode.ActualSize, _ => ZoomMode.FitToVisible };
         // A document not downloaded yet shows an empty viewer.
         DocumentSource = documentsProvider.DocumentExists(media) ? documentsProvider.ReadDocument(media) : null;
+        using (PdfDocumentProcessor? processor = ReadDocument(Password))
+            PageCount = processor?.PageCount ?? 0;
         LoadAnnotations();
         UpdateBookmarkSelection();
+    }
+
+    /// <summary>
+    /// The document shown, read with the given password; null while it is not downloaded.
+    /// </summary>
+    private PdfDocumentProcessor? ReadDocument(string password)
+    {
+        if (CurrentMedia is null || !documentsProvider.DocumentExists(CurrentMedia))
+            return null;
+        var processor = new PdfDocumentProcessor();
+        using (var stream = documentsProvider.ReadDocument(CurrentMedia))
+            processor.LoadDocument(stream, password);
+        return processor;
     }
 
     private void LoadAnnotations()
@@ -143,13 +193,22 @@ public partial class DokumentViewModel : ObservableObject, IDisposable
     {
         if (CurrentMedia is null || string.IsNullOrEmpty(Password))
             return;
+        try
+        {
+            ReadDocument(Password)?.Dispose();
+        }
+        catch (PdfIncorrectPasswordException)
+        {
+            messageBoxService.ShowMessage(strings.GetString("PasswordIncorrectLong"), strings.GetString("Error"));
+            return;
+        }
         passwordCache.SetPassword(CurrentMedia.MediaId, Password);
         ShowMedia(CurrentMedia);
     }
 
     /// <summary>
-    /// Finds every term of SearchText in the text of the document shown, with some text before
-    /// and after each hit.
+    /// Finds every term of SearchText in the text of the document shown, page by page, with some
+    /// text before and after each hit.
     /// </summary>
     [RelayCommand]
     private void Search()
@@ -159,24 +218,27 @@ public partial class DokumentViewModel : ObservableObject, IDisposable
             return;
         KebabMenuState = PdfKebabMenuState.Search;
 
-        string text;
-        using (var processor = new PdfDocumentProcessor())
-        using (var stream = documentsProvider.ReadDocument(CurrentMedia))
+        using PdfDocumentProcessor processor = ReadDocument(Password)!;
+        for (int page = 1; page <= processor.PageCount; page++)
         {
-            processor.LoadDocument(stream);
-            text = processor.Text;
-        }
-
-        foreach (string term in SearchText.Split(' ', StringSplitOptions.RemoveEmptyEntries))
-        {
-            for (int i = text.IndexOf(term, StringComparison.CurrentCultureIgnoreCase); i >= 0; i = text.IndexOf(term, i + term.Length, StringComparison.CurrentCultureIgnoreCase))
+            string text = processor.GetPageText(page);
+            foreach (string term in SearchText.Split(' ', StringSplitOptions.RemoveEmptyEntries))
             {
-                int start = Math.Max(0, i - SearchContextLength);
-                int end = Math.Min(text.Length, i + term.Length + SearchContextLength);
-                // The text gives no page, so a hit has page 0 and is listed but not marked on a page.
-                SearchResults.Add(new PdfSearchResultProxy(text[start..i], text.Substring(i, term.Length), text[(i + term.Length)..end], new PdfTextSearchResults(0, [])));
+                for (int i = text.IndexOf(term, StringComparison.CurrentCultureIgnoreCase); i >= 0; i = text.IndexOf(term, i + term.Length, StringComparison.CurrentCultureIgnoreCase))
+                {
+                    int start = Math.Max(0, i - SearchContextLength);
+                    int end = Math.Min(text.Length, i + term.Length + SearchContextLength);
+                    // A hit has its page but no area, so it is not marked on the page.
+                    SearchResults.Add(new PdfSearchResultProxy(text[start..i], text.Substring(i, term.Length), text[(i + term.Length)..end], new PdfTextSearchResults(page, [])));
+                }
             }
         }
+    }
+
+    [RelayCommand]
+    private void OpenSearchResult(PdfSearchResultProxy result)
+    {
+        CurrentPageNumber = result.SearchResults.PageNumber;
     }
 
     [RelayCommand]
@@ -198,14 +260,15 @@ public partial class DokumentViewModel : ObservableObject, IDisposable
     }
 
     /// <summary>
-    /// Stores the strokes drawn with the ink behaviour as one annotation on the current page.
+    /// Stores the strokes drawn with the ink behaviour as one annotation on the current page and
+    /// queues its commit to the server.
     /// </summary>
     public void CreateInkAnnotation(PdfInkAnnotationCreatedEventArgs args)
     {
         if (CurrentMedia is null)
             return;
         var color = new PdfRGBColor(args.Color.ScR, args.Color.ScG, args.Color.ScB);
-        annotationProvider.CreateAnnotation(CurrentMedia, string.Empty, new Dictionary<string, string>
+        Annotation annotation = annotationProvider.CreateAnnotation(CurrentMedia, string.Empty, new Dictionary<string, string>
         {
             { "type", "ink" },
             { "page", CurrentPageNumber.ToString() },
@@ -213,6 +276,7 @@ public partial class DokumentViewModel : ObservableObject, IDisposable
             { "color", AnnotationHelper.FormatColorPt(color) },
             { "width", args.Strengh.ToString(System.Globalization.CultureInfo.InvariantCulture) }
         });
+        taskProvider.AddTask(CommitAnnotationTask.CreateRichTask(annotation.Idrich));
         AnnotationsChanged();
     }
 

@@ -36,6 +36,7 @@ public partial class TagesordnungViewModel : ObservableObject, IDisposable
 	private readonly IProtokollComposer protokollComposer;
 	private readonly IBeschlussComposer beschlussComposer;
 	private readonly IVorgangDocumentComposer vorgangComposer;
+	private readonly ZendeNoSettingsProvider richSettings;
 	private readonly IMessageBoxService messageBoxService;
 	private readonly IOnlineStatusService onlineStatusService;
 	private readonly ZendeNoTaskProvider taskProvider;
@@ -61,6 +62,7 @@ public partial class TagesordnungViewModel : ObservableObject, IDisposable
 		protokollComposer = services.GetRequiredService<IProtokollComposer>();
 		beschlussComposer = services.GetRequiredService<IBeschlussComposer>();
 		vorgangComposer = services.GetRequiredService<IVorgangDocumentComposer>();
+		richSettings = services.GetRequiredService<ZendeNoSettingsProvider>();
 		messageBoxService = services.GetRequiredService<IMessageBoxService>();
 		onlineStatusService = services.GetRequiredService<IOnlineStatusService>();
 		taskProvider = services.GetRequiredService<ZendeNoTaskProvider>();
@@ -275,7 +277,7 @@ public partial class TagesordnungViewModel : ObservableObject, IDisposable
 	[RelayCommand]
 	private void OpenVorlage(VorlageProxy vorlage)
 	{
-		mediaCommands.OpenComposedMediaCommand.Execute(vorgangComposer.ComposeVorgangMediasByVorlage(vorlage.Vorlage, true));
+		mediaCommands.OpenComposedMediaCommand.Execute(vorgangComposer.ComposeVorgangMediasByVorlage(vorlage.Vorlage, richSettings.GetBoolean(RichSettingKey.AttachmentsInVorlage)));
 	}
 
 	/// <summary>A Vorlage's Idherkunft is the Idtop of its Vorgang.</summary>

@@ -31,6 +31,7 @@ public partial class VorgangViewModel : ObservableObject, IDisposable
 	private readonly IVorgangDocumentComposer vorgangComposer;
 	private readonly ITopDocumentComposer topComposer;
 	private readonly IBeschlussComposer beschlussComposer;
+	private readonly ZendeNoSettingsProvider richSettings;
 	private readonly IMessenger messenger;
 	private readonly int? idTop;
 	private readonly int? idSitzung;
@@ -55,6 +56,7 @@ public partial class VorgangViewModel : ObservableObject, IDisposable
 		vorgangComposer = services.GetRequiredService<IVorgangDocumentComposer>();
 		topComposer = services.GetRequiredService<ITopDocumentComposer>();
 		beschlussComposer = services.GetRequiredService<IBeschlussComposer>();
+		richSettings = services.GetRequiredService<ZendeNoSettingsProvider>();
 		messenger = services.GetRequiredService<IMessenger>();
 
 		Load();
@@ -179,15 +181,15 @@ public partial class VorgangViewModel : ObservableObject, IDisposable
 	private void OpenAll()
 	{
 		Media composed = Vorgang is { Idtop: not null }
-			? vorgangComposer.ComposeVorgangMedias(Vorgang, null, true)
-			: topComposer.ComposeTopMedias(Top!, Top!.Vorgang!, true);
+			? vorgangComposer.ComposeVorgangMedias(Vorgang)
+			: topComposer.ComposeTopMedias(Top!, Top!.Vorgang!);
 		mediaCommands.OpenComposedMediaCommand.Execute(composed);
 	}
 
 	[RelayCommand]
 	private void OpenVorlage(VorlageProxy vorlage)
 	{
-		mediaCommands.OpenComposedMediaCommand.Execute(vorgangComposer.ComposeVorgangMediasByVorlage(vorlage.Vorlage, true));
+		mediaCommands.OpenComposedMediaCommand.Execute(vorgangComposer.ComposeVorgangMediasByVorlage(vorlage.Vorlage, richSettings.GetBoolean(RichSettingKey.AttachmentsInVorlage)));
 	}
 
 	[RelayCommand]

@@ -1,7 +1,8 @@
 // Stand-in for DevExpress.Xpf.PdfViewer and DevExpress.Xpf.DocumentViewer (not the maker's code):
 // a viewer that renders nothing. It keeps its properties, holds an empty DocumentViewerPanel in a
 // DXScrollViewer named PART_ScrollViewer (what the project's behaviors look for), and maps page
-// points to pixels linearly at the zoom factor.
+// points to pixels linearly at the zoom factor. With nothing rendered there is no page to fit, so
+// only ActualSize changes the zoom factor (to 1).
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -19,6 +20,10 @@ public class PdfViewerControl : FrameworkElement
     public static readonly DependencyProperty ZoomFactorProperty =
         DependencyProperty.Register(nameof(ZoomFactor), typeof(double), typeof(PdfViewerControl),
             new FrameworkPropertyMetadata(1.0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnZoomFactorChanged));
+
+    public static readonly DependencyProperty ZoomModeProperty =
+        DependencyProperty.Register(nameof(ZoomMode), typeof(ZoomMode), typeof(PdfViewerControl),
+            new FrameworkPropertyMetadata(ZoomMode.Custom, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnZoomModeChanged));
 
     public static readonly DependencyProperty CurrentPageNumberProperty =
         DependencyProperty.Register(nameof(CurrentPageNumber), typeof(int), typeof(PdfViewerControl),
@@ -55,6 +60,12 @@ public class PdfViewerControl : FrameworkElement
     {
         get => (double)GetValue(ZoomFactorProperty);
         set => SetValue(ZoomFactorProperty, value);
+    }
+
+    public ZoomMode ZoomMode
+    {
+        get => (ZoomMode)GetValue(ZoomModeProperty);
+        set => SetValue(ZoomModeProperty, value);
     }
 
     /// <summary>Pages are numbered from 1.</summary>
@@ -99,5 +110,11 @@ public class PdfViewerControl : FrameworkElement
     {
         var viewer = (PdfViewerControl)d;
         viewer.ZoomChanged?.Invoke(viewer, new RoutedEventArgs());
+    }
+
+    private static void OnZoomModeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+    {
+        if ((ZoomMode)e.NewValue == ZoomMode.ActualSize)
+            ((PdfViewerControl)d).ZoomFactor = 1.0;
     }
 }
