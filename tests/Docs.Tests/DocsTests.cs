@@ -2,7 +2,6 @@ using System.Text;
 using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
-using QUANOLIO_RICH.Cache;
 using QUANOLIO_RICH.Database;
 using QUANOLIO_RICH.Factories;
 using QUANOLIO_RICH.Models;
@@ -89,23 +88,6 @@ public sealed class DocsTests : IDisposable
         Get<IDocumentsProvider>().WriteDocument("D", 9, Pdf[..8]);
 
         Assert.Equal(Pdf[..8], File.ReadAllBytes(Get<ITempFileService>().DecryptMedia(media)));
-    }
-
-    [Fact]
-    public void PasswordCacheKeepsOnePasswordPerDocumentUntilCleared()
-    {
-        IPdfPasswordCache cache = new PdfPasswordCache();
-        cache.SetPassword(4, "alt");
-        cache.SetPassword(4, "neu");
-        cache.SetPassword(5, "fuenf");
-        ((PdfPasswordCache)cache).AddPassword("zip", 4, "anderer Typ");
-
-        Assert.Equal("neu", cache.GetPassword(4));
-        Assert.Equal("fuenf", cache.GetPassword(5));
-        Assert.Equal(string.Empty, cache.GetPassword(6));
-
-        cache.ClearCache();
-        Assert.Equal(string.Empty, cache.GetPassword(4));
     }
 
     [Fact]

@@ -5,7 +5,9 @@ using DevExpress.Mvvm;
 using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
+using PdfSharp.Pdf.IO;
 using QUANOLIO_RICH.BackgroundServices.Tasks;
+using QUANOLIO_RICH.Cache;
 using QUANOLIO_RICH.Commands;
 using QUANOLIO_RICH.Controls;
 using QUANOLIO_RICH.Database;
@@ -20,13 +22,17 @@ using QUANOLIO_RICH.Windows;
 using RimHttpClient;
 using RimHttpClient.Models;
 using RimHttpClient.Models.Frakte;
+using UglyToad.PdfPig.Content;
+using UglyToad.PdfPig.Core;
+using UglyToad.PdfPig.Fonts.Standard14Fonts;
+using UglyToad.PdfPig.Writer;
 using Xunit;
 
 namespace Meetings.Tests;
 
 /// <summary>
 /// Each test gets its own migrated rich2.sqlite and the main providers over it; only the server,
-/// the message box, the document opener and the texts are doubles.
+/// the message box, the document opener, the stored files and the texts are doubles.
 /// </summary>
 public sealed class MeetingsTests : IDisposable
 {
@@ -55,6 +61,8 @@ public sealed class MeetingsTests : IDisposable
         sc.AddSingleton(online.Proxy); // offline unless a test says otherwise: changes are queued
         sc.AddSingleton(files.Proxy);
         sc.AddSingleton(fileDialog.Proxy);
+        sc.AddSingleton(Fake<ITempFileService>.Create().Proxy);
+        sc.AddSingleton<IPdfPasswordCache, PdfPasswordCache>();
         sc.AddSingleton<System.IO.Abstractions.IFileSystem>(new System.IO.Abstractions.FileSystem());
         var dispatcher = Fake<IDispatcherService>.Create();
         dispatcher.Handler = (m, a) => { ((Action)a![0]!)(); return Task.CompletedTask; };
@@ -100,6 +108,18 @@ public sealed class MeetingsTests : IDisposable
     }
 
     private RichDbContext Open() => new(dir, Key);
+
+    private static byte[] Pdf(params string[] pages)
+    {
+        var builder = new PdfDocumentBuilder();
+        var font = builder.AddStandard14Font(Standard14Font.Helvetica);
+        foreach (string text in pages)
+            builder.AddPage(PageSize.A4).AddText(text, 12, new PdfPoint(72, 700), font);
+        return builder.Build();
+    }
+
+    private void StoreFiles(byte[] pdf) =>
+        files.Handler = (m, a) => m.Name switch { "DocumentExists" => true, "ReadDocument" => new MemoryStream(pdf), _ => null };
 
     private static Media Doc(int id, string name, long sort = 0, string doktyp = "") =>
         new() { Id = id, Name = name, Typ = "D", Doktyp = doktyp, Sortierung = sort, Dateiname = name + ".pdf", Existiert = true };
@@ -257,19 +277,79 @@ public sealed class MeetingsTests : IDisposable
     }
 
     [Fact]
-    public async Task EmptyingANoteDeletesItAndQueuesTheDelete()
+    public async Task AfterEditingOneNoteEmptyingTheOtherDeletesItAndQueuesTheDelete()
     {
         var dialog = new AnnotationDialogViewModel(services, 505, 42);
+        dialog.SharedNote = "für die Fraktion";
+        await dialog.TextBoxUnfocusedCommand.ExecuteAsync(null);
         dialog.PrivateNote = "weg damit";
+        await dialog.TextBoxUnfocusedCommand.ExecuteAsync(null);
+        dialog.SharedNote = "für alle";
         await dialog.TextBoxUnfocusedCommand.ExecuteAsync(null);
 
         dialog.PrivateNote = "  ";
         await dialog.TextBoxUnfocusedCommand.ExecuteAsync(null);
 
         using var db = Open();
-        Assert.Empty(db.Annotations);
-        Assert.Equal([TaskType.CommitAnnotationTask, TaskType.DeleteAnnotationTask], db.RichTasks.OrderBy(t => t.Id).Select(t => t.Type));
+        Assert.Equal(["für alle"], db.Annotations.Select(a => a.Notiz));
+        Assert.Equal([TaskType.CommitAnnotationTask, TaskType.CommitAnnotationTask, TaskType.DeleteAnnotationTask], db.RichTasks.OrderBy(t => t.Id).Select(t => t.Type));
         Assert.Equal("", new AnnotationDialogViewModel(services, 505, 42).PrivateNote);
+    }
+
+    [Fact]
+    public void AStoredDocumentOpensAloneAndAnInvitationShowsItsFirstDocumentUnderItsAgenda()
+    {
+        SeedMeeting();
+        StoreFiles(Pdf("Einladung zur Sitzung", "Haushalt 2026"));
+        using var agenda = new TagesordnungViewModel(services, 7);
+        // The meeting screen hands its documents to the media commands, which open the tabs.
+        agenda.OpenDokumentCommand.Execute(agenda.Anlagen[0]);
+        agenda.OpenDokumentCommand.Execute(agenda.Dokumente[0]);
+        var commands = new MediaCommands(services);
+        commands.OpenSingleMediaCommand.Execute(opened.Single[0]);
+        commands.OpenComposedMediaCommand.Execute(opened.Composed[0]);
+
+        using var single = new DokumentViewModel(services, (Media)tabs[0].Parameter!);
+        Assert.Equal(("Anwesenheitsliste", 2), (single.CurrentMedia!.Name, single.PageCount));
+        Assert.Empty(single.Bookmarks);
+
+        using var invitation = new DokumentViewModel(services, (Media)tabs[1].Parameter!);
+        Assert.Equal($"Media composed=TO {agenda.Dokumente[0].MediaId}", tabs[1].Tag);
+        Assert.Equal("Einladung", invitation.CurrentMedia!.Name);
+        Assert.Equal(["Documents", "Tagesordnungspunkte"], invitation.Bookmarks.Select(b => b.Title));
+        Assert.Equal(["Vorlage 12/2026"], invitation.Bookmarks[1].Children.Single(b => b.Title == "2 Haushalt").Children.Select(b => b.Title));
+        invitation.SearchText = "haushalt";
+        invitation.SearchCommand.Execute(null);
+        invitation.OpenSearchResultCommand.Execute(invitation.SearchResults.Single());
+        Assert.Equal(2, invitation.CurrentPageNumber);
+    }
+
+    [Fact]
+    public void AProtectedDocumentOpensOnlyWithItsPasswordWhichTheSearchThenUses()
+    {
+        using (var db = Open())
+        {
+            db.Medias.Add(new Media { Id = 95, Typ = "D", Name = "Personalsache", Dateiname = "p.pdf", PdfPasswordProtection = true });
+            db.SaveChanges();
+        }
+        var protectedPdf = PdfReader.Open(new MemoryStream(Pdf("Vertraulich")), PdfDocumentOpenMode.Modify);
+        protectedPdf.SecuritySettings.UserPassword = "geheim";
+        var stored = new MemoryStream();
+        protectedPdf.Save(stored);
+        StoreFiles(stored.ToArray());
+        using var vm = new DokumentViewModel(services, services.GetRequiredService<IMediaProvider>().GetMedia(95, "D"));
+
+        vm.Password = "falsch";
+        vm.SubmitPasswordCommand.Execute(null);
+        Assert.Equal(DokumentViewMode.Passwort, vm.ViewMode);
+        Assert.Equal("PasswordIncorrectLong", messageBox.Calls.Single().Args![0]);
+
+        vm.Password = "geheim";
+        vm.SubmitPasswordCommand.Execute(null);
+        vm.SearchText = "vertraulich";
+        vm.SearchCommand.Execute(null);
+        Assert.Equal((DokumentViewMode.Dokument, 1), (vm.ViewMode, vm.PageCount));
+        Assert.Equal(1, vm.SearchResults.Single().SearchResults.PageNumber);
     }
 
     [Fact]

@@ -17,7 +17,7 @@ public record Call(string Method, string Path, NameValueCollection Query, NameVa
     public JToken Json => JToken.Parse(Text);
 }
 
-public record Reply(int Status, string Body, int DelayMs = 0, string? Location = null);
+public record Reply(int Status, string Body, int DelayMs = 0, string? Location = null, byte[]? Bytes = null);
 
 /// <summary>
 /// HttpListener on 127.0.0.1 that answers "METHOD /path" routes and records every call;
@@ -83,7 +83,7 @@ public sealed class LoopbackServer : IDisposable
             if (reply.DelayMs > 0) await Task.Delay(reply.DelayMs);
             ctx.Response.StatusCode = reply.Status;
             if (reply.Location != null) ctx.Response.RedirectLocation = reply.Location;
-            var bytes = Encoding.UTF8.GetBytes(reply.Body);
+            var bytes = reply.Bytes ?? Encoding.UTF8.GetBytes(reply.Body);
             await ctx.Response.OutputStream.WriteAsync(bytes);
             ctx.Response.Close();
         }

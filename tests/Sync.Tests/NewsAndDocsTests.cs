@@ -3,6 +3,10 @@ using QUANOLIO_RICH.BackgroundServices;
 using QUANOLIO_RICH.BackgroundServices.Tasks;
 using QUANOLIO_RICH.Models.dao;
 using QUANOLIO_RICH.Services;
+using UglyToad.PdfPig.Content;
+using UglyToad.PdfPig.Core;
+using UglyToad.PdfPig.Fonts.Standard14Fonts;
+using UglyToad.PdfPig.Writer;
 using static Sync.Tests.Fixture;
 
 namespace Sync.Tests;
@@ -69,11 +73,13 @@ public class NewsAndDocsTests
     }
 
     [Fact]
-    public async Task Documents_AreDownloadedEncryptedIntoTheTenantsDocsFolder()
+    public async Task Documents_AreDownloadedEncryptedIntoTheTenantsDocsFolderAndIndexed()
     {
         using var f = new Fixture();
-        byte[] pdf = "%PDF-1.4 Vorlage"u8.ToArray();
-        f.Server.On($"GET {WS}/apps/getMedia", _ => new RimHttpClientTests.Reply(200, "%PDF-1.4 Vorlage"));
+        var builder = new PdfDocumentBuilder();
+        builder.AddPage(PageSize.A4).AddText("Vorlage zum Haushalt", 12, new PdfPoint(72, 700), builder.AddStandard14Font(Standard14Font.Helvetica));
+        byte[] pdf = builder.Build();
+        f.Server.On($"GET {WS}/apps/getMedia", _ => new RimHttpClientTests.Reply(200, "", Bytes: pdf));
         using (var db = f.Db())
         {
             db.Medias.Add(new Media { Typ = "D", Doktyp = "V", Id = 1234, Existiert = true, Name = "Vorlage" });
@@ -95,5 +101,6 @@ public class NewsAndDocsTests
         Assert.Equal(pdf, f.Get<IEncryptionService>().ReadFileBytes(file));
         using var check = f.Db();
         Assert.Equal(pdf.Length, check.Medias.Single().Dateigroesse);
+        Assert.Equal("Vorlage zum Haushalt", check.Volltextindizes.Single().Volltext.Trim());
     }
 }
