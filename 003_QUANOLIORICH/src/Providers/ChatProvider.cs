@@ -527,6 +527,8 @@ public class ChatProvider : IChatProvider
         lock (messagelWriteLock)
         {
             int id = NextLocalId("chat.offline.messages.counter");
+            // One reading of the clock, so a fresh message does not read as edited.
+            var now = DateTime.Now;
             var message = new Message
             {
                 Id = id,
@@ -534,8 +536,8 @@ public class ChatProvider : IChatProvider
                 IdParent = idParent,
                 IdKoerperschaft = userSettings.ReadInt("userid", 0),
                 Text = text,
-                Erstellt = DateTime.Now,
-                Geaendert = DateTime.Now
+                Erstellt = now,
+                Geaendert = now
             };
             using var db = dbFactory.CreateDbContext();
             db.Messages.Add(message);

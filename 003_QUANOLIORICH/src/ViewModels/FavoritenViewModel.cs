@@ -187,7 +187,8 @@ public partial class FavoritenViewModel : ObservableObject, IDisposable
 			List<FavoritesItemModel> items = await rimHttpClient.PatchFavoritesItem(typHerkunft, idHerkunft, idCollections);
 			favoritenProvider.UpdateItems(items, typHerkunft, idHerkunft);
 			messenger.Send(new FavoriteChangeMessage(typHerkunft, idHerkunft));
-			LoadItems();
+			// The collections too: their ticks show where the item is filed now.
+			LoadCollections();
 		}
 		catch (Exception ex) when (ex is RimHttpClient.Exceptions.RimException or HttpRequestException)
 		{

@@ -122,6 +122,9 @@ public partial class MainViewModel : ObservableObject, IDisposable
     private void OpenNews() => OpenTab(typeof(NewsUebersichtView), false, "News");
 
     [RelayCommand]
+    private void OpenDownloads() => OpenTab(typeof(NewsUebersichtView), true, "Downloads");
+
+    [RelayCommand]
     private void OpenNeueInformationen() => OpenTab(typeof(NeueInformationenView), null, "NeueInformationen");
 
     [RelayCommand]

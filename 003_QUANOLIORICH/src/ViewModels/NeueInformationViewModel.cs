@@ -17,6 +17,7 @@ namespace QUANOLIO_RICH.ViewModels
         private readonly INewInformationProvider newInformationProvider;
         private readonly IMediaCommands mediaCommands;
         private readonly IMessenger messenger;
+        private readonly Serilog.ILogger logger;
         private readonly NewInformationMediaTermin item;
 
         [ObservableProperty]
@@ -35,12 +36,14 @@ namespace QUANOLIO_RICH.ViewModels
             newInformationProvider = services.GetRequiredService<INewInformationProvider>();
             mediaCommands = services.GetRequiredService<IMediaCommands>();
             messenger = services.GetRequiredService<IMessenger>();
+            logger = services.GetRequiredService<Serilog.ILogger>();
             this.item = item;
             ablage = item.NewInformation.Ablage;
         }
 
         /// <summary>
-        /// Opening the document marks it read (locally and on the server).
+        /// Opening the document marks it read (locally and on the server); offline it stays read
+        /// locally.
         /// </summary>
         [RelayCommand]
         private async Task OpenDocument()
@@ -48,7 +51,15 @@ namespace QUANOLIO_RICH.ViewModels
             mediaCommands.OpenSingleMediaCommand.Execute(item.Media);
             if (!Gelesen)
             {
-                await newInformationProvider.SetNewInformationGelesen(NewInformationItemId);
+                try
+                {
+                    await newInformationProvider.SetNewInformationGelesen(NewInformationItemId);
+                }
+                catch (HttpRequestException e)
+                {
+                    logger.Debug(e, "Fehler beim Setzen des Gelesen-Status einer neuen Information");
+                    messenger.Send(new NeueInformationenChangedMessage());
+                }
             }
         }
 

@@ -27,7 +27,10 @@ public partial class RimViewModel : ObservableObject
 	/// </summary>
 	public string Title { get; }
 
-	public Uri Url => new(credentials.RimUrl.TrimEnd('/') + "/" + endpoint + (endpoint == string.Empty ? string.Empty : "/"));
+	/// <summary>
+	/// A path gets a closing slash; an endpoint with a query (such as "tops?id=1") is left as it is.
+	/// </summary>
+	public Uri Url => new(credentials.RimUrl.TrimEnd('/') + "/" + endpoint + (endpoint == string.Empty || endpoint.Contains('?') ? string.Empty : "/"));
 
 	public RimViewModel() : this(App.ServiceProvider, string.Empty) { }
 
