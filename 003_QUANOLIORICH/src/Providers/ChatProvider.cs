@@ -580,4 +580,17 @@ public class ChatProvider : IChatProvider
             db.SaveChanges();
         }
     }
+
+    public void DeleteChannel(int idChannel)
+    {
+        lock (channelWriteLock)
+        {
+            using var db = dbFactory.CreateDbContext();
+            var channel = db.Channels.Include(c => c.Koerperschaften).Single(c => c.Id == idChannel);
+            channel.Koerperschaften.Clear();
+            db.Messages.RemoveRange(db.Messages.Where(m => m.IdChannel == idChannel));
+            db.Channels.Remove(channel);
+            db.SaveChanges();
+        }
+    }
 }

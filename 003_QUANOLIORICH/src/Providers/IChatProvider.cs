@@ -62,5 +62,9 @@ namespace QUANOLIO_RICH.Providers
         /// Marks a message (and its replies) deleted locally.
         /// </summary>
         void SetMessageDeleted(int idMessage);
+        /// <summary>
+        /// Removes a channel (deleted or left on the server) with its messages.
+        /// </summary>
+        void DeleteChannel(int idChannel);
     }
 }

@@ -11,6 +11,7 @@ using QUANOLIO_RICH.Providers;
 using QUANOLIO_RICH.Services;
 using QUANOLIO_RICH.Windows;
 using RimHttpClient;
+using RimHttpClient.Models.Chat;
 using Serilog;
 using System.Collections.ObjectModel;
 using System.Windows;
@@ -20,7 +21,8 @@ namespace QUANOLIO_RICH.ViewModels
     /// <summary>
     /// Chat of one object (origin type and id): the channel overview, a channel's messages and a
     /// message's replies (the older MessagesViewModel). Online, messages go straight to the server;
-    /// offline (only in the private channel) they are stored locally and queued as tasks.
+    /// offline (only in the private channel) they are stored locally and queued as tasks. Custom
+    /// channels are created, edited, deleted and left online only.
     /// </summary>
     public partial class ChatViewModel : ObservableObject, IDisposable
     {
@@ -28,7 +30,9 @@ namespace QUANOLIO_RICH.ViewModels
         {
             Overview,
             Channel,
-            Responses
+            Responses,
+            ChannelEdit,
+            ChannelCreation
         }
 
         private readonly IServiceProvider services;
@@ -49,15 +53,20 @@ namespace QUANOLIO_RICH.ViewModels
         [
             new ChannelArea(EFontAwesomeIcon.Solid_UsersSlash, ChannelArea.Type.PRIVATE),
             new ChannelArea(EFontAwesomeIcon.Solid_Building, ChannelArea.Type.SYSTEM),
-            new ChannelArea(EFontAwesomeIcon.Solid_Users, ChannelArea.Type.CUSTOM)
+            new ChannelArea(EFontAwesomeIcon.Solid_Users, ChannelArea.Type.CUSTOM, Visibility.Visible)
         ];
 
         public ObservableCollection<UIMessage> Messages { get; } = [];
 
         public ObservableCollection<UIMessage> ChildrenMessages { get; } = [];
 
+        /// <summary>
+        /// The custom system groups to choose a channel's participants from.
+        /// </summary>
+        public ObservableCollection<UIShareEntity> ShareEntities { get; } = [];
+
         [ObservableProperty]
-        [NotifyPropertyChangedFor(nameof(IsOverview), nameof(IsChannel), nameof(IsResponses))]
+        [NotifyPropertyChangedFor(nameof(IsOverview), nameof(IsChannel), nameof(IsResponses), nameof(IsChannelEditing))]
         private DisplayMode mode;
 
         [ObservableProperty]
@@ -71,9 +80,51 @@ namespace QUANOLIO_RICH.ViewModels
         [ObservableProperty]
         private string messageText = string.Empty;
 
+        /// <summary>
+        /// What is being sent to the server, while it is.
+        /// </summary>
+        [ObservableProperty]
+        private string processingText = string.Empty;
+
+        /// <summary>
+        /// The channel being edited; null while a channel is created.
+        /// </summary>
+        private Channel? editChannel;
+
+        private string editedChannelName = string.Empty;
+
         public bool IsOverview => Mode == DisplayMode.Overview;
         public bool IsChannel => Mode == DisplayMode.Channel;
         public bool IsResponses => Mode == DisplayMode.Responses;
+        public bool IsChannelEditing => Mode is DisplayMode.ChannelEdit or DisplayMode.ChannelCreation;
+
+        /// <summary>
+        /// Members of the selected groups; duplicates stay in the list.
+        /// </summary>
+        private List<Koerperschaft> SelectedKoerperschaften => [.. ShareEntities.Where(s => s.Selected).SelectMany(s => s.Systemgroup!.Koerperschaften)];
+
+        /// <summary>
+        /// The typed name; without one, the one selected group's name or the members' surnames, cut
+        /// to 252 characters plus "..." above 255.
+        /// </summary>
+        public string EditedChannelName
+        {
+            get
+            {
+                if (!string.IsNullOrEmpty(editedChannelName))
+                {
+                    return editedChannelName;
+                }
+                UIShareEntity[] selected = [.. ShareEntities.Where(s => s.Selected)];
+                if (selected.Length == 1)
+                {
+                    return selected[0].Systemgroup!.Name;
+                }
+                string text = string.Join(", ", SelectedKoerperschaften.Where(k => !string.IsNullOrEmpty(k.Nachname)).Select(k => k.Nachname));
+                return text.Length > 255 ? text[..252] + "..." : text;
+            }
+            set => SetProperty(ref editedChannelName, value);
+        }
 
         public bool HasNoMessages => Messages.Count == 0;
         public bool HasNoReplies => ChildrenMessages.Count == 0;
@@ -251,6 +302,20 @@ namespace QUANOLIO_RICH.ViewModels
                 Mode = DisplayMode.Channel;
                 return;
             }
+            if (editChannel != null)
+            {
+                // The user's own id is not compared, and no selection leaves the members as they
+                // are (see PatchChannel).
+                int userId = userSettings.ReadInt("userid", 0);
+                HashSet<int> editMemberIds = [.. editChannel.Koerperschaften.Select(k => k.Id).Where(id => id != userId)];
+                HashSet<int> updatedMemberIds = [.. SelectedKoerperschaften.Select(k => k.Id).Where(id => id != userId)];
+                bool changed = editChannel.Name != EditedChannelName || (updatedMemberIds.Count > 0 && !editMemberIds.SetEquals(updatedMemberIds));
+                if (changed && messageBox.ShowMessage(strings.GetString("ChatChannelEditUnsavedChanges"), strings.GetString("Achtung"), MessageButton.OKCancel) == MessageResult.Cancel)
+                {
+                    return;
+                }
+                editChannel = null;
+            }
             SelectedChannel = null;
             MessageText = string.Empty;
             Messages.Clear();
@@ -291,6 +356,7 @@ namespace QUANOLIO_RICH.ViewModels
                 // Id 0 is a placeholder channel: it is created first.
                 if (channel.Id == 0)
                 {
+                    Channel placeholder = channel;
                     if (online)
                     {
                         var channelModel = await rimHttpClient.PostChannel(new { channel.IdHerkunft, channel.TypHerkunft, channel.IdSystemgroup });
@@ -302,6 +368,9 @@ namespace QUANOLIO_RICH.ViewModels
                         channel = chatProvider.CreateLocalChannel(channel.TypHerkunft, channel.IdHerkunft, channel.IdSystemgroup!.Value);
                         richTaskProvider.AddTask(PostChannelTask.CreateRichTask(channel.Id));
                     }
+                    // The header keeps the placeholder's name and group.
+                    channel.Name = placeholder.Name;
+                    channel.Systemgroup = placeholder.Systemgroup;
                     SelectedChannel = new UIChannel(services, channel);
                     messenger.Send(new ChannelUpdateMessage(channel.Id, channel.TypHerkunft, channel.IdHerkunft));
                 }
@@ -384,6 +453,198 @@ namespace QUANOLIO_RICH.ViewModels
                 return;
             }
             messenger.Send(new MessageUpdateMessage(message.Id, message.IdChannel, typHerkunft, idHerkunft));
+        }
+
+        /// <summary>
+        /// Channels are created, changed, deleted and left on the server only.
+        /// </summary>
+        private bool CanChangeChannels()
+        {
+            if (!onlineStatusService.IsOnline)
+            {
+                messageBox.ShowMessage(strings.GetString("ChatErrorGeneralOffline"));
+                return false;
+            }
+            return true;
+        }
+
+        private void FillCustomGroupEntities()
+        {
+            ShareEntities.Clear();
+            foreach (Systemgroup systemgroup in chatProvider.GetCustomSystemGroups())
+            {
+                ShareEntities.Add(new UIShareEntity(systemgroup, SelectionMode.CHECKBOX));
+            }
+        }
+
+        [RelayCommand]
+        private void AddChannel()
+        {
+            if (!CanChangeChannels())
+            {
+                return;
+            }
+            EditedChannelName = string.Empty;
+            FillCustomGroupEntities();
+            Mode = DisplayMode.ChannelCreation;
+        }
+
+        [RelayCommand]
+        private void ChannelEdit(UIChannel channel)
+        {
+            if (!CanChangeChannels())
+            {
+                return;
+            }
+            editChannel = chatProvider.GetChannel(channel.Channel.Id);
+            FillCustomGroupEntities();
+            EditedChannelName = channel.Channel.Name;
+            Mode = DisplayMode.ChannelEdit;
+        }
+
+        [RelayCommand]
+        private void SelectionChanged()
+        {
+            OnPropertyChanged(nameof(EditedChannelName));
+        }
+
+        /// <summary>
+        /// A new channel needs participants and a name, a changed one a name. After a failed or
+        /// unchanged edit no error is shown and the edit stays open.
+        /// </summary>
+        [RelayCommand]
+        private async Task SaveChannel()
+        {
+            if (editChannel == null && SelectedKoerperschaften.Count == 0)
+            {
+                messageBox.ShowMessage(strings.GetString("ChatErrorChooseEntities"));
+                return;
+            }
+            if (string.IsNullOrEmpty(EditedChannelName))
+            {
+                messageBox.ShowMessage(strings.GetString("ChatErrorChooseName"));
+                return;
+            }
+            ChannelModel? channelModel = null;
+            try
+            {
+                if (editChannel != null)
+                {
+                    ProcessingText = strings.GetString("ChatChannelEditProcessing");
+                    channelModel = await PatchChannel(editChannel);
+                }
+                else
+                {
+                    ProcessingText = strings.GetString("ChatChannelCreateProcessing");
+                    channelModel = await rimHttpClient.PostChannel(new { IdHerkunft = idHerkunft, TypHerkunft = typHerkunft, Name = EditedChannelName, Members = SelectedKoerperschaften.Select(k => k.Id).ToList() });
+                }
+                if (channelModel != null)
+                {
+                    chatProvider.CreateOrUpdateChannel(channelModel);
+                }
+            }
+            catch (Exception ex)
+            {
+                logger.Error(ex, "Fehler beim Speichern eines Channels");
+                channelModel = null;
+            }
+            ProcessingText = string.Empty;
+            if (channelModel == null)
+            {
+                if (editChannel == null)
+                {
+                    messageBox.ShowMessage(strings.GetString("ChatErrorSavingChannel"));
+                }
+                return;
+            }
+            if (editChannel != null)
+            {
+                messageBox.ShowMessage(strings.GetString("ChatChannelEditSuccess"));
+                editChannel = null;
+            }
+            else
+            {
+                messenger.Send(new ChannelUpdateMessage(channelModel.Id, channelModel.TypHerkunft, channelModel.IdHerkunft));
+            }
+            OpenChannel(new UIChannel(services, chatProvider.GetChannel(channelModel.Id)));
+        }
+
+        /// <summary>
+        /// Sends only what changed: the name, and the members when the two id sets differ. With
+        /// nothing changed nothing is sent and null is returned.
+        /// </summary>
+        private async Task<ChannelModel?> PatchChannel(Channel channel)
+        {
+            PatchChannelParameter body = new() { Id = channel.Id };
+            List<int> editedMemberIds = [.. channel.Koerperschaften.Select(k => k.Id)];
+            List<int> updatedMemberIds = [.. SelectedKoerperschaften.Select(k => k.Id)];
+            if (editedMemberIds.Except(updatedMemberIds).Any() || updatedMemberIds.Except(editedMemberIds).Any())
+            {
+                body.Members = updatedMemberIds;
+            }
+            if (channel.Name != EditedChannelName)
+            {
+                body.Name = EditedChannelName;
+            }
+            if (body.Name != string.Empty || body.Members.Count > 0)
+            {
+                return await rimHttpClient.PatchChannel(body);
+            }
+            return null;
+        }
+
+        [RelayCommand]
+        private async Task ChannelDelete(UIChannel channel)
+        {
+            if (!CanChangeChannels() || messageBox.ShowMessage(strings.GetString("ChatChannelDeleteDescription"), strings.GetString("Hint"), MessageButton.YesNo) != MessageResult.Yes)
+            {
+                return;
+            }
+            ProcessingText = strings.GetString("ChatChannelDeleteProcessing");
+            bool deleted = false;
+            try
+            {
+                // An answer for another channel counts as a failure.
+                ChannelModel channelModel = await rimHttpClient.DeleteChannel(channel.Channel.Id);
+                if (channelModel?.Id == channel.Channel.Id)
+                {
+                    chatProvider.DeleteChannel(channel.Channel.Id);
+                    ChannelAreas[2].Channels.Remove(channel);
+                    deleted = true;
+                }
+            }
+            catch (Exception ex)
+            {
+                logger.Error(ex, "Fehler beim Löschen eines Channels");
+            }
+            ProcessingText = string.Empty;
+            if (!deleted)
+            {
+                messageBox.ShowMessage(strings.GetString("ChatErrorDeletingChannel"));
+            }
+        }
+
+        /// <summary>
+        /// The local channel goes only once the server has accepted the leave.
+        /// </summary>
+        [RelayCommand]
+        private async Task ChannelLeave(UIChannel channel)
+        {
+            if (!CanChangeChannels() || messageBox.ShowMessage(strings.GetString("ChatChannelLeaveDescription"), strings.GetString("Hint"), MessageButton.YesNo) != MessageResult.Yes)
+            {
+                return;
+            }
+            try
+            {
+                await rimHttpClient.DeleteMember(channel.Channel.Id, userSettings.ReadInt("userid", 0));
+                chatProvider.DeleteChannel(channel.Channel.Id);
+                ChannelAreas[2].Channels.Remove(channel);
+            }
+            catch (Exception ex)
+            {
+                logger.Warning(ex, "Fehler beim Entfernen des Channelmembers");
+                messageBox.ShowMessage(strings.GetString("ChatErrorLeavingChannel"));
+            }
         }
 
         public void Dispose()
