@@ -28,14 +28,6 @@ public sealed class DeletePrivateDataTests : IDisposable
     private readonly SettingsViewModel viewModel;
     private readonly IUserSettingsProvider userSettings;
 
-    private sealed class Online : IOnlineStatusService
-    {
-        public bool ForceOfflineMode => false;
-        public bool IsOnline => true;
-        public void Reset() { }
-        public void EnableForceOfflineMode() { }
-    }
-
     public DeletePrivateDataTests()
     {
         using (var db = database.CreateDbContext())

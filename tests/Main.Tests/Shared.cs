@@ -3,6 +3,7 @@ using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
 using QUANOLIO_RICH.Database;
 using QUANOLIO_RICH.Providers;
+using QUANOLIO_RICH.Services;
 using System.Reflection;
 
 namespace Main.Tests;
@@ -75,6 +76,14 @@ public sealed class Boxes(List<string> shown) : IMessageBoxService
         lock (shown) shown.Add(text);
         return MessageResult.Yes;
     }
+}
+
+public sealed class Online : IOnlineStatusService
+{
+    public bool ForceOfflineMode => false;
+    public bool IsOnline => true;
+    public void Reset() { }
+    public void EnableForceOfflineMode() { }
 }
 
 public sealed class Dispatcher : IDispatcherService

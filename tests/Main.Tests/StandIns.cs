@@ -1,5 +1,5 @@
 // Stand-ins for the WPF members the linked view models name: App as the service locator, the
-// resource assembly and the screen size.
+// resource assembly and the screen size, the window and the screens the main menu opens.
 using System.Reflection;
 
 namespace QUANOLIO_RICH
@@ -22,6 +22,40 @@ namespace System.Windows
         public static double VirtualScreenWidth => 1920;
         public static double VirtualScreenHeight => 1080;
     }
+
+    public class Window;
+}
+
+namespace QUANOLIO_RICH
+{
+    public class TermineFilterDialog
+    {
+        public System.Windows.Window? Owner { get; set; }
+        public bool? ShowDialog() => null;
+    }
+}
+
+namespace QUANOLIO_RICH.Views
+{
+    public class TagesordnungView;
+    public class NewsUebersichtView;
+    public class NeueInformationenView;
+    public class NotizenUebersichtView;
+    public class AktenView;
+    public class FavoritenView;
+    public class RechercheView;
+    public class SettingsView;
+    public class RimView;
+    public class GlobalSettingsView;
+    public class SendLogFilesView;
+    public class AboutView;
+    public class NewsDetailView;
+}
+
+namespace QUANOLIO_RICH.Services
+{
+    // Its file (the tab control behaviour) is WPF; ITabControlService names it.
+    public class SelectedTabChangedEventArgs : EventArgs;
 }
 
 namespace QUANOLIO_RICH.BackgroundServices
