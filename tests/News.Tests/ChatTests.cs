@@ -2,6 +2,7 @@ using Microsoft.EntityFrameworkCore;
 using QUANOLIO_RICH.BackgroundServices.Tasks;
 using QUANOLIO_RICH.Models.dao;
 using QUANOLIO_RICH.Providers;
+using QUANOLIO_RICH.ViewModels;
 using RimHttpClientTests;
 using Xunit;
 
@@ -112,6 +113,51 @@ public class ChatTests
         await RunQueued(env, TaskType.DeleteMessageTask);
         env.Server.Single($"DELETE {Messages}/77");
         Assert.Empty(chat.GetMessages(40).Where(m => m.Id == 77));
+    }
+
+    /// <summary>
+    /// The chat screen of meeting 1: online a custom channel for a group's members is posted and
+    /// listed; offline the first message in the private placeholder queues the channel and the
+    /// message, and the channel keeps its name.
+    /// </summary>
+    [Fact]
+    public async Task ChatScreen_CreatesACustomChannelOnline_AndQueuesAPrivateMessageOffline()
+    {
+        using var env = new TestEnvironment("25.1.0");
+        using (var db = env.Db())
+        {
+            db.Systemgroups.AddRange(new Systemgroup { Id = 2, TypHerkunft = 102, Name = "Privat" },
+                                     new Systemgroup { Id = 3, TypHerkunft = 1, Name = "Bauausschuss", Koerperschaften = [new Koerperschaft { Id = 7, Nachname = "Meier" }] });
+            db.Termine.Add(new Termin { Id = 1, GesamteUebersicht = "Rat" });
+            db.SaveChanges();
+        }
+        env.Server.On("POST /webservice/chat/channels", new { id = 41, name = "Bauausschuss", typHerkunft = 100, idHerkunft = 1, idBesitzer = 5, members = new[] { 7 }, erstelltAm = DateTime.Now });
+        var vm = new ChatViewModel(env.Services, 100, 1);
+
+        vm.AddChannelCommand.Execute(null);
+        vm.ShareEntities.Single().Selected = true;
+        vm.SelectionChangedCommand.Execute(null);
+        await vm.SaveChannelCommand.ExecuteAsync(null);
+
+        var body = env.Server.Single("POST /webservice/chat/channels").Json;
+        Assert.Equal("Bauausschuss", (string)body["Name"]!);
+        Assert.Equal([7], body["Members"]!.Select(m => (int)m));
+        Assert.Equal("Bauausschuss", vm.ChannelName);
+        vm.BackCommand.Execute(null);
+        Assert.Equal(41, vm.ChannelAreas[2].Channels.Single().Channel.Id);
+
+        env.Online.IsOnline = false;
+        vm.OpenChannelCommand.Execute(vm.ChannelAreas[0].Channels.Single());
+        vm.MessageText = "Notiz";
+        await vm.SendCommand.ExecuteAsync(null);
+
+        var tasks = env.Get<ZendeNoTaskProvider>();
+        Assert.True(tasks.HasRichTasks(TaskType.PostChannelTask));
+        Assert.True(tasks.HasRichTasks(TaskType.PostMessageTask));
+        Assert.Equal("ChatChannelPrivate", vm.ChannelName);
+        Assert.Equal("Notiz", vm.Messages.Single().MessageText);
+        Assert.Empty(vm.Messages.Single().EditedDeletedText);
+        Assert.Empty(env.Shown);
     }
 
     [Fact]

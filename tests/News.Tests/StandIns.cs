@@ -16,10 +16,43 @@ namespace QUANOLIO_RICH.Views
     public class TagesordnungView { }
 }
 
-namespace FontAwesome6
+namespace System.Windows
 {
-    // IDocumentsProvider imports this namespace (the WPF icon stand-in) without using it.
-    internal static class NamespacePlaceholder { }
+    // Named by the chat's view models: the area's add button, the edit dialog's owner.
+    public enum Visibility { Visible, Hidden, Collapsed }
+
+    public class Window;
+
+    public class Application
+    {
+        public static Application Current { get; } = new();
+        public Window? MainWindow { get; set; }
+    }
+}
+
+namespace System.Windows.Data
+{
+    /// <summary>The sorted view of a chat area's channels; only built here.</summary>
+    public class CollectionViewSource
+    {
+        public object? Source { get; set; }
+        public List<System.ComponentModel.SortDescription> SortDescriptions { get; } = [];
+    }
+}
+
+namespace System.ComponentModel
+{
+    public record struct SortDescription(string PropertyName, ListSortDirection Direction);
+}
+
+namespace QUANOLIO_RICH.Windows
+{
+    /// <summary>The message edit dialog (WPF); the chat test does not edit.</summary>
+    public class EditMessageDialog(QUANOLIO_RICH.Models.dao.Message message)
+    {
+        public System.Windows.Window? Owner { get; set; }
+        public RimHttpClient.Models.Chat.MessageModel? DisplayDialog() => throw new NotSupportedException();
+    }
 }
 
 namespace DevExpress.Pdf

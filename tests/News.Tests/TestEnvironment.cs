@@ -5,6 +5,7 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using QUANOLIO_RICH.Database;
 using QUANOLIO_RICH.Providers;
+using QUANOLIO_RICH.Services;
 using RimHttpClient;
 using RimHttpClientTests;
 using Serilog;
@@ -21,6 +22,9 @@ public sealed class TestEnvironment : IDisposable
     private readonly string dir = Directory.CreateTempSubdirectory("richnews").FullName;
     public LoopbackServer Server { get; } = new();
     public ServiceProvider Services { get; }
+    public Connection Online { get; } = new();
+    /// <summary>Texts of the message boxes shown; each is answered with Yes.</summary>
+    public List<string> Shown { get; } = [];
 
     public TestEnvironment(string rimversion)
     {
@@ -32,6 +36,8 @@ public sealed class TestEnvironment : IDisposable
         services.AddSingleton<IMessenger>(new WeakReferenceMessenger());
         services.AddSingleton<IStringsProvider, KeyStrings>();
         services.AddSingleton<IDispatcherService, InlineDispatcher>();
+        services.AddSingleton<IOnlineStatusService>(Online);
+        services.AddSingleton<IMessageBoxService>(new Boxes(Shown));
         services.AddSingleton<ZendeNoSettingsProvider, NoSettings>();
         services.AddTransient<IUserSettingsProvider, UserSettingsProvider>();
         services.AddTransient<ZendeNoTaskProvider, RichTaskProvider>();
@@ -77,6 +83,24 @@ public sealed class TestEnvironment : IDisposable
         public string GetRimString(string key) => key;
         public string GetRimString(string key, Dictionary<string, string> properties) => key;
         public bool GetRimBool(string key) => false;
+    }
+
+    /// <summary>Online until the test says otherwise.</summary>
+    public sealed class Connection : IOnlineStatusService
+    {
+        public bool IsOnline { get; set; } = true;
+        public bool ForceOfflineMode => false;
+        public void Reset() { }
+        public void EnableForceOfflineMode() { }
+    }
+
+    private sealed class Boxes(List<string> shown) : IMessageBoxService
+    {
+        public MessageResult Show(string text, string caption, MessageButton button, MessageIcon icon, MessageResult defaultResult)
+        {
+            shown.Add(text);
+            return MessageResult.Yes;
+        }
     }
 
     private sealed class InlineDispatcher : IDispatcherService
