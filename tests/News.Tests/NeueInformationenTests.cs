@@ -1,5 +1,7 @@
 using CommunityToolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Messaging;
 using QUANOLIO_RICH.Commands;
+using QUANOLIO_RICH.Messages;
 using QUANOLIO_RICH.Models.dao;
 using QUANOLIO_RICH.Providers;
 using QUANOLIO_RICH.ViewModels;
@@ -85,6 +87,24 @@ public class NeueInformationenTests
         using var db = env.Db();
         Assert.True(db.NewInformationItems.Single(n => n.Id == 103).Gelesen);
         Assert.Equal("1", (string)env.Server.Single(SetRoute).Json["newItems"]![0]!["gelesen"]!);
+    }
+
+    [Fact]
+    public async Task OpeningADocumentOffline_MarksItReadHere_AndRefreshesTheLists()
+    {
+        using var env = Seeded();
+        var vm = new NeueInformationenViewModel(new WithMediaCommands(env.Services, new OpenedMedia()));
+        await vm.LoadNewInformationsCommand.ExecuteAsync(null);
+        vm.Dispose();
+        bool changed = false;
+        env.Get<IMessenger>().Register<NeueInformationenChangedMessage>(this, (r, m) => changed = true);
+        env.Server.Dispose();
+
+        await vm.Einladungen[0].OpenDocumentCommand.ExecuteAsync(null);
+
+        using var db = env.Db();
+        Assert.True(db.NewInformationItems.Single(n => n.Id == 103).Gelesen);
+        Assert.True(changed);
     }
 
     /// <summary>The program's MediaCommands opens tabs (WPF); here it records what was opened.</summary>
