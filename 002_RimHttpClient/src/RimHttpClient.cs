@@ -47,7 +47,7 @@ namespace RimHttpClient
         private readonly ICredentialsService credentials;
         private readonly IAzureConnector? azure;
         private readonly int timeoutSeconds;
-        private DateTime lastRequestTime;
+        private static DateTime lastRequestTime;
 
         public RimHttpClient(ICredentialsService credentials, int timeout, string userAgent, IAzureConnector? azure)
             : base(new HttpClientHandler { Proxy = credentials.Proxy ?? DefaultProxy, UseProxy = true, AllowAutoRedirect = false })

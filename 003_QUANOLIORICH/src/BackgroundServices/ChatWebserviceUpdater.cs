@@ -113,12 +113,14 @@ namespace QUANOLIO_RICH.BackgroundServices
                     return;
                 }
 
-                // System groups first, because channels refer to them.
-                richTaskProvider.AddTask(DownloadSystemgroupsTask.CreateRichTask());
-                foreach (TaskBase task in richTaskProvider.GetTasks(TaskType.DownloadSystemgroupsTask))
+                // System groups first, because channels refer to them. The data worker runs the
+                // queued task; while it is still open this pass is skipped, so a later pass finds
+                // them stored.
+                if (richTaskProvider.HasRichTasks(TaskType.DownloadSystemgroupsTask))
                 {
-                    await task.Run(cancellationToken);
+                    return;
                 }
+                richTaskProvider.AddTask(DownloadSystemgroupsTask.CreateRichTask());
 
                 var channelResponse = await rimHttpClient.GetChannels(userSettings.ReadDateTime("LastUpdateChannels", TaskBase.DEFAULT_START_DATE), true);
                 var webChannels = await channelResponse.GetCompleteData(rimHttpClient);

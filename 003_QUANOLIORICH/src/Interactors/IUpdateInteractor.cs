@@ -10,7 +10,7 @@ namespace QUANOLIO_RICH.Interactors
     public interface IUpdateInteractor
     {
         Task UpdateData(GetServerInformationModel serverInformation);
-        void SynchronizeRICHSettings(GetServerInformationModel serverInformation, Dictionary<string, string> properties);
+        void SynchronizeRICHSettings(GetServerInformationModel serverInformation, Dictionary<string, string>? properties);
         void SynchronizeUserInformation(GetUserInformationModel userInformation);
     }
 }

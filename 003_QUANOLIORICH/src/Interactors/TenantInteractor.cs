@@ -145,6 +145,8 @@ namespace QUANOLIO_RICH.Interactors
 
             try
             {
+                // Pooled connections would keep the tenant's database open, with its key.
+                Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
                 filesystem.Directory.Delete(dataPathService.TenantPath(id), recursive: true);
                 // Matches log file paths holding a backslash, "tenant_", one or more zeros and
                 // then the id, e.g. "\tenant_0007" for id 7.

@@ -477,7 +477,7 @@ public class UpdateInteractor : IUpdateInteractor
         }
     }
 
-    public void SynchronizeRICHSettings(GetServerInformationModel serverInformation, Dictionary<string, string> properties)
+    public void SynchronizeRICHSettings(GetServerInformationModel serverInformation, Dictionary<string, string>? properties)
     {
         if (userSettings.ReadString("LockedUser") == string.Empty)
         {
@@ -508,6 +508,12 @@ public class UpdateInteractor : IUpdateInteractor
             userSettings.Write("lizenzname", serverInformation.Lizenzname);
         }
 
+        userSettings.Write("showvideoconferencelink", serverInformation.ShowVideoconferenceLink ?? (serverInformation.Properties?.SingleOrDefault(k => k.Key == "showvideoconferencelink").Value == "true"));
+        // Without properties from the server the stored ones stay as they are.
+        if (properties == null)
+        {
+            return;
+        }
         string[] rimPropertyNames = properties.Select(p => p.Key).ToArray();
         using RichDbContextBase db = dbFactory.CreateDbContext();
         db.RimProperties.RemoveRange(db.RimProperties.Where(p => !rimPropertyNames.Contains(p.Key)));
@@ -520,8 +526,6 @@ public class UpdateInteractor : IUpdateInteractor
 
         db.RimProperties.AddRange(properties.Where(p => !existingPropertyNames.Contains(p.Key)).Select(p => new RimProperty(p.Key, p.Value)));
         db.SaveChanges();
-
-        userSettings.Write("showvideoconferencelink", serverInformation.ShowVideoconferenceLink ?? (serverInformation.Properties?.SingleOrDefault(k => k.Key == "showvideoconferencelink").Value == "true"));
     }
 
     public void SynchronizeUserInformation(GetUserInformationModel userInformation)

@@ -97,8 +97,7 @@ namespace QUANOLIO_RICH.Providers
         public void RemoveDoneTasks()
         {
             using var context = dbFactory.CreateDbContext();
-            context.RichTasks.RemoveRange(context.RichTasks.Where(r => r.Done));
-            context.SaveChanges();
+            context.RichTasks.Where(r => r.Done).ExecuteDelete();
         }
 
         /// <summary>

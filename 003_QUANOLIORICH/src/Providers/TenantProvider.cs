@@ -206,6 +206,8 @@ namespace QUANOLIO_RICH.Providers
             {
                 try
                 {
+                    // Pooled connections would keep the old database open, with its key.
+                    Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
                     filesystem.Directory.Delete(dataPathService.TenantPath(id), recursive: true);
                     break;
                 }

@@ -10,7 +10,7 @@ namespace QUANOLIO_RICH.Services
         public string AppConfigPath => Path.Combine(AppDataPath, "config");
         public string AppTenantsPath => Path.Combine(AppDataPath, "tenants");
         public string AppLogsPath => Path.Combine(AppDataPath, "log");
-        public string TenantPath(int tenantId) => Path.Combine(AppTenantsPath, tenantId.ToString());
+        public string TenantPath(int tenantId) => Path.Combine(AppTenantsPath, tenantId.ToString("d3"));
         public string TenantDataPath(int tenantId) => Path.Combine(TenantPath(tenantId), "data");
         public string TenantDocsPath(int tenantId) => Path.Combine(TenantPath(tenantId), "docs");
     }

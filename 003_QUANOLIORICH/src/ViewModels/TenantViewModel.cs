@@ -312,6 +312,7 @@ public partial class TenantViewModel : ObservableObject, ISupportParameter
                     try
                     {
                         // A tenant folder without a key is removed again.
+                        Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
                         filesystem.Directory.Delete(dataPathService.TenantPath(id), recursive: true);
                     }
                     catch (Exception ex)
@@ -373,7 +374,7 @@ public partial class TenantViewModel : ObservableObject, ISupportParameter
             try
             {
                 // The server version is kept from the start, as the password reset link needs it.
-                var model = tenant ?? new TenantModel { Id = id, Login = Username, Url = verified.Url, Info = new() { ["rimVersion"] = verified.Serverinformation.RimVersion } };
+                var model = tenant ?? new TenantModel { Id = id, Login = Username, Url = verified.Url, Info = new() { ["rimVersion"] = verified.Serverinformation.RimVersion }, TermineAb = verified.Serverinformation.TermineAb ?? DateTime.Now.AddMonths(-6) };
                 model.Name = Name;
                 model.Selected = true;
                 model.Settings = [settings];

@@ -46,7 +46,7 @@ public partial class UpdateViewModel : ObservableObject, ISupportParameter
         try
         {
             // The properties are null when the server could not give them.
-            updateInteractor.SynchronizeRICHSettings(serverInformation, properties ?? []);
+            updateInteractor.SynchronizeRICHSettings(serverInformation, properties);
             updateInteractor.SynchronizeUserInformation(userInformation);
             await updateInteractor.UpdateData(serverInformation);
         }

@@ -118,7 +118,7 @@ namespace QUANOLIO_RICH.BackgroundServices.Tasks
                                 Top? top = termin.Tops.SingleOrDefault(t => t.Iditsitzung == item.Id);
                                 if (top != null)
                                 {
-                                    top.Update(item, order);
+                                    top.Update(item, order++);
 
                                     if (item.Anlage != null && top.Anlage == null)
                                     {
@@ -155,7 +155,7 @@ namespace QUANOLIO_RICH.BackgroundServices.Tasks
                                     continue;
                                 }
 
-                                top = Top.CreateTopFromModel(item, order);
+                                top = Top.CreateTopFromModel(item, order++);
                                 if (item.Anlage != null)
                                 {
                                     top.Anlage = Media.CreateMediaFromModel(item.Anlage);
