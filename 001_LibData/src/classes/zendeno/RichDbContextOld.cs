@@ -42,8 +42,9 @@ namespace LibData.classes.zendeno
         {
             // Migrate runs the older app's migrations (they name RichDbContext), so a file of an
             // older version gets the last old schema first. That schema is not compared with
-            // this model.
-            builder.UseSqlite("Filename=" + DbPath)
+            // this model. The import reads navigations it does not include, so they load lazily.
+            builder.UseLazyLoadingProxies(o => o.IgnoreNonVirtualNavigations())
+                .UseSqlite("Filename=" + DbPath)
                 .ReplaceService<IMigrationsAssembly, OldMigrationsAssembly>()
                 .ConfigureWarnings(w => w.Ignore(RelationalEventId.PendingModelChangesWarning));
         }
