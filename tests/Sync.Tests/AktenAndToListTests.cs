@@ -77,6 +77,7 @@ public class AktenAndToListTests
         {
             var tops = db.Tops.Include(t => t.Relations).Include(t => t.Anlage).OrderBy(t => t.Iditsitzung).ToList();
             Assert.Equal(["Haushalt", "Antrag"], tops.Select(t => t.Bezeichnung));
+            Assert.Equal([0, 1], tops.Select(t => t.Sortierung));
             Assert.Equal(7, tops[0].Relations.Single().IdHerkunft);
             Assert.Equal(900, tops[1].Anlage!.Id);
         }

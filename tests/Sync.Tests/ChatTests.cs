@@ -1,6 +1,9 @@
 using Microsoft.EntityFrameworkCore;
 using CommunityToolkit.Mvvm.Messaging;
+using Newtonsoft.Json;
+using RimHttpClientTests;
 using QUANOLIO_RICH.BackgroundServices;
+using QUANOLIO_RICH.BackgroundServices.Tasks;
 using QUANOLIO_RICH.Messages;
 using QUANOLIO_RICH.Models.dao;
 using static Sync.Tests.Fixture;
@@ -42,6 +45,8 @@ public class ChatTests
         Assert.Empty(f.Server.Calls);
 
         f.Settings.Write("Chat", true);
+        f.Tasks.AddTask(DownloadSystemgroupsTask.CreateRichTask());
+        await f.RunQueued(TaskType.DownloadSystemgroupsTask);
         await updater.Run(CancellationToken.None);
 
         Assert.True(f.Log.Errors().Length == 0, string.Join("\n", f.Log.Errors()));
@@ -59,11 +64,48 @@ public class ChatTests
         Assert.Equal(new DateTime(2024, 7, 1, 10, 0, 1), f.Settings.ReadDateTime("LastUpdateMessages"));
 
         // The next run asks from the stored server times; a stop message ends the loop.
+        await f.RunQueued(TaskType.DownloadSystemgroupsTask);
         updater.Start();
         await Until(() => f.Server.Calls.Count(c => c.Path == $"{WS}/chat/messages") == 2);
         Assert.StartsWith("2024-07-01", f.Server.Calls.Last(c => c.Path == $"{WS}/chat/channels").Query["dateFrom"]);
         f.Get<IMessenger>().Send(new StopWebserviceUpdaterMessage(typeof(ChatWebserviceUpdater)));
         await updater.Stop();
         updater.Dispose();
+    }
+
+    [Fact]
+    public async Task ChatUpdaterAndDataWorker_LeaveNoFailedTask()
+    {
+        using var f = new Fixture();
+        int GroupCalls() => f.Server.Calls.Count(c => c.Path == $"{WS}/chat/systemgroups");
+        using var answer = new ManualResetEventSlim();
+        // The groups come once the updater's pass is over, or once a second caller asks for them too.
+        f.Server.On($"GET {WS}/chat/systemgroups", _ =>
+            {
+                SpinWait.SpinUntil(() => answer.IsSet || GroupCalls() > 1, 20_000);
+                return new Reply(200, JsonConvert.SerializeObject(Page([new { id = 3, name = "Allgemein", members = Array.Empty<int>() }], "2024-07-01T09:59:00")));
+            })
+            .On($"GET {WS}/chat/channels", Page([new { id = 20, name = "TOP 1", idSystemgroup = 3, members = Array.Empty<int>() }], "2024-07-01T10:00:00"))
+            .On($"GET {WS}/chat/messages", Page([], "2024-07-01T10:00:01"))
+            .On($"GET {WS}/apps/keepAlive", new { success = true })
+            .On($"GET {WS}/apps/getServerInformation", new { rimversion = "25.1.0" });
+        f.Settings.Write("Chat", true);
+        // Queued by the update at login.
+        f.Tasks.AddTask(DownloadSystemgroupsTask.CreateRichTask());
+        using var updater = new ChatWebserviceUpdater(f.Services);
+        using var worker = new DataServiceWorker(f.Services);
+
+        worker.Start();
+        await Until(() => GroupCalls() == 1);
+        await updater.Run(CancellationToken.None);
+        answer.Set();
+        await Until(() => !f.Tasks.HasRichTasks(TaskType.DownloadSystemgroupsTask));
+        await updater.Run(CancellationToken.None);
+        await worker.Stop();
+
+        Assert.True(f.Log.Errors().Length == 0, string.Join("\n", f.Log.Errors()));
+        using var db = f.Db();
+        Assert.Equal(3, db.Channels.Single().IdSystemgroup);
+        Assert.DoesNotContain(db.RichTasks, t => t.Attempts > 0);
     }
 }
