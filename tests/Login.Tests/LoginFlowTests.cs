@@ -134,6 +134,22 @@ public sealed class LoginFlowTests : IDisposable
     }
 
     [Fact]
+    public async Task DeleteTenant_RemovesItsFolderAndOnlyItsOwnLogFiles()
+    {
+        ServerKnowsUser();
+        await SaveNewTenant("geheim");
+        var paths = Get<IDataPathService>();
+        Directory.CreateDirectory(paths.AppLogsPath);
+        foreach (var log in new[] { "tenant_001_20261213.log", "tenant_010_20261213.log" })
+            File.WriteAllText(Path.Combine(paths.AppLogsPath, log), "");
+
+        Get<ITenantInteractor>().DeleteTenant(1);
+
+        Assert.False(Directory.Exists(paths.TenantPath(1)));
+        Assert.Equal(["tenant_010_20261213.log"], Directory.GetFiles(paths.AppLogsPath).Select(Path.GetFileName));
+    }
+
+    [Fact]
     public async Task WrongPassword_ShowsTheServerReasonAndCreatesNothing()
     {
         ServerKnowsUser();

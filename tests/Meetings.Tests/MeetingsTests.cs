@@ -118,8 +118,13 @@ public sealed class MeetingsTests : IDisposable
         return builder.Build();
     }
 
-    private void StoreFiles(byte[] pdf) =>
-        files.Handler = (m, a) => m.Name switch { "DocumentExists" => true, "ReadDocument" => new MemoryStream(pdf), _ => null };
+    /// <summary>Every file is there: PDFs hold the given bytes, other files a spreadsheet's zip header.</summary>
+    private void StoreFiles(byte[] pdf) => files.Handler = (m, a) => m.Name switch
+    {
+        "DocumentExists" => true,
+        "ReadDocument" => new MemoryStream(((Media)a![0]!).Dateiname.EndsWith(".pdf") ? pdf : "PK\u0003\u0004"u8.ToArray()),
+        _ => null
+    };
 
     private static Media Doc(int id, string name, long sort = 0, string doktyp = "") =>
         new() { Id = id, Name = name, Typ = "D", Doktyp = doktyp, Sortierung = sort, Dateiname = name + ".pdf", Existiert = true };
@@ -314,7 +319,7 @@ public sealed class MeetingsTests : IDisposable
         Assert.Empty(single.Bookmarks);
 
         using var invitation = new DokumentViewModel(services, (Media)tabs[1].Parameter!);
-        Assert.Equal($"Media composed=TO {agenda.Dokumente[0].MediaId}", tabs[1].Tag);
+        Assert.Equal($"Media composed=TO {agenda.Dokumente[0].MediaId} Einladung", tabs[1].Tag);
         Assert.Equal("Einladung", invitation.CurrentMedia!.Name);
         Assert.Equal(["Documents", "Tagesordnungspunkte"], invitation.Bookmarks.Select(b => b.Title));
         Assert.Equal(["Vorlage 12/2026"], invitation.Bookmarks[1].Children.Single(b => b.Title == "2 Haushalt").Children.Select(b => b.Title));
@@ -325,7 +330,7 @@ public sealed class MeetingsTests : IDisposable
     }
 
     [Fact]
-    public void AProtectedDocumentOpensOnlyWithItsPasswordWhichTheSearchThenUses()
+    public void AProtectedDocumentOpensOnlyWithItsPasswordEvenOneGivenBeforeTheDownloadWhichTheSearchThenUses()
     {
         using (var db = Open())
         {
@@ -336,11 +341,15 @@ public sealed class MeetingsTests : IDisposable
         protectedPdf.SecuritySettings.UserPassword = "geheim";
         var stored = new MemoryStream();
         protectedPdf.Save(stored);
+        var media = services.GetRequiredService<IMediaProvider>().GetMedia(95, "D");
+        // Before the download the password cannot be checked; once the file is there it is refused.
+        using (var early = new DokumentViewModel(services, media))
+        {
+            early.Password = "falsch";
+            early.SubmitPasswordCommand.Execute(null);
+        }
         StoreFiles(stored.ToArray());
-        using var vm = new DokumentViewModel(services, services.GetRequiredService<IMediaProvider>().GetMedia(95, "D"));
-
-        vm.Password = "falsch";
-        vm.SubmitPasswordCommand.Execute(null);
+        using var vm = new DokumentViewModel(services, media);
         Assert.Equal(DokumentViewMode.Passwort, vm.ViewMode);
         Assert.Equal("PasswordIncorrectLong", messageBox.Calls.Single().Args![0]);
 
@@ -355,14 +364,19 @@ public sealed class MeetingsTests : IDisposable
     [Fact]
     public void AProceedingShowsItsBeratungsfolgeWithTheResolution()
     {
+        SeedMeeting();
+        StoreFiles(Pdf("Haushalt 2026"));
         using (var db = Open())
         {
             var beschluss = Doc(81, "Beschluss", 0, "B");
             beschluss.Anlagen = [Doc(82, "Abstimmungsliste")];
+            var vorlage = Doc(80, "Vorlage 12/2026", 0, "T");
+            vorlage.Anlagen = [new Media { Id = 83, Typ = "D", Name = "Kostenplan", Dateiname = "Kostenplan.xlsx", Existiert = true }];
+            db.Tops.Single(t => t.Idtop == 42).GuidVorgang = "v42";
             db.Vorgaenge.Add(new Vorgang
             {
-                Idtop = 42, Betreff = "Haushalt 2026", Federfuehrung = "Kämmerei",
-                Vorlage = Doc(80, "Vorlage 12/2026", 0, "T"),
+                Guid = "v42", Idtop = 42, Betreff = "Haushalt 2026", Federfuehrung = "Kämmerei",
+                Vorlage = vorlage,
                 Beratungsfolge =
                 [
                     new Beratung { Idtermin = 8, Termin = new DateTime(2026, 4, 1), Gremium = "Rat", Abstimmung = "einstimmig", Beschluss = beschluss },
@@ -382,7 +396,20 @@ public sealed class MeetingsTests : IDisposable
         vm.OpenBeschlussCommand.Execute(vm.Beratungsfolge[1]);
         vm.OpenAllCommand.Execute(null);
         Assert.Equal(["Beschluss", "Abstimmungsliste"], opened.Composed[0].Anlagen.Select(m => m.Name));
-        Assert.Equal(["Vorlage 12/2026", "Beschluss", "Abstimmungsliste"], opened.Composed[1].Anlagen.Select(m => m.Name));
+        Assert.Equal(["Vorlage 12/2026", "Kostenplan", "Beschluss", "Abstimmungsliste"], opened.Composed[1].Anlagen.Select(m => m.Name));
+
+        // The agenda item shows the proceeding within its meeting; "open all" is another tab.
+        using var agenda = new TagesordnungViewModel(services, 7);
+        agenda.Tops[1].OpenDocumentCommand.Execute(null);
+        var commands = new MediaCommands(services);
+        commands.OpenComposedMediaCommand.Execute(opened.Composed[2]);
+        commands.OpenComposedMediaCommand.Execute(opened.Composed[1]);
+        Assert.NotEqual(tabs[0].Tag, tabs[1].Tag);
+        // The spreadsheet is no PDF: the tab shows the Vorlage and hands the spreadsheet on to be opened or saved.
+        using var item = new DokumentViewModel(services, (Media)tabs[0].Parameter!);
+        Assert.Equal(["Vorlage 12/2026", "Kostenplan"], item.Bookmarks.Select(b => b.Title));
+        item.OpenBookmarkCommand.Execute(item.Bookmarks[1]);
+        Assert.Equal(("Vorlage 12/2026", "Kostenplan"), (item.CurrentMedia!.Name, opened.Single.Single().Name));
     }
 
     [Fact]

@@ -51,7 +51,7 @@ namespace QUANOLIO_RICH.Commands
         [RelayCommand]
         private void OpenComposedMedia(Media media)
         {
-            messenger.Send(new OpenNewTabMessage(new TabInfo(typeof(DokumentView), media, $"Media composed={media.Betreff}")));
+            messenger.Send(new OpenNewTabMessage(new TabInfo(typeof(DokumentView), media, $"Media composed={media.Betreff} {media.Name}")));
         }
 
         private void OpenOrSaveFile(Media media)

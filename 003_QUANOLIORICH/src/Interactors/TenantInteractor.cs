@@ -148,10 +148,9 @@ namespace QUANOLIO_RICH.Interactors
                 // Pooled connections would keep the tenant's database open, with its key.
                 Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
                 filesystem.Directory.Delete(dataPathService.TenantPath(id), recursive: true);
-                // Matches log file paths holding a backslash, "tenant_", one or more zeros and
-                // then the id, e.g. "\tenant_0007" for id 7.
-                filesystem.Directory.EnumerateFiles(dataPathService.AppLogsPath)
-                    .Where(f => Regex.IsMatch(f, $"\\\\tenant_0+{id}"))
+                // The tenant's log files start with "tenant_", the id in three digits and "_",
+                // e.g. "tenant_007_20260101.log" for id 7.
+                filesystem.Directory.EnumerateFiles(dataPathService.AppLogsPath, $"tenant_{id:d3}_*")
                     .ForEach(f => filesystem.File.Delete(f));
             }
             catch (Exception e)

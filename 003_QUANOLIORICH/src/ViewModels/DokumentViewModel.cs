@@ -8,6 +8,7 @@ using DevExpress.Xpf.DocumentViewer;
 using Microsoft.Extensions.DependencyInjection;
 using QUANOLIO_RICH.BackgroundServices.Tasks;
 using QUANOLIO_RICH.Cache;
+using QUANOLIO_RICH.Commands;
 using QUANOLIO_RICH.Messages;
 using QUANOLIO_RICH.Models.dao;
 using QUANOLIO_RICH.Providers;
@@ -33,6 +34,7 @@ public partial class DokumentViewModel : ObservableObject, IDisposable
     private readonly IMessageBoxService messageBoxService;
     private readonly ZendeNoSettingsProvider richSettings;
     private readonly ZendeNoTaskProvider taskProvider;
+    private readonly IMediaCommands mediaCommands;
     private readonly Dictionary<PdfBookmarkProxy, Media> bookmarkMedias = [];
 
     public Media? Media { get; }
@@ -62,14 +64,14 @@ public partial class DokumentViewModel : ObservableObject, IDisposable
     {
         Media = media;
         // Only an assembled document (a bookmark built by the composers) has no file of its own: its
-        // tree of attachments becomes the bookmarks and its first document is shown. A stored
+        // tree of attachments becomes the bookmarks and its first PDF is shown. A stored
         // document is shown as itself; its attachments are not loaded.
         if (media.Typ == "B")
         {
             foreach (PdfBookmarkProxy bookmark in CreateBookmarks(media.Anlagen))
                 Bookmarks.Add(bookmark);
         }
-        ShowMedia(bookmarkMedias.Values.FirstOrDefault() ?? media);
+        ShowMedia(bookmarkMedias.Values.FirstOrDefault(IsPdf) ?? media);
 
         if (searchTerms is { Count: > 0 })
         {
@@ -94,7 +96,14 @@ public partial class DokumentViewModel : ObservableObject, IDisposable
         messageBoxService = services.GetRequiredService<IMessageBoxService>();
         richSettings = services.GetRequiredService<ZendeNoSettingsProvider>();
         taskProvider = services.GetRequiredService<ZendeNoTaskProvider>();
+        mediaCommands = services.GetRequiredService<IMediaCommands>();
+        ZoomMode = richSettings.GetValue(RichSettingKey.DocumentInitialZoom) switch { "fitwidth" => ZoomMode.FitToWidth, "100" => ZoomMode.ActualSize, _ => ZoomMode.FitToVisible };
     }
+
+    /// <summary>
+    /// Only PDFs are shown in the tab; other files are opened as MediaCommands opens them.
+    /// </summary>
+    private static bool IsPdf(Media media) => media.Dateiname.EndsWith(".pdf", StringComparison.OrdinalIgnoreCase);
 
     /// <summary>
     /// A document becomes a bookmark; an assembled node becomes a bookmark holding its children,
@@ -133,12 +142,23 @@ public partial class DokumentViewModel : ObservableObject, IDisposable
             return;
         }
         Password = media.PdfPasswordProtection ? passwordCache.GetPassword(media.MediaId) : string.Empty;
+        try
+        {
+            using (PdfDocumentProcessor? processor = ReadDocument(Password))
+                PageCount = processor?.PageCount ?? 0;
+        }
+        catch (PdfIncorrectPasswordException)
+        {
+            // The password is checked once the file is there; a wrong one is dropped and asked again.
+            passwordCache.SetPassword(media.MediaId, string.Empty);
+            messageBoxService.ShowMessage(strings.GetString("PasswordIncorrectLong"), strings.GetString("Error"));
+            ViewMode = DokumentViewMode.Passwort;
+            DocumentSource = null;
+            return;
+        }
         ViewMode = DokumentViewMode.Dokument;
-        ZoomMode = richSettings.GetValue(RichSettingKey.DocumentInitialZoom) switch { "fitwidth" => ZoomMode.FitToWidth, "100" => ZoomMode.ActualSize, _ => ZoomMode.FitToVisible };
         // A document not downloaded yet shows an empty viewer.
         DocumentSource = documentsProvider.DocumentExists(media) ? documentsProvider.ReadDocument(media) : null;
-        using (PdfDocumentProcessor? processor = ReadDocument(Password))
-            PageCount = processor?.PageCount ?? 0;
         LoadAnnotations();
         UpdateBookmarkSelection();
     }
@@ -182,7 +202,9 @@ public partial class DokumentViewModel : ObservableObject, IDisposable
     [RelayCommand]
     private void OpenBookmark(PdfBookmarkProxy bookmark)
     {
-        if (bookmarkMedias.TryGetValue(bookmark, out var media))
+        if (bookmarkMedias.TryGetValue(bookmark, out var media) && !IsPdf(media))
+            mediaCommands.OpenSingleMediaCommand.Execute(media);
+        else if (media is not null)
             ShowMedia(media);
         else if (bookmark.Page is int page)
             CurrentPageNumber = page;
@@ -193,15 +215,6 @@ public partial class DokumentViewModel : ObservableObject, IDisposable
     {
         if (CurrentMedia is null || string.IsNullOrEmpty(Password))
             return;
-        try
-        {
-            ReadDocument(Password)?.Dispose();
-        }
-        catch (PdfIncorrectPasswordException)
-        {
-            messageBoxService.ShowMessage(strings.GetString("PasswordIncorrectLong"), strings.GetString("Error"));
-            return;
-        }
         passwordCache.SetPassword(CurrentMedia.MediaId, Password);
         ShowMedia(CurrentMedia);
     }
