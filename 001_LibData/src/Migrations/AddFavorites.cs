@@ -117,7 +117,7 @@ namespace LibData.Migrations
                     b.HasKey("Id");
 
                     // The table name the model maps this entity to.
-                    b.ToTable("Collections");
+                    b.ToTable("FavoritesCollections");
                 });
 
             // New entity for a single favourite entry.
@@ -148,7 +148,7 @@ namespace LibData.Migrations
                     b.HasKey("Id");
 
                     // The table name the model maps this entity to.
-                    b.ToTable("Favorites");
+                    b.ToTable("FavoritesItems");
                 });
 
             // Entities from here on existed before this step and are listed so the snapshot stays

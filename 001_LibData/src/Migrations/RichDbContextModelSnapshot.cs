@@ -58,7 +58,7 @@ namespace LibData.Migrations
 
                     b.HasKey("Id");
 
-                    b.ToTable("Collections");
+                    b.ToTable("FavoritesCollections");
                 });
 
             modelBuilder.Entity("LibData.classes.dao.FavoritesItem", b =>
@@ -90,7 +90,7 @@ namespace LibData.Migrations
 
                     b.HasKey("Id");
 
-                    b.ToTable("Favorites");
+                    b.ToTable("FavoritesItems");
                 });
 
             modelBuilder.Entity("LibData.classes.dao.Fraktion", b =>
