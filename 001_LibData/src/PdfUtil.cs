@@ -375,17 +375,20 @@ namespace LibData
             string fulltext = null;
             try
             {
-                using (var doc = new PDFDoc(ms))
                 {
                     DateTime start = DateTime.Now;
                     // Extraction runs on its own thread so it can be abandoned after 60 seconds;
-                    // the result reaches this method through the captured local.
+                    // the result reaches this method through the captured local. The thread owns
+                    // the document, so it is disposed only when the thread has left it.
                     Thread thread = new Thread(() =>
                     {
-                        Tools.Logging.Debug($"Textindex erstellt: {typ}-{id}");
-                        fulltext = PdfUtil.CreateTextIndex(path, doc, encryptor);
+                        using (var doc = new PDFDoc(ms))
+                        {
+                            Tools.Logging.Debug($"Textindex erstellt: {typ}-{id}");
+                            fulltext = PdfUtil.CreateTextIndex(path, doc, encryptor);
+                        }
                     }
-                    );
+                    ) { IsBackground = true };
 
                     thread.Start();
                     while (thread.IsAlive)
@@ -396,9 +399,8 @@ namespace LibData
                         if ((DateTime.Now - start).TotalSeconds > 60d)
                         {
                             Tools.Logging.Error($"Fehler beim Erstellen des Textindexes (Timeout): {typ}-{id}");
-                            // The document is disposed when the using block is left, while the
-                            // aborted thread may still be unwinding inside it.
-                            thread.Abort();
+                            // The thread is left to finish in the background; Thread.Abort is not
+                            // supported on this runtime.
                             return string.Empty;
                         }
                     }
