@@ -294,6 +294,8 @@ namespace LibData.Service
             UpdatedChannelEvent = null;
             UpdateFavoritesEvent = null;
             ChangeFavoriteEvent = null;
+            RichSettingChangedEvent = null;
+            BurgerMenuItemCountChangedEvent = null;
         }
 
         public delegate void BurgerMenuItemCountChangedDelegate(BurgeMenuItemCountChangedItem item);
