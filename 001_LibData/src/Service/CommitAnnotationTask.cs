@@ -62,6 +62,7 @@ namespace LibData.Service
             catch (Exception ex)
             {
                 RichLogging.Write("Notiz nicht übertragen: " + this.IdRich + " " + ex.Message, false);
+                throw;
             }
         }
     }
