@@ -63,7 +63,7 @@ namespace LibData.Service
                     // Deletions are saved before the update pass starts.
                     db.SaveChanges();
 
-                    foreach (var model in data)
+                    foreach (var model in data.Where(gm => !gm.Geloeschtam.HasValue))
                     {
                         var gruppe =
                             db.Gruppen.Include(g => g.GruppeKoerperschaften)
