@@ -89,8 +89,8 @@ namespace LibData.Service
                                 /// Daher kann die ersten TOP Eintrag die für den Rest genutzte Terminid wther Null sein
 
 
-                                int? idtermin = toSession.FirstOrDefault()?.Idtermin;
-                                // A group without a meeting id in its first item is skipped
+                                int? idtermin = toSession.FirstOrDefault(i => null != i.Idtermin)?.Idtermin;
+                                // A group in which no item carries a meeting id is skipped
                                 // entirely, including any attachments it carries.
                                 if (null != idtermin)
                                 {
