@@ -64,7 +64,6 @@ namespace LibData.Service
                                 // Vorlagen and Beratungsfolge are rebuilt from the model on every
                                 // pass.
                                 vorgang.Vorlagen.Clear();
-                                vorgang.Beratungsfolge.Clear();
                                 foreach (var beratung in vorgang.Beratungsfolge)
                                 {
                                     if (beratung.Beschluss != null)
@@ -74,7 +73,8 @@ namespace LibData.Service
                                         db.SaveChanges();
                                     }
                                 }
-                                db.Beratungen.RemoveRange(vorgang.Beratungsfolge);
+                                db.Beratungen.RemoveRange(vorgang.Beratungsfolge.ToList());
+                                vorgang.Beratungsfolge.Clear();
                             }
                             else
                             {
