@@ -34,10 +34,10 @@ namespace LibData.Service
 					.SingleOrDefault(m => m.Id == MessageId)
 					?? throw new Exception($"Message ({MessageId}) konnte nicht ermittelt werden.");
 				MessageModel model = await RimClient.PatchMessage(message.Id, message.Text);
-				// The result is added as a new entity built from the server model, not applied to
+				// The result is built from the server model and its values are applied to
 				// the row loaded above.
 				DAO.Message updatedMessage = new DAO.Message(model);
-				db.Messages.Add(updatedMessage);
+				db.Entry(message).CurrentValues.SetValues(updatedMessage);
 				db.SaveChanges();
 				Broadcaster.Raise_UpdatedMessage(updatedMessage);
 				// A reply's parent is broadcast too; Single throws if that parent is missing
