@@ -25,6 +25,7 @@ public class ServiceWorker {
 	private static bool ShouldRun = false;
 	public static bool forceOfflineMode = false;
 	private Thread Thread;
+	private readonly ManualResetEventSlim RunFinished = new(true);
 	public static bool RestartRun = false;
 	public static volatile object RestartLock = new();
 	private bool LastStatus = false;
@@ -65,6 +66,7 @@ public class ServiceWorker {
 		Encryptor = encryptor;
 		ShouldRun = true;
 		Thread = new Thread(Run);
+		RunFinished.Reset();
 		Thread.Start();
 	}
 
@@ -73,9 +75,7 @@ public class ServiceWorker {
 		TasksManager.Stop();
 		TasksManager.RemoveInstance();
 		if (Thread != null) {
-			while (Thread.ThreadState == ThreadState.Running) {
-				Thread.Sleep(200);
-			}
+			RunFinished.Wait();
 		}
 	}
 
@@ -366,6 +366,8 @@ public class ServiceWorker {
 			}
 
 			Logging.LogException("ServiceWorker beendet", Logging.LogLevel.Critical, e, true);
+		} finally {
+			RunFinished.Set();
 		}
 	}
 
