@@ -180,6 +180,19 @@ namespace LibData.Service
 
             if (Tm.IsStopped)
                 return;
+            if (type == null)
+            {
+                foreach (TaskType t in Enum.GetValues(typeof(TaskType)))
+                {
+                    if (Tm == null || Tm.IsStopped)
+                        return;
+                    if (!HasTasks(t))
+                        continue;
+                    Tm.CurrentType = t;
+                    await Process();
+                }
+                return;
+            }
             Tm.CurrentType = type.Value;
 
             await Process();
