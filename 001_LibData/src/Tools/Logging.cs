@@ -32,9 +32,9 @@ namespace LibData.Tools
                 _LogPath = value;
                 try
                 {
-                    FileInfo fi = new FileInfo(_LogPath);
-                    if (!fi.Directory.Exists)
-                        fi.Directory.Create();
+                    DirectoryInfo di = new DirectoryInfo(_LogPath);
+                    if (!di.Exists)
+                        di.Create();
                 }
                 catch (Exception)
                 {
