@@ -16,7 +16,7 @@ namespace LibData.classes.Providers {
         private IRimHttpClient Client;
         private string Url;
         private int TimeoutSeconds;
-        public HttpClientHandler HttpClientHandler { get; }
+        public HttpClientHandler HttpClientHandler { get { return _HttpClientHandler; } }
         private HttpClientHandler _HttpClientHandler;
         private readonly object Lock = new object();
 
