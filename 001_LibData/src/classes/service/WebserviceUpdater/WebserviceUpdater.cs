@@ -55,7 +55,7 @@ namespace LibData.classes.service.WebserviceUpdater {
         }
 
         /// <summary>
-        /// Cuts the current wait short; the flag is cleared once the interval elapses.
+        /// Cuts the current wait short; the flag is cleared when the wait ends.
         /// </summary>
         public void Restart() {
             lock (RestartLock) {
@@ -83,7 +83,12 @@ namespace LibData.classes.service.WebserviceUpdater {
 
             while (IsRunning) {
                 var startTime = DateTime.Now;
-                await Update();
+                try {
+                    await Update();
+                }
+                catch (Exception) {
+                    // Keep the loop alive; the next run retries after the wait.
+                }
                 var runAgain = false;
                 while (!runAgain) {
                     // Interval is in seconds, e.g. 30 gives 30000 ms; the wait is checked every
@@ -96,6 +101,7 @@ namespace LibData.classes.service.WebserviceUpdater {
                     else {
                         lock (RestartLock) {
                             runAgain = RestartRun;
+                            RestartRun = false;
                         }
                     }
 
