@@ -419,7 +419,11 @@ namespace LibData.classes.tools {
                             break;
                     }
 
-                    if (NeedToProcessRedirect(response)) { i--; continue; }
+                    string previousUrl = RimWebserviceUrl;
+                    if (NeedToProcessRedirect(response)) {
+                        if (requestInfo.Endpoint.StartsWith(previousUrl)) requestInfo.Endpoint = RimWebserviceUrl + requestInfo.Endpoint.Substring(previousUrl.Length);
+                        i--; continue;
+                    }
                     if (response?.IsSuccessStatusCode == true) {
                         try {
                             LastRequestTime = DateTime.Now;
@@ -478,7 +482,11 @@ namespace LibData.classes.tools {
                             throw new ArgumentException("RequestNoContent unterstützt nur die HTTP Verben POST, PATCH und DELETE");
                     }
 
-                    if (NeedToProcessRedirect(response)) { i--; continue; }
+                    string previousUrl = RimWebserviceUrl;
+                    if (NeedToProcessRedirect(response)) {
+                        if (requestInfo.Endpoint.StartsWith(previousUrl)) requestInfo.Endpoint = RimWebserviceUrl + requestInfo.Endpoint.Substring(previousUrl.Length);
+                        i--; continue;
+                    }
                     if ((bool) response?.IsSuccessStatusCode) {
                         break;
                     } else {
@@ -587,7 +595,7 @@ namespace LibData.classes.tools {
         /// </summary>
         private class RequestInfo {
             public enum HttpVerb { GET, POST, PATCH, DELETE }
-            public readonly string Endpoint;
+            public string Endpoint;
             public readonly HttpVerb Verb;
             public object PostConent;
             public string QueryString;
