@@ -352,7 +352,7 @@ namespace LibData.zendeNo.DAO {
 
             if (m != null) {
                 // falls vorhanden Update
-                if (!m.ForceUpdate && (m.Aktualisiert ?? m.Exportiert) < model.Aktualisiert) {
+                if (m.ForceUpdate || (m.Aktualisiert ?? m.Exportiert) < model.Aktualisiert) {
                     mediasToDownload?.Add(m);
                 }
                 m.Update(model);
@@ -380,7 +380,7 @@ namespace LibData.zendeNo.DAO {
 
                     if (anlage != null) {
                         // falls vorhanden Update
-                        if (!anlage.ForceUpdate && (anlage.Aktualisiert ?? anlage.Exportiert) < anlageModel.Aktualisiert) {
+                        if (anlage.ForceUpdate || (anlage.Aktualisiert ?? anlage.Exportiert) < anlageModel.Aktualisiert) {
                             mediasToDownload?.Add(anlage);
                         }
                         anlage.Update(anlageModel);
