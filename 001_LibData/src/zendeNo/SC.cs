@@ -136,11 +136,11 @@ namespace LibData.zendeNo
             try
             {
                 // Picks the 64-bit view on a 64-bit OS, so a 32-bit process reads the same key.
-                // The key is opened writable because a value may be added below. If that is
-                // denied, the catch returns an empty string.
+                // The key is opened read-only. A value added below is written through a separate
+                // writable handle, and a denied write is only logged.
                 var rk = RegistryKey
                     .OpenBaseKey(RegistryHive.LocalMachine,
-                        (Environment.Is64BitOperatingSystem) ? RegistryView.Registry64 : RegistryView.Registry32).OpenSubKey(@"SOFTWARE\winRICH", true);
+                        (Environment.Is64BitOperatingSystem) ? RegistryView.Registry64 : RegistryView.Registry32).OpenSubKey(@"SOFTWARE\winRICH", false);
                 if (rk != null)
                 {
                     // A missing "datapath" value makes ToString throw, which ends in the catch and
@@ -169,7 +169,19 @@ namespace LibData.zendeNo
                             }
                             if (foundThisRes)
                             {
-                                rk.SetValue(Guid.NewGuid().ToString(), appPath);
+                                try
+                                {
+                                    using (var wk = RegistryKey
+                                        .OpenBaseKey(RegistryHive.LocalMachine,
+                                            (Environment.Is64BitOperatingSystem) ? RegistryView.Registry64 : RegistryView.Registry32).OpenSubKey(@"SOFTWARE\winRICH", true))
+                                    {
+                                        wk?.SetValue(Guid.NewGuid().ToString(), appPath);
+                                    }
+                                }
+                                catch (Exception we)
+                                {
+                                    Logging.LogException("Fehler beim Schreiben in die Registry", Logging.LogLevel.Debug, we, true);
+                                }
                             }
                             return appPath;
                         }
