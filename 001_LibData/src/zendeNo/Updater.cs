@@ -261,7 +261,10 @@ namespace LibData.zendeNo
                                 if (vg != null)
                                 {
                                     db.Beratungen.RemoveRange(vg.Beratungsfolge);
-                                    db.Genehmigungsvermerke.Remove(vg.Genehmigungsvermerk);
+                                    if (vg.Genehmigungsvermerk != null)
+                                    {
+                                        db.Genehmigungsvermerke.Remove(vg.Genehmigungsvermerk);
+                                    }
                                     vg.Vorlagen.Clear();
                                     db.Vorgaenge.Remove(vg);
                                 }
@@ -549,7 +552,7 @@ namespace LibData.zendeNo
                             // Attachments dropped on the server are deleted. This query runs
                             // before the AddRange below, so newly added attachments are never
                             // among them.
-                            var toRemove = newsItemLocal.Anlagen.Where(anlageLocal => !newsItemModel.Anlagen.Select(anlageRemote => anlageRemote.Id).Contains(anlageLocal.Id));
+                            var toRemove = newsItemLocal.Anlagen.Where(anlageLocal => newsItemModel.Anlagen != null && !newsItemModel.Anlagen.Select(anlageRemote => anlageRemote.Id).Contains(anlageLocal.Id));
                             foreach (var anlage in toRemove)
                             {
                                 db.Remove(anlage);
@@ -617,6 +620,7 @@ namespace LibData.zendeNo
                 lastChanged = lastChanged.AddMinutes(-1);
 
                 var news = await RimClient.GetNewsIncremental(lastChanged);
+                bool advanceMarker = false;
 
                 using (var db = RichDbContextProvider.CreateContext())
                 {
@@ -655,8 +659,9 @@ namespace LibData.zendeNo
                     else
                     {
                         // The server's own clock is used for the marker, so the client clock does
-                        // not affect which changes are fetched.
-                        UserSettings.Write("LastUpdateNews", news.ServerDateTime);
+                        // not affect which changes are fetched. It is written once all changes
+                        // have been saved.
+                        advanceMarker = true;
                     }
 
                     foreach (var kategorieModel in news.Data.Categories)
@@ -689,7 +694,7 @@ namespace LibData.zendeNo
                                     DAO.Media.CreateOrUpdateFromModel(db, newsItemModel.Bild);
                             }
 
-                            var toRemove = newsItemLocal.Anlagen.Where(anlageLocal =>
+                            var toRemove = newsItemLocal.Anlagen.Where(anlageLocal => newsItemModel.Anlagen != null &&
                                 !newsItemModel.Anlagen.Select(anlageRemote => anlageRemote.Id)
                                     .Contains(anlageLocal.Id));
                             foreach (var anlage in toRemove)
@@ -732,6 +737,10 @@ namespace LibData.zendeNo
                     }
 
                     db.SaveChanges();
+                    if (advanceMarker)
+                    {
+                        UserSettings.Write("LastUpdateNews", news.ServerDateTime);
+                    }
                 }
 
                 RichLogging.Write("News aktualisiert", true);
