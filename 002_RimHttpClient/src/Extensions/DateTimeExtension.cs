@@ -7,6 +7,6 @@ namespace RimHttpClient.Extensions
         /// 2024-03-05T14:07:09; Kind is ignored, so callers choose local or UTC time.
         /// </summary>
         public static string ToWebserviceDateFormat(this DateTime dateTime)
-            => dateTime.ToString("yyyy-MM-dd\'T\'HH:mm:ss");
+            => dateTime.ToString("yyyy-MM-dd\'T\'HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
     }
 }
