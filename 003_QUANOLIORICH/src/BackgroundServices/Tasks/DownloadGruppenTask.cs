@@ -59,8 +59,8 @@ public class DownloadGruppenTask : TaskBase
 
                 await db.SaveChangesAsync(CancellationToken.None);
                 // Deleted groups are also in this list; they were removed above, so this loop
-                // inserts them again from the model.
-                foreach (GetGruppenModel model in gruppen)
+                // skips them.
+                foreach (GetGruppenModel model in gruppen.Where(gm => gm.Geloeschtam == null))
                 {
                     Gruppe? dbGruppe = await db.Gruppen.Include(g => g.Koerperschaften).SingleOrDefaultAsync(g => g.Id == model.Id, CancellationToken.None);
                     if (dbGruppe != null)
