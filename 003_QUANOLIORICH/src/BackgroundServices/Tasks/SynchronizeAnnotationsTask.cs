@@ -82,7 +82,11 @@ namespace QUANOLIO_RICH.BackgroundServices.Tasks
                     // One query per annotation; SingleOrDefault throws if two local rows share the
                     // same Idrich.
                     var dbAnnot = await db.Annotations.SingleOrDefaultAsync(a => a.Idrich == annot.Idrich, cancellationToken);
-                    if (dbAnnot != null) dbAnnot.Update(annot);
+                    if (dbAnnot != null)
+                    {
+                        dbAnnot.Update(annot);
+                        if (lastUpdate < DEFAULT_START_DATE) db.Entry(dbAnnot).State = EntityState.Modified;
+                    }
                     else db.Annotations.Add(Annotation.CreateFromModel(annot));
 
                     annotationIdTyps.Add(new Tuple<int, int>(annot.Idherkunft, annot.Typherkunft));
@@ -92,11 +96,11 @@ namespace QUANOLIO_RICH.BackgroundServices.Tasks
                 // user's fraction; the defaults of 0 and -1 apply when those settings are missing.
                 db.Annotations.RemoveRange(db.Annotations.Where(a => a.Geaendertvonid != this.userSettings.ReadInt("userid", 0) && a.Idfraktion != this.userSettings.ReadInt("idfraktion", -1)));
 
-                // Written before the save; if the save fails, this run's changes are not requested
+                await db.SaveChangesAsync(CancellationToken.None);
+
+                // Written after the save; if the save fails, this run's changes are requested
                 // again on the next run.
                 this.userSettings.Write("LastUpdateNotizen", currentUpdate);
-
-                await db.SaveChangesAsync(CancellationToken.None);
 
                 // Sent after the save so that receivers read the stored data.
                 foreach (var annot in annotationIdTyps)
