@@ -52,6 +52,7 @@ namespace QUANOLIO_RICH.DocumentComposer
             {
                 // Unlike ProtokollComposer, all Vorlage Anlagen are taken, not only those with
                 // AnlageBeschluss above zero.
+                media.Anlagen.Add(vorlage);
                 media.Anlagen.AddRange(vorlage.Anlagen);
                 // These ids keep Beschluss Anlagen that are already listed from the Vorlage from
                 // being added twice.
