@@ -88,8 +88,8 @@ public class AnnotationProvider : IAnnotationProvider
     {
         using var db = dbFactory.CreateDbContext();
 
-        // Ordering is descending by last change, so g.Last() in each group picks the oldest edited
-        // note per author, not the newest.
+        // Ordering is descending by last change, so g.First() in each group picks the newest edited
+        // note per author.
         var factionAnnotations = db.Annotations
             .Where(a => a.Anzeigen && a.Idfraktion == idFraktion && a.Typherkunft == typherkunft && a.Idherkunft == idherkunft)
             .OrderByDescending(a => a.Geaendertam ?? a.Erstelltam)
@@ -100,7 +100,7 @@ public class AnnotationProvider : IAnnotationProvider
             )
             .AsEnumerable()
             .GroupBy(ak => new { ak.Annotation.Typherkunft, ak.Annotation.Idherkunft, ak.Annotation.Erstelltvonid })
-            .Select(g => g.Last())
+            .Select(g => g.First())
             .Where(ak => !ak.Annotation.Parameters.TryGetValue("type", out var value) || value == null || value == "side");
 
         return factionAnnotations.ToList();
