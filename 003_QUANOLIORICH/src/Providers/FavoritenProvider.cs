@@ -244,7 +244,7 @@ public class FavoritenProvider : IFavoritenProvider
             Media? beschluss = db.Medias.SingleOrDefault(m => m.Id > 0 && m.Typ == "D" && m.Doktyp == "B" && m.Idherkunft == media.Idherkunft);
             // Matches the branch order in GetIdHerkunft, so the type and the id stay consistent
             // for A/B media.
-            if (beschluss != null && db.Beratungen.Any(b => b.Idbeschluss == beschluss.MediaId))
+            if ((beschluss != null && db.Beratungen.Any(b => b.Idbeschluss == beschluss.MediaId)) || db.Beratungen.Any(b => b.Idbeschluss == media.MediaId))
             {
                 return 505;
             }
