@@ -163,11 +163,14 @@ namespace QUANOLIO_RICH.Providers
                 if (tenant != null)
                 {
                     tenants.Remove(tenant);
-                    // After a removal, the last remaining tenant becomes selected, but other
-                    // selections are not cleared. This does not change CurrentTenantId.
+                    // After a removal, the last remaining tenant becomes selected, and other
+                    // selections are cleared. This does not change CurrentTenantId.
                     var lastTenant = tenants.LastOrDefault();
                     if (lastTenant != null)
+                    {
+                        tenants.Where(t => t.Selected).ForEach(t => t.Selected = false);
                         lastTenant.Selected = true;
+                    }
 
                     filesystem.File.WriteAllText(tenantsFilePath, JsonConvert.SerializeObject(tenants));
                 }
