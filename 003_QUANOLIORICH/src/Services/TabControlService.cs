@@ -87,6 +87,9 @@ namespace QUANOLIO_RICH.Services
 
             foreach (DXTabItem item in tabsToRemove)
             {
+                if (((UserControl)item.Content) is IDisposable disposeView)
+                { disposeView.Dispose(); }
+
                 TabControl.Items.Remove(item);
             }
         }
@@ -168,6 +171,9 @@ namespace QUANOLIO_RICH.Services
                 // the break also stops enumeration right after Items changes.
                 if (((UserControl)tabItem.Content).DataContext.Equals(dataContext))
                 {
+                    if (((UserControl)tabItem.Content) is IDisposable disposeView)
+                    { disposeView.Dispose(); }
+
                     TabControl.Items.Remove(tabItem);
                     break;
                 }
