@@ -88,7 +88,7 @@ namespace QUANOLIO_RICH.Services
                 }
                 localstrings = new()
                 {
-                    { "datenschutz.hash", serverHash ?? dataprivacyValue },
+                    { "datenschutz.hash", serverHash ?? dataprivacyValue ?? string.Empty },
                     { "datenschutz.text", text },
                     { "datenschutz.title", title },
                 };
@@ -97,13 +97,14 @@ namespace QUANOLIO_RICH.Services
                 WriteJsonConfig(Path.Combine(dataPathService.TenantDataPath(selectedTenantId), "strings", "ds.json"), localstrings);
 
                 // return whether needs to be displayed
-                return serverSaveLevel == 1 && savedHash != (serverHash ?? dataprivacyValue);
+                return serverSaveLevel == 1 && savedHash != (serverHash ?? dataprivacyValue ?? string.Empty);
             }
             else if (serverSaveLevel == -1)
             {
-                // System.IO's File.Delete is a no-op for a missing file but throws when the
-                // strings folder itself does not exist.
-                fileSystem.File.Delete(Path.Combine(dataPathService.TenantDataPath(selectedTenantId), "strings", "ds.json"));
+                if (fileSystem.File.Exists(Path.Combine(dataPathService.TenantDataPath(selectedTenantId), "strings", "ds.json")))
+                {
+                    fileSystem.File.Delete(Path.Combine(dataPathService.TenantDataPath(selectedTenantId), "strings", "ds.json"));
+                }
             }
             return false;
         }
@@ -134,7 +135,10 @@ namespace QUANOLIO_RICH.Services
             }
             else
             {
-                fileSystem.File.Delete(Path.Combine(dataPathService.TenantDataPath(selectedTenantId), "strings", "impressum.json"));
+                if (fileSystem.File.Exists(Path.Combine(dataPathService.TenantDataPath(selectedTenantId), "strings", "impressum.json")))
+                {
+                    fileSystem.File.Delete(Path.Combine(dataPathService.TenantDataPath(selectedTenantId), "strings", "impressum.json"));
+                }
             }
             if (properties.TryGetValue("barrierefreiheit.url", out string accessibilityData))
             {
@@ -143,7 +147,10 @@ namespace QUANOLIO_RICH.Services
             }
             else
             {
-                fileSystem.File.Delete(Path.Combine(dataPathService.TenantDataPath(selectedTenantId), "strings", "accessibility.json"));
+                if (fileSystem.File.Exists(Path.Combine(dataPathService.TenantDataPath(selectedTenantId), "strings", "accessibility.json")))
+                {
+                    fileSystem.File.Delete(Path.Combine(dataPathService.TenantDataPath(selectedTenantId), "strings", "accessibility.json"));
+                }
             }
         }
 
