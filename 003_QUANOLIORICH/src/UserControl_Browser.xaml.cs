@@ -118,7 +118,7 @@ namespace QUANOLIO_RICH
         private void BtnOpenInBrowser_Click(object sender, RoutedEventArgs e)
         {
             // Uses Media.Link directly rather than the parsed Uri.
-            Process.Start(new ProcessStartInfo(Media != null ? Media.Link : Uri.AbsoluteUri));
+            Process.Start(new ProcessStartInfo(Media != null ? Media.Link : Uri.AbsoluteUri) { UseShellExecute = true });
         }
     }
 }
