@@ -57,6 +57,18 @@ namespace QUANOLIO_RICH
             // event handler hinzufügen                
             Broadcaster.UpdatedMessage += Broadcaster_UpdatedMessage;
             Broadcaster.UpdatedChannel += Broadcaster_UpdatedChannel;
+            Loaded += (s, e) =>
+            {
+                Broadcaster.UpdatedMessage -= Broadcaster_UpdatedMessage;
+                Broadcaster.UpdatedChannel -= Broadcaster_UpdatedChannel;
+                Broadcaster.UpdatedMessage += Broadcaster_UpdatedMessage;
+                Broadcaster.UpdatedChannel += Broadcaster_UpdatedChannel;
+            };
+            Unloaded += (s, e) =>
+            {
+                Broadcaster.UpdatedMessage -= Broadcaster_UpdatedMessage;
+                Broadcaster.UpdatedChannel -= Broadcaster_UpdatedChannel;
+            };
         }
 
         #region broadcaster
@@ -79,6 +91,8 @@ namespace QUANOLIO_RICH
         {
             // Each load builds new NewsAnlageItem objects, so every NotizIcon getter queries the
             // database again. Select is lazy, and Refresh makes the control enumerate it again.
+            if (News.Anlagen is null)
+                return;
             IcAnlagen.ItemsSource = News.Anlagen.Select(a => new NewsAnlageItem(a));
             IcAnlagen.Items.Refresh();
         }
