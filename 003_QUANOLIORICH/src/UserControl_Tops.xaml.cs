@@ -94,13 +94,31 @@ namespace QUANOLIO_RICH
                                   .Single(t => t.Id == idTermin);
 
                 // Editing needs both an online service worker and an unfinished task whose
-                // parameters contain "id=" plus this meeting's id. This is a substring test, so
-                // the id 12 also matches a parameter such as "id=123".
+                // parameters contain "id=" plus this meeting's id. A match followed by a further
+                // digit, such as "id=123" for the id 12, does not count.
+                string idKey = $"id={idTermin}";
                 editable = LibData.Service.ServiceWorker.GetInstance(false).IsOnline
-                           && c.RichTasks.Any(t => t.Done == null && t.Parameters.Contains($"id={idTermin}"));
+                           && c.RichTasks.Where(t => t.Done == null && t.Parameters.Contains(idKey))
+                                         .Select(t => t.Parameters)
+                                         .AsEnumerable()
+                                         .Any(p => ContainsIdParameter(p, idKey));
             }
             // Replacing the DataContext rebinds the whole control to the freshly loaded meeting.
             DataContext = new TerminViewModel(Termin, editable);
+        }
+
+        private static bool ContainsIdParameter(string parameters, string key)
+        {
+            if (parameters == null)
+                return false;
+            for (int i = parameters.IndexOf(key, StringComparison.OrdinalIgnoreCase); i >= 0;
+                 i = parameters.IndexOf(key, i + 1, StringComparison.OrdinalIgnoreCase))
+            {
+                int end = i + key.Length;
+                if (end == parameters.Length || !char.IsDigit(parameters[end]))
+                    return true;
+            }
+            return false;
         }
 
         private void AddAttachmentButton_Clicked(object sender, RoutedEventArgs e)
