@@ -106,7 +106,12 @@ namespace QUANOLIO_RICH.ViewModels
             try
             {
                 sharingContainer.ShowBtnAkDeleteSharing = true;
-                await SetSharings(akte.Id, 905, [sharingContainer.Koerperschaft.Id], true);
+                var response = await SetSharings(akte.Id, 905, [sharingContainer.Koerperschaft.Id], true);
+                if (!response.Success)
+                {
+                    messageBoxService.ShowMessage(strings.GetString("ErrorOccured"), strings.GetString("Error"));
+                    return;
+                }
             }
             catch (Exception ex)
             {
@@ -173,7 +178,13 @@ namespace QUANOLIO_RICH.ViewModels
 
             try
             {
-                await SetSharings(akte.Id, 905, koerperschaften, false);
+                var response = await SetSharings(akte.Id, 905, koerperschaften, false);
+                if (!response.Success)
+                {
+                    dispatcherService.Invoke(() =>
+                        messageBoxService.ShowMessage(strings.GetString("ErrorOccured"), strings.GetString("Error")));
+                    return;
+                }
             }
             catch (Exception ex)
             {
