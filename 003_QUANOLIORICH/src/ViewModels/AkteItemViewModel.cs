@@ -228,9 +228,9 @@ public partial class AkteItemViewModel : ObservableObject, IDisposable
     private void EnableRenameMode()
     {
         // Strips "." plus the last dot-separated segment, e.g. "Bericht.final.pdf" becomes
-        // "Bericht.final". A name without a dot yields Extension equal to the whole name, and the
-        // slice length then exceeds the string length.
-        EditTitle = FullTitle[..^(("." + Extension).Length)];
+        // "Bericht.final". A name without a dot yields Extension equal to the whole name, so the
+        // whole name is kept as it is.
+        EditTitle = FullTitle.Contains('.') ? FullTitle[..^(("." + Extension).Length)] : FullTitle;
         IsRenameMode = true;
         EditBoxFocused = true;
     }
@@ -260,8 +260,8 @@ public partial class AkteItemViewModel : ObservableObject, IDisposable
                 return;
 
             // The extension is re-appended, so rename can change only the part before the last
-            // dot.
-            var newName = EditTitle + "." + Extension;
+            // dot. A name without a dot has no extension to re-append.
+            var newName = FullTitle.Contains('.') ? EditTitle + "." + Extension : EditTitle;
             if (newName == FullTitle)
                 return; // No Changes
 
