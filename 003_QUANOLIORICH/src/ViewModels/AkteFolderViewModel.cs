@@ -80,7 +80,7 @@ namespace QUANOLIO_RICH.ViewModels
 
         public void Dispose()
         {
-            // Child folders in Folders are not disposed here.
+            Folders.ForEach(f => { f.Dispose(); });
             Akten.ForEach(a => { a.Dispose(); });
         }
     }

@@ -18,6 +18,7 @@ namespace QUANOLIO_RICH.ViewModels
 
         private readonly IDispatcherService dispatcherService;
         private readonly IMessenger messenger;
+        private readonly SemaphoreSlim loadLock = new(1, 1);
 
         public AktenViewModel() : this(App.ServiceProvider) { }
 
@@ -43,6 +44,9 @@ namespace QUANOLIO_RICH.ViewModels
         [RelayCommand]
         public async Task LoadAkten()
         {
+            await loadLock.WaitAsync();
+            try
+            {
             await Task.Run(async () =>
             {
                 // Expansion state is captured before the list is cleared, so rebuilt nodes can be
@@ -64,7 +68,7 @@ namespace QUANOLIO_RICH.ViewModels
 
                 // Clearing and adding run through the dispatcher because this body runs on a pool
                 // thread, while Items is bound to the view.
-                dispatcherService.Invoke(() => { Items.Clear(); });
+                dispatcherService.Invoke(() => { Items.ForEach(i => { i.Dispose(); }); Items.Clear(); });
 
                 var terminAkten = akteProvider.GetTerminAkten();
                 var topAkten = akteProvider.GetTopAkten();
@@ -114,6 +118,11 @@ namespace QUANOLIO_RICH.ViewModels
                     dispatcherService.Invoke(() => { Items.Add(terminFolder); });
                 }
             });
+            }
+            finally
+            {
+                loadLock.Release();
+            }
         }
 
         private static string GetTerminTitle(Models.dao.Termin termin)
