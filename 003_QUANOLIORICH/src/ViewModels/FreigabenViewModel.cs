@@ -125,7 +125,12 @@ namespace QUANOLIO_RICH.ViewModels
                 // Shown while the delete request runs and hidden again in finally, on success and
                 // on failure.
                 sharingContainer.ShowBtnAkDeleteSharing = true;
-                await SetSharings(AkteItem.Akte.Id, 905, new List<int> { sharingContainer.Koerperschaft.Id }, true);
+                ResponseModel response = await SetSharings(AkteItem.Akte.Id, 905, new List<int> { sharingContainer.Koerperschaft.Id }, true);
+                if (response is null || !response.Success)
+                {
+                    MessageBoxService.ShowMessage(Application.GetString("ErrorOccured"), Application.GetString("Error"));
+                    return;
+                }
             }
             catch (Exception exception)
             {
@@ -191,7 +196,12 @@ namespace QUANOLIO_RICH.ViewModels
             }
             try
             {
-                await SetSharings(AkteItem.Akte.Id, 905, idkoerperschaften, false);
+                ResponseModel response = await SetSharings(AkteItem.Akte.Id, 905, idkoerperschaften, false);
+                if (response is null || !response.Success)
+                {
+                    MessageBoxService.ShowMessage(Application.GetString("ErrorOccured"), Application.GetString("Error"));
+                    return;
+                }
             }
             catch (Exception exception)
             {
@@ -212,8 +222,8 @@ namespace QUANOLIO_RICH.ViewModels
             
             LoggingAdapter.Debug($"Akte: setSharings(idherkunft = {idherkunft}, typherkunft = {typherkunft}, idkoerperschaften = [{String.Join(", ", idkoerperschaften)}], delete = {delete})");
             // The server is called first; the local database is only changed when the response is
-            // non-null and successful. A failed response is returned without an exception, and
-            // both callers then carry on as if the change had been saved.
+            // non-null and successful. A failed response is returned without an exception, for
+            // the caller to check.
             ResponseModel responseRim = await RimHttpClient.SetAkteSharings(idherkunft, typherkunft, idkoerperschaften, delete);
             if (responseRim is not null && responseRim.Success)
             {
