@@ -135,16 +135,16 @@ public partial class LoginViewModel : ObservableObject
         !string.IsNullOrEmpty(SelectedTenant?.Settings.FirstOrDefault()?.Proxypassword);
 
     [RelayCommand]
-    private Task<Task> Login()
+    private Task Login()
     {
-        // The outer task finishes once the async lambda reaches its first await. The inner Task is
-        // the one that completes when the login itself is done.
-        return Task.Factory.StartNew(async () =>
+        // The returned task finishes only when the login itself is done. An error of the login
+        // is logged and shown.
+        var login = Task.Factory.StartNew(async () =>
         {
             // OAuth logins take no password, so an empty field only blocks password logins.
             if (string.IsNullOrEmpty(Password) && !HasOAuth)
             {
-                messageBoxService.ShowMessage(strings.GetString("FormFillPassword"));
+                dispatcherService.Invoke(() => { messageBoxService.ShowMessage(strings.GetString("FormFillPassword")); });
                 return;
             }
 
@@ -198,7 +198,14 @@ public partial class LoginViewModel : ObservableObject
                 credentialsService.SetCredentials(SelectedTenant!, Password, settings.Timeout, credentialsService.CreateProxy(settings.Proxyhost, settings.Proxyport, settings.Proxyuser, proxyPassword, settings.Proxydomain));
             }
 
-            NavigationService.Navigate(nameof(CheckLoginView), null, this);
+            dispatcherService.Invoke(() => { NavigationService.Navigate(nameof(CheckLoginView), null, this); });
+        });
+        return login.Unwrap().ContinueWith(t =>
+        {
+            if (t.Exception is null)
+                return;
+            logger.Error(t.Exception, "Fehler bei der Anmeldung");
+            dispatcherService.Invoke(() => { messageBoxService.ShowMessage(t.Exception.GetBaseException().Message); });
         });
     }
 
