@@ -405,7 +405,7 @@ namespace QUANOLIO_RICH.ViewModels
                 bool nameChanged = (Name != Tenant.Name) && !proxyChanged;
                 
                 // Loglevel geändert (nur wenn Proxy nicht geändert)
-                bool logLevelChanged = (Loglevel != settings.Loglevel) && !proxyChanged;
+                bool logLevelChanged = (Loglevel != settings.Loglevel) && !proxyChanged && (ProxyPassword ?? string.Empty) == (ProxyPasswordOld ?? string.Empty);
 
                 // Proxy-Passwort spezielle Logik
                 if (!string.IsNullOrEmpty(ProxyPasswordOld) && !string.IsNullOrEmpty(ProxyPassword))
@@ -467,7 +467,8 @@ namespace QUANOLIO_RICH.ViewModels
                             // finish.
                             await Application.Current.Dispatcher.Invoke(async () =>
                             {
-                                var result = await AzureConnector.GetAccessToken(DefaultOAuthConfig.ClientId, DefaultOAuthConfig.TenantId, DefaultOAuthConfig.Scopes, OAuthAuthenticationMode) as AuthenticationResult;
+                                var tokenConfig = Tenant?.OAuthConfig ?? DefaultOAuthConfig;
+                                var result = await AzureConnector.GetAccessToken(tokenConfig.ClientId, tokenConfig.TenantId, tokenConfig.Scopes, OAuthAuthenticationMode) as AuthenticationResult;
                                 // Der RimHttpClient nutzt einen eigenen AccessToken
                                 RimClient.OAuthAccessToken = result;
                                 // Die Webviews nutzen den AzureConnector Token
