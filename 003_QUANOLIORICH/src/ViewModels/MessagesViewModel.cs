@@ -954,7 +954,7 @@ namespace QUANOLIO_RICH.ViewModels
 			UserSettings.Write("chat.offline.channels.counter", num + 1);
 			LibData.zendeNo.DAO.Channel channel = new LibData.zendeNo.DAO.Channel
 			{
-				Id = num,
+				Id = num < 0 ? num : -(num + 1),
 				TypHerkunft = typHerkunft,
 				IdHerkunft = idHerkunft,
 				IdSystemgroup = new int?(idSystemgroup),
@@ -1039,7 +1039,7 @@ namespace QUANOLIO_RICH.ViewModels
 			UserSettings.Write("chat.offline.messages.counter", num + 1);
 			LibData.zendeNo.DAO.Message message = new LibData.zendeNo.DAO.Message
 			{
-				Id = num,
+				Id = num < 0 ? num : -(num + 1),
 				IdChannel = channelId,
 				IdParent = idParent,
 				IdKoerperschaft = this.Settings.ID,
@@ -1116,7 +1116,16 @@ namespace QUANOLIO_RICH.ViewModels
 
 		private async Task<bool> DeleteChannelAsync(int idChannel)
 		{
-			ChannelModel resChannel = await this.RimClient.DeleteChannel(idChannel);
+			ChannelModel resChannel;
+			try
+			{
+				resChannel = await this.RimClient.DeleteChannel(idChannel);
+			}
+			catch (Exception ex)
+			{
+				global::LibData.Tools.Logging.LogException("Fehler beim Löschen eines Channels", global::LibData.Tools.Logging.LogLevel.ERROR, ex, true);
+				return false;
+			}
 			// A response for a different id counts as failure, and the local row and the list are
 			// then left as they are.
 			if (resChannel == null || resChannel.Id != idChannel)
@@ -1454,7 +1463,7 @@ namespace QUANOLIO_RICH.ViewModels
 		private void MessageEdit(LibData.zendeNo.DAO.Message message)
 		{
 			bool isOnline = ServiceWorker.GetInstance(false).IsOnline;
-			if (!isOnline && this.SelectedChannel.Systemgroup.TypHerkunft != 102)
+			if (!isOnline && this.SelectedChannel.Systemgroup?.TypHerkunft != 102)
 			{
 				DXMessageBox.Show(this.Strings.GetString("ChatErrorSavingMessageOffline"));
 				return;
@@ -1497,7 +1506,7 @@ namespace QUANOLIO_RICH.ViewModels
 		private async void MessageDelete(LibData.zendeNo.DAO.Message message)
 		{
 			bool isOnline = ServiceWorker.GetInstance(false).IsOnline;
-			if (!isOnline && this.SelectedChannel.Systemgroup.TypHerkunft != 102)
+			if (!isOnline && this.SelectedChannel.Systemgroup?.TypHerkunft != 102)
 			{
 				DXMessageBox.Show(this.Strings.GetString("ChatErrorSavingMessageOffline"));
 			}
@@ -1583,7 +1592,7 @@ namespace QUANOLIO_RICH.ViewModels
 				return;
 			}
 			// Offline, messages can only be written in the private area.
-			if (!ServiceWorker.GetInstance(false).IsOnline && this.SelectedChannel.Systemgroup.TypHerkunft != 102)
+			if (!ServiceWorker.GetInstance(false).IsOnline && this.SelectedChannel.Systemgroup?.TypHerkunft != 102)
 			{
 				DXMessageBox.Show(this.Strings.GetString("ChatErrorSavingMessageOffline"));
 				return;
@@ -1667,8 +1676,8 @@ namespace QUANOLIO_RICH.ViewModels
 			// client is online again.
 			if (this.SelectedChannel.Id < 0 || !ServiceWorker.GetInstance(false).IsOnline)
 			{
-				// The message is stored locally with the next value of the offline message counter
-				// as its id and a POST_MESSAGE_1 task referencing that id is queued, so the id in
+				// The message is stored locally with a negative id derived from the offline message
+				// counter and a POST_MESSAGE_1 task referencing that id is queued, so the id in
 				// the task parameters has to match the stored row.
 				LibData.zendeNo.DAO.Message message = this.CreateLocalMessage(this.SelectedChannel.Id, this.MessageText, idParent);
 				if (message == null)
