@@ -39,7 +39,7 @@ public partial class RechercheContainerNewsDownloads : RechercheContainerBase
 	/// The terms go in as case-insensitive alternatives. With no terms the pattern is "()", which
 	/// matches any text.
 	/// </summary>
-	public bool TermsMatchInhalt => new Regex("(" + string.Join("|", Terms) + ")", RegexOptions.IgnoreCase | RegexOptions.Multiline).IsMatch(Volltext);
+	public bool TermsMatchInhalt => new Regex("(" + string.Join("|", Terms.Select(t => Regex.Escape(t))) + ")", RegexOptions.IgnoreCase | RegexOptions.Multiline).IsMatch(Volltext);
 
 	public RechercheContainerNewsDownloads(NewsItem newsItem, bool exact, System.Collections.Generic.List<string> terms, IServiceProvider services) : base(newsItem.Inhalt, exact, terms, services)
 	{
