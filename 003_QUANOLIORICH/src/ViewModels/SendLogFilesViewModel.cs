@@ -76,7 +76,7 @@ public partial class SendLogFilesViewModel : ObservableObject, ISupportParameter
     {
         // The work runs off the UI thread, so every message box below goes through
         // dispatcherService.Invoke.
-        return Task.Factory.StartNew(async () =>
+        return Task.Run(async () =>
         {
             try
             {
