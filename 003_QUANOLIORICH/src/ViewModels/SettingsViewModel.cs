@@ -153,11 +153,18 @@ public partial class SettingsViewModel : ObservableObject
         userSettings.Delete("InternetLastChanged");
         userSettings.Delete("LastUpdateToList");
         userSettings.Delete("LastUpdateAkten");
-        await updateInteractor.UpdateData(await rimHttpClient.GetServerInformation());
-        messenger.Send(new RestartDataServiceWorkerMessage());
-                    
-        // reload pages
-        messenger.Send(new TerminUpdatedMessage(-1));
+        try
+        {
+            await updateInteractor.UpdateData(await rimHttpClient.GetServerInformation());
+            messenger.Send(new RestartDataServiceWorkerMessage());
+
+            // reload pages
+            messenger.Send(new TerminUpdatedMessage(-1));
+        }
+        catch (Exception e)
+        {
+            logger.Warning(e, "Daten konnten nicht neu geladen werden\n");
+        }
     }
 
     /// <summary>
@@ -273,14 +280,32 @@ public partial class SettingsViewModel : ObservableObject
     }
 
 
+    /// <summary>
+    /// Runs a command's work on a pool thread. The returned Task ends with the work, and a
+    /// failure is logged instead of reaching the command.
+    /// </summary>
+    private Task RunLoggingFailure(Func<Task> work)
+    {
+        return Task.Run(async () =>
+        {
+            try
+            {
+                await work();
+            }
+            catch (Exception e)
+            {
+                logger.Warning(e, "Aktion der Einstellungen abgebrochen\n");
+            }
+        });
+    }
+
     [RelayCommand]
     private Task ReloadEvents()
     {
-        // StartNew runs the lambda on a pool thread, so every message box here goes through
-        // dispatcherService.Invoke. The Task returned to the command is the outer one from
-        // StartNew, which ends when the lambda reaches its first await, not when the reload has
+        // RunLoggingFailure runs the lambda on a pool thread, so every message box here goes through
+        // dispatcherService.Invoke. The Task returned to the command ends when the reload has
         // finished.
-        return Task.Factory.StartNew(async () =>
+        return RunLoggingFailure(async () =>
         {
             if (onlineStatusService.ForceOfflineMode)
             {
@@ -331,7 +356,7 @@ public partial class SettingsViewModel : ObservableObject
     [RelayCommand]
     private Task ReloadEventsWithDocs()
     {
-        return Task.Factory.StartNew(async () =>
+        return RunLoggingFailure(async () =>
         {
             if (onlineStatusService.ForceOfflineMode)
             {
@@ -656,7 +681,7 @@ public partial class SettingsViewModel : ObservableObject
     [RelayCommand]
     private Task DeleteAkten()
     {
-        return Task.Factory.StartNew(async () =>
+        return RunLoggingFailure(async () =>
         {
             if (onlineStatusService.ForceOfflineMode)
             {
@@ -708,7 +733,7 @@ public partial class SettingsViewModel : ObservableObject
     [RelayCommand]
     private Task DeleteGruppen()
     {
-        return Task.Factory.StartNew(async () =>
+        return RunLoggingFailure(async () =>
         {
             if (onlineStatusService.ForceOfflineMode)
             {
@@ -787,7 +812,7 @@ public partial class SettingsViewModel : ObservableObject
     [RelayCommand]
     private Task DeleteFavoriten()
     {
-        return Task.Factory.StartNew(async () =>
+        return RunLoggingFailure(async () =>
         {
             if (onlineStatusService.ForceOfflineMode)
             {
@@ -827,7 +852,7 @@ public partial class SettingsViewModel : ObservableObject
     [RelayCommand]
     private Task DeleteNotizen()
     {
-        return Task.Factory.StartNew(async () =>
+        return RunLoggingFailure(async () =>
         {
             if (onlineStatusService.ForceOfflineMode)
             {
