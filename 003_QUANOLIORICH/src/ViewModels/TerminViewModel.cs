@@ -900,7 +900,7 @@ public class TerminViewModel : BaseViewModel
             return;
         }
 
-        Process.Start(uri.AbsoluteUri);
+        Process.Start(new ProcessStartInfo(uri.AbsoluteUri) { UseShellExecute = true });
     }
 
     private void OpenTerminNotizen()
