@@ -1313,7 +1313,7 @@ namespace QUANOLIO_RICH.ViewModels
                         IsLink = isLink,
                         Erstelltam = DateTime.Now,
                         Geaendertam = DateTime.Now,
-                        Sortierung = Top.TopAnhaenge.Count
+                        Sortierung = Top.TopAnhaenge.Select(t => t.Sortierung + 1).DefaultIfEmpty(0).Max()
                     };
 
                     ctx.Tops.Include(t => t.TopAnhaenge).Single(t => t.TopId == Top.TopId).TopAnhaenge.Add(ta);
