@@ -53,7 +53,9 @@ public class PdfTextSearchResultsBehavior : Behavior<PdfViewerControl> {
 	protected void OnPdfTextSearchResultsChanged() {
 		// Assigning a collection only subscribes; rectangles update at its next change, a scroll
 		// or a page switch.
-		PdfTextSearchResults.CollectionChanged += UpdateSearchResultsRecs;
+		if(PdfTextSearchResults != null) {
+			PdfTextSearchResults.CollectionChanged += UpdateSearchResultsRecs;
+		}
 	}
 
 	void UpdateSearchResultsRecs(object sender, EventArgs e) {
@@ -100,7 +102,7 @@ public class PdfTextSearchResultsBehavior : Behavior<PdfViewerControl> {
 	}
 
 	void SetRects(int page) {
-		if(rectanglesAdorner is null || page < 1) {
+		if(rectanglesAdorner is null || page < 1 || PdfTextSearchResults is null) {
 			return;
 		}
 		List<Rect> recs = [];
