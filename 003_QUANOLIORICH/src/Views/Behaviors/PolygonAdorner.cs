@@ -44,7 +44,7 @@ public class PolygonAdorner : Adorner {
 			var polygon = new Polygon();
 			// All points are placed on the viewer's current page.
 			foreach(var point in points.Select(p => pdfViewer.ConvertDocumentPositionToPixel(new DevExpress.Pdf.PdfDocumentPosition(pdfViewer.CurrentPageNumber, p)))) {
-				polygon.Points.Add(point);
+				polygon.Points.Add(pdfViewer.TranslatePoint(point, AdornedElement));
 			}
 			polygons.Add(polygon);
 		}
