@@ -31,7 +31,7 @@ namespace QUANOLIO_RICH.windows.dialogs
     {
       // Hands the link's absolute URI to the shell to open; marking it handled stops WPF from
       // navigating itself.
-      Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri));
+      Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri) { UseShellExecute = true });
       e.Handled = true;
     }
   }
