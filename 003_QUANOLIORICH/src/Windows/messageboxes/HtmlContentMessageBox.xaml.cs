@@ -67,7 +67,8 @@ namespace QUANOLIO_RICH.windows.messageboxes
 
             ProcessStartInfo psi = new()
             {
-                FileName = e.Uri.ToString()
+                FileName = e.Uri.ToString(),
+                UseShellExecute = true
             };
             Process.Start(psi);
         }
