@@ -59,13 +59,14 @@ namespace QUANOLIO_RICH.windows.messageboxes
 
         private Task<KeyValuePair<bool, string>> ReEncrypt()
         {
+            var password = PbPassword.Password;
             return Task.Run(() =>
             {
                 Dictionary<string, byte[]> res = new();
                 try
                 {
                     //Use current password to get current tenant key
-                    res = EncryptionMiddleware.ReceiveEncryptionKey(PbPassword.Password);
+                    res = EncryptionMiddleware.ReceiveEncryptionKey(password);
 
                     LibData.classes.zendeno.RichDbContext.DbPassword = BitConverter.ToString(Application.Encryptor.Key).Replace("-", string.Empty);
                     if (File.Exists(Path.Combine(LibData.zendeNo.SC.ClientPath, "data", "RICH.sqlite")))
@@ -98,11 +99,12 @@ namespace QUANOLIO_RICH.windows.messageboxes
 
                 try
                 {
-                    File.Copy(Path.Combine(LibData.zendeNo.SC.ClientPath, "data", "tenant.aes"), Path.Combine(LibData.zendeNo.SC.ClientPath, "data", "tenant.aes.bak"));
+                    File.Copy(Path.Combine(LibData.zendeNo.SC.ClientPath, "data", "tenant.aes"), Path.Combine(LibData.zendeNo.SC.ClientPath, "data", "tenant.aes.bak"), true);
                 }
                 catch (Exception ex)
                 {
                     LibData.Tools.Logging.LogException("Fehler beim Kopieren der Datei " + Path.Combine(LibData.zendeNo.SC.ClientPath, "data", "tenant.aes"), LibData.Tools.Logging.LogLevel.Error, ex, true);
+                    return new KeyValuePair<bool, string>(false, Application.GetString("EncryptionNewKeyFileCouldNotBeCreated"));
                 }
 
                 try
