@@ -73,14 +73,14 @@ namespace QUANOLIO_RICH.windows.messageboxes
                     var serverInformation = await Client.GetServerInformation();
 
                     //otpauth://totp/{issuer:accountname}?secret={secret}&issuer={issuer}
-                    var str = "otpauth://totp/" + serverInformation.Lizenzname
-                        + ":" + Username
-                        + "?secret=" + LoginResult.SecondFactorSecret
-                        + "&issuer=" + serverInformation.Lizenzname;
+                    var str = "otpauth://totp/" + Uri.EscapeDataString(serverInformation.Lizenzname ?? string.Empty)
+                        + ":" + Uri.EscapeDataString(Username ?? string.Empty)
+                        + "?secret=" + Uri.EscapeDataString(LoginResult.SecondFactorSecret ?? string.Empty)
+                        + "&issuer=" + Uri.EscapeDataString(serverInformation.Lizenzname ?? string.Empty);
 
                     var result = new Dictionary<string, string>
                     {
-                        { "data", Convert.ToBase64String(Encoding.ASCII.GetBytes(str)) },
+                        { "data", Convert.ToBase64String(Encoding.UTF8.GetBytes(str)) },
                         { "base64", "true" }
                     };
 
@@ -172,7 +172,7 @@ namespace QUANOLIO_RICH.windows.messageboxes
                     return;
                 }
 
-                if (CurrentMode == Mode.AuthenticationTOTP)
+                if (CurrentMode is Mode.AuthenticationTOTP or Mode.Setup)
                 {
                     RimHttpClient.Models.SecondFactor.SecondFactorResponseModel response;
                     try
