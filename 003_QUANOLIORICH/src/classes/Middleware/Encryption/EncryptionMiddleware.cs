@@ -55,7 +55,7 @@ public class EncryptionMiddleware : middleware.MiddlewareBase, IEncryptionMiddle
             if (mbResult == ReEncryptMessageBox.ReEncryptMessageBoxResult.Cancel)
                 return new MiddlewareResult(false, 5, null, Application.GetString("EncryptionOldPasswordIncorrect"));
 
-            return new MiddlewareResult(true, 6);
+            return new MiddlewareResult(true, 6, null, null);
         }
         catch (Exception ex)
         {
