@@ -25,7 +25,7 @@ namespace QUANOLIO_RICH.classes.Providers
                     .ThenInclude(sk => sk.Koerperschaft)
                     .Include(c => c.ChannelKoerperschaften)
                     .ThenInclude(ck => ck.Koerperschaft)
-                    .Where(c => idHerkunft == null || c.IdHerkunft == idHerkunft && c.TypHerkunft == typHerkunft)
+                    .Where(c => (idHerkunft == null || c.IdHerkunft == idHerkunft) && c.TypHerkunft == typHerkunft)
                     .OrderBy(c => c.Name)
                     .AsNoTracking()
                     .ToList();
