@@ -252,7 +252,7 @@ namespace QUANOLIO_RICH.classes.utils
                     using (var context = RichDbContextProvider.CreateContext())
                     {
                         var sg = context.Systemgroups.AsNoTracking().SingleOrDefault(s => s.Id == this.IdSystemgroup);
-                        this.ChannelName = sg.Name;
+                        if (sg != null) { this.ChannelName = sg.Name; }
                     }
                 }                
                 this.Visible = System.Windows.Visibility.Visible;
