@@ -207,7 +207,8 @@ namespace QUANOLIO_RICH.classes.utils
 					// Mit allen Tags, Formatierung kann dann nur innerhalb 
 					// von WPF (Hyperlinks) über den BBCode erfolgen
 					Regex rx = new Regex("<\\/? ?\\w+ ?\\/?>");
-					_Inhalt = rx.Replace(_Inhalt, String.Empty);
+					if (_Inhalt != null)
+						_Inhalt = rx.Replace(_Inhalt, String.Empty);
 				}
 			}
 
@@ -259,6 +260,7 @@ namespace QUANOLIO_RICH.classes.utils
 								}
 								catch
 								{
+									input.Seek(0, SeekOrigin.Begin);
 									var bi = new BitmapImage();
 									bi.CacheOption = BitmapCacheOption.OnLoad;
 									bi.BeginInit();
