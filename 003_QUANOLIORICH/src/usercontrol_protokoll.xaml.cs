@@ -61,9 +61,9 @@ namespace QUANOLIO_RICH
         {
             #region regex prufen
 
-            // The pattern is not anchored, so text such as "7:30x12:45" passes here and falls
-            // through to the split check below.
-            if (!Regex.IsMatch(Convert.ToString(TbxUhrzeit.Text), @"\d\d:\d\d"))
+            // The pattern is anchored, so only text of the exact form "hh:mm" reaches the split
+            // check below.
+            if (!Regex.IsMatch(Convert.ToString(TbxUhrzeit.Text), @"^\d\d:\d\d$"))
             {
                 TbxUhrzeit.Text = "00:00";
             }
@@ -96,6 +96,8 @@ namespace QUANOLIO_RICH
             Ladeanzeige.Visibility = Visibility.Visible;
             LoadProtokollThread = new Thread(delegate ()
             {
+                try
+                {
                 using (RichDbContextBase RDBC = RichDbContextProvider.CreateContext())
                 {
                     // The filter keeps only entries strictly later than the chosen date and time,
@@ -108,6 +110,12 @@ namespace QUANOLIO_RICH
                     // The total is the full filtered count, and paging works on this in-memory
                     // list rather than querying again.
                     _totalRowCount = ProtokollListe.Count;
+                }
+                }
+                catch (Exception)
+                {
+                    Dispatcher.Invoke(new Action(() => Ladeanzeige.Visibility = Visibility.Hidden));
+                    return;
                 }
 
                 // Load fertig => Anzeige Hauptthread Zeit
