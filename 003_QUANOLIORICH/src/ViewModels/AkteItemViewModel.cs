@@ -381,7 +381,12 @@ public partial class AkteItemViewModel : ObservableObject, IDisposable
                 {
                     // For a shared file only my own user id is removed from the sharing, and the
                     // local copy is then deleted; the server file stays.
-                    await rimHttpClient.SetAkteSharings(Akte.Id, Akte.TypHerkunft, [userSettings.ReadInt("userid", 0)], true);
+                    var response = await rimHttpClient.SetAkteSharings(Akte.Id, Akte.TypHerkunft, [userSettings.ReadInt("userid", 0)], true);
+                    if (!response.Success)
+                    {
+                        dispatcherService.Invoke(() => messageBoxService.ShowMessage(strings.GetString("ErrorOccured"), strings.GetString("Error")));
+                        return;
+                    }
                     new CommonAkteComands(services).DeleteAkte(Akte.Id);
                     return;
                 }
