@@ -163,7 +163,7 @@ public class UpdateInteractor : IUpdateInteractor
                         newsItem.Bild = await db.Medias.SingleOrDefaultAsync(m => m.Id == newsItemModel.Bild.Id && m.Typ == newsItemModel.Bild.Typ) ?? Media.CreateMediaFromModel(newsItemModel.Bild, 0);
                     }
 
-                    IEnumerable<Media> obsoleteMedias = newsItem.Anlagen.Where(anlageLocal => anlageLocal.Typ == "A" && anlageLocal.Doktyp == "X" && !newsItemModel.Anlagen.Select(anlageRemote => anlageRemote.Id.Value).Contains(anlageLocal.Id));
+                    IEnumerable<Media> obsoleteMedias = newsItem.Anlagen.Where(anlageLocal => anlageLocal.Typ == "A" && anlageLocal.Doktyp == "X" && newsItemModel.Anlagen != null && !newsItemModel.Anlagen.Select(anlageRemote => anlageRemote.Id.Value).Contains(anlageLocal.Id));
                     foreach (Media media in obsoleteMedias)
                     {
                         db.Remove(media);
