@@ -67,10 +67,6 @@ namespace QUANOLIO_RICH.BackgroundServices.Tasks
                         }
                     }
 
-                    // Stores the server's clock, not the local one, so the next window lines up
-                    // with the server's timestamps. This happens before any item is applied.
-                    userSettings.Write("LastUpdateNews", news.ServerDateTime);
-
                     foreach (RimHttpClient.Models.News.NewsKategorieModelIncremental kategorieModel in news.Data.Categories)
                     {
                         // Uses CancellationToken.None, so these lookups are not stopped by the
@@ -162,6 +158,10 @@ namespace QUANOLIO_RICH.BackgroundServices.Tasks
                         db.NewsItems.Remove(newsItemToDeleteLocal);
                     }
                     await db.SaveChangesAsync();
+
+                    // Stores the server's clock, not the local one, so the next window lines up
+                    // with the server's timestamps. This happens once all items are saved.
+                    userSettings.Write("LastUpdateNews", news.ServerDateTime);
                 }
 
                 // The media check is queued only when the whole update completed without an
