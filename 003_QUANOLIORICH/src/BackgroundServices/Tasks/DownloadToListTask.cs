@@ -79,9 +79,9 @@ namespace QUANOLIO_RICH.BackgroundServices.Tasks
                         foreach (List<ToListItem> toSession in resultSessions)
                         {
                             // Es kann dazu kommen, dass die Anlage zu einem TOP separat vom TOP
-                            // zugestellt wird; a group without a meeting id in its first item is
+                            // zugestellt wird; a group in which no item carries a meeting id is
                             // skipped entirely.
-                            int? idtermin = toSession.FirstOrDefault()?.Idtermin;
+                            int? idtermin = toSession.FirstOrDefault(i => i.Idtermin != null)?.Idtermin;
                             if (idtermin == null)
                             {
                                 continue;
