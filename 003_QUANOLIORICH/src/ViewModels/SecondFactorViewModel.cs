@@ -112,11 +112,11 @@ public partial class SecondFactorViewModel : ObservableObject, ISupportParameter
                 Secret = loginModel.SecondFactorSecret;
 
                 //otpauth://totp/{issuer:accountname}?secret={secret}&issuer={issuer}
-                var uri = "otpauth://totp/" + serverInformation.Lizenzname + ":" + credentialsService.Login
-                    + "?secret=" + loginModel.SecondFactorSecret + "&issuer=" + serverInformation.Lizenzname;
+                var uri = "otpauth://totp/" + Uri.EscapeDataString(serverInformation.Lizenzname ?? string.Empty) + ":" + Uri.EscapeDataString(credentialsService.Login ?? string.Empty)
+                    + "?secret=" + loginModel.SecondFactorSecret + "&issuer=" + Uri.EscapeDataString(serverInformation.Lizenzname ?? string.Empty);
                 var qr = await rimHttpClient.GenerateQrCode(new Dictionary<string, string>
                 {
-                    { "data", Convert.ToBase64String(Encoding.ASCII.GetBytes(uri)) },
+                    { "data", Convert.ToBase64String(Encoding.UTF8.GetBytes(uri)) },
                     { "base64", "true" },
                 });
                 QrCode = Convert.FromBase64String(qr.Image);
