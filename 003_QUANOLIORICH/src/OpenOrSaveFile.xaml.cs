@@ -76,7 +76,7 @@ namespace QUANOLIO_RICH
             if (rbOpen.IsChecked.GetValueOrDefault())
             {
                 // Opens the temp copy with the shell's default application.
-                System.Diagnostics.Process.Start(FilepathTmp);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(FilepathTmp) { UseShellExecute = true });
             }
             else
             {

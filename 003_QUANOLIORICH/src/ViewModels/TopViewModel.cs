@@ -1103,7 +1103,7 @@ namespace QUANOLIO_RICH.ViewModels
                         ta.Dateiname = "http://" + ta.Dateiname;
                     }
 
-                    Process.Start(ta.Dateiname);
+                    Process.Start(new ProcessStartInfo(ta.Dateiname) { UseShellExecute = true });
                 }
                 catch (Exception exc)
                 {
@@ -1145,7 +1145,7 @@ namespace QUANOLIO_RICH.ViewModels
 
                     // Opens the file with the program associated with its extension.
                     var process = new Process();
-                    var startInfo = new ProcessStartInfo { FileName = file.FullName };
+                    var startInfo = new ProcessStartInfo { FileName = file.FullName, UseShellExecute = true };
                     process.StartInfo = startInfo;
                     process.Start();
                 }

@@ -6,7 +6,7 @@ public class ProcessStartAdapter : IProcessStartAdapter
 {
     public void Start(string processName)
     {
-        Process.Start(processName);
+        Process.Start(new ProcessStartInfo(processName) { UseShellExecute = true });
     }
 
     public void Start(ProcessStartInfo processStartInfo)
