@@ -437,7 +437,9 @@ namespace RimHttpClient
                     }
                 }
 
-                if (NeedToProcessRedirect(response)) { response.Dispose(); i--; continue; }
+                // A full address (a next page) follows the redirect itself; a path is rebuilt on the
+                // new base.
+                if (NeedToProcessRedirect(response)) { if (path.StartsWith("http")) path = response.Headers.Location!.AbsoluteUri; response.Dispose(); i--; continue; }
                 if (response.IsSuccessStatusCode)
                 {
                     lastRequestTime = DateTime.Now;
