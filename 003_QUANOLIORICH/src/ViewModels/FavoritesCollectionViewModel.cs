@@ -111,10 +111,10 @@ namespace QUANOLIO_RICH.ViewModels {
         }
 
         [RelayCommand]
-        private Task<Task> RenameCollection() {
-            // StartNew with an async lambda returns the outer task, which completes at the first
-            // await, not when the rename finishes; the command sees Task<Task> for that reason.
-            return Task.Factory.StartNew(async () => {
+        private Task RenameCollection() {
+            // The returned task ends when the rename finishes, so the command stays disabled
+            // until then.
+            return Task.Run(async () => {
                 // Validation runs before any server call, so an empty or duplicate name never
                 // reaches the server.
                 if (string.IsNullOrEmpty(NewName)) {
