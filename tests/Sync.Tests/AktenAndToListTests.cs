@@ -50,8 +50,10 @@ public class AktenAndToListTests
         Assert.True(f.Tasks.HasRichTasks(TaskType.CheckMediasTask));
     }
 
-    [Fact]
-    public async Task GroupAgenda_OfOneMeetingIsRebuiltFromTheTree_AndAnnounced()
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)] // the meeting id comes with the later items only
+    public async Task GroupAgenda_OfOneMeetingIsRebuiltFromTheTree_AndAnnounced(bool titleCarriesMeetingId)
     {
         using var f = new Fixture();
         using (var db = f.Db())
@@ -63,7 +65,7 @@ public class AktenAndToListTests
         }
         object[] session =
         [
-            new { id = 1, idtermin = 8, lft = 1, tree = "1", bezeichnung = "Titel" },
+            new { id = 1, idtermin = titleCarriesMeetingId ? 8 : (int?)null, lft = 1, tree = "1", bezeichnung = "Titel" },
             new { id = 41, idtermin = 8, lft = 2, tree = "1", bezeichnung = "Haushalt", relations = new[] { new { idherkunft = 7, typherkunft = 6 } } },
             new { id = 42, idtermin = 8, lft = 4, tree = "1", bezeichnung = "Antrag", anlage = new { typ = "RIM", id = 900, doktyp = "AN", existiert = true } }
         ];
@@ -85,5 +87,32 @@ public class AktenAndToListTests
         Assert.True(f.Tasks.HasTaskWithParameters(TaskType.DownloadMediaTask, DownloadDocumentTask.CreateRichTask("RIM", "AN", 900).Parameters));
         // Only the full sync moves the watermark.
         Assert.Equal(default, f.Settings.ReadDateTime("LastUpdateToList"));
+    }
+
+    [Fact]
+    public async Task Groups_DeletedOnTheServerAreRemoved_OthersAreStoredWithTheirMembers()
+    {
+        using var f = new Fixture();
+        using (var db = f.Db())
+        {
+            var muster = new Koerperschaft { Id = 77, Nachname = "Muster" };
+            db.Gruppen.Add(new Gruppe { Id = 3, Name = "Haushalt", Koerperschaften = [muster] });
+            db.SaveChanges();
+        }
+        f.Server.On($"GET {WS}/akte/getGruppen", new[]
+        {
+            new { id = 3, name = "Haushalt", erstelltam = "2024-03-01T10:00:00", geloeschtam = (string?)"2024-03-02T10:00:00", member = new[] { new { id = 77 } } },
+            new { id = 4, name = "Bau", erstelltam = "2024-03-01T10:00:00", geloeschtam = (string?)null, member = new[] { new { id = 77 } } }
+        });
+        f.Settings.Write("akte", true);
+        f.Tasks.AddTask(DownloadGruppenTask.CreateRichTask());
+        await f.RunQueued(TaskType.DownloadGruppenTask);
+
+        Assert.True(f.Log.Errors().Length == 0, string.Join("\n", f.Log.Errors()));
+        using (var db = f.Db())
+        {
+            Assert.Equal([4], db.Gruppen.Select(g => g.Id));
+            Assert.Equal(77, db.Gruppen.Include(g => g.Koerperschaften).Single().Koerperschaften.Single().Id);
+        }
     }
 }

@@ -103,4 +103,30 @@ public class NewsAndDocsTests
         Assert.Equal(pdf.Length, check.Medias.Single().Dateigroesse);
         Assert.Equal("Vorlage zum Haushalt", check.Volltextindizes.Single().Volltext.Trim());
     }
+
+    [Fact]
+    public async Task Notes_TheFirstSyncReplacesTheLocalNotes_TheUsersOwnNoteStaysWithTheServerText()
+    {
+        using var f = new Fixture();
+        using (var db = f.Db())
+        {
+            db.Annotations.Add(new Annotation { Idrich = "a1", Idherkunft = 1234, Typherkunft = 1, Notiz = "alt", Anzeigen = true, Geaendertvonid = 77 });
+            db.Annotations.Add(new Annotation { Idrich = "a2", Idherkunft = 1234, Typherkunft = 1, Notiz = "nur lokal", Anzeigen = true, Geaendertvonid = 77 });
+            db.SaveChanges();
+        }
+        f.Server.On($"GET {WS}/apps/getAnnotations", new[]
+        {
+            new { idrich = "a1", idherkunft = 1234, typherkunft = 1, notiz = "neu", parameter = "", anzeigen = true, erstelltam = "2024-03-01T10:00:00", erstelltvon = 77, geaendertvon = 77 }
+        });
+        f.Settings.Write("userid", 77);
+        f.Tasks.AddTask(SynchronizeAnnotationsTask.CreateRichTask());
+        await f.RunQueued(TaskType.SynchronizeAnnotationsTask);
+
+        Assert.True(f.Log.Errors().Length == 0, string.Join("\n", f.Log.Errors()));
+        using (var db = f.Db())
+        {
+            Assert.Equal(["a1: neu"], db.Annotations.Select(a => a.Idrich + ": " + a.Notiz));
+        }
+        Assert.NotEqual(default, f.Settings.ReadDateTime("LastUpdateNotizen"));
+    }
 }
