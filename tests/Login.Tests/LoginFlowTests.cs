@@ -150,6 +150,40 @@ public sealed class LoginFlowTests : IDisposable
     }
 
     [Fact]
+    public async Task DeleteTenant_LeavesOnlyTheLastRemainingTenantSelected()
+    {
+        ServerKnowsUser();
+        for (int i = 0; i < 3; i++)
+            await SaveNewTenant("geheim");
+        var login = new LoginViewModel(services);
+        login.SelectedTenant = login.Tenants.Single(t => t.Id == 1);
+
+        Get<ITenantInteractor>().DeleteTenant(2);
+
+        Assert.Equal([3], Get<ITenantProvider>().GetTenants().Where(t => t.Selected).Select(t => t.Id));
+    }
+
+    [Fact]
+    public async Task Login_WithAnUnknownLogLevel_ShowsTheErrorAndStaysOnTheLogin()
+    {
+        ServerKnowsUser();
+        await SaveNewTenant("geheim");
+        var tenants = Get<ITenantProvider>();
+        var tenant = tenants.GetTenants().Single();
+        tenant.Settings![0].Loglevel = "Laut";
+        tenants.SaveTenant(tenant);
+        navigation.Visited.Clear();
+
+        var login = Navigating(new LoginViewModel(services));
+        messages.Messages.Clear();
+        login.Password = "geheim";
+        await login.LoginCommand.ExecuteAsync(null);
+
+        Assert.Contains("Laut", messages.Messages.Single());
+        Assert.Empty(navigation.Visited);
+    }
+
+    [Fact]
     public async Task WrongPassword_ShowsTheServerReasonAndCreatesNothing()
     {
         ServerKnowsUser();
@@ -174,13 +208,13 @@ public sealed class LoginFlowTests : IDisposable
         Assert.Empty(Get<ITenantProvider>().GetTenants());
     }
 
-    private SecondFactorViewModel SecondFactor(int status, Dictionary<string, string> properties)
+    private SecondFactorViewModel SecondFactor(int status, Dictionary<string, string> properties, string licence = "Musterstadt")
     {
         Get<ICredentialsServiceRich>().RimUrl = server.Url;
         return Navigating(new SecondFactorViewModel(services)
         {
             Parameter = Tuple.Create(new LoginModel { SecondFactorStatus = status, SecondFactorSecret = "JBSWY3DP" },
-                new GetServerInformationModel { Lizenzname = "Musterstadt" }, new GetUserInformationModel(), (Dictionary<string, string>?)properties),
+                new GetServerInformationModel { Lizenzname = licence }, new GetUserInformationModel(), (Dictionary<string, string>?)properties),
         });
     }
 
@@ -210,12 +244,12 @@ public sealed class LoginFlowTests : IDisposable
             .On($"GET {WS}/apps/generateQrCode", new { image = Convert.ToBase64String([0x89, 0x50, 0x4E, 0x47]), type = "png" })
             .On($"POST {WS}/apps/validateSecondFactor", new { success = true })
             .On($"GET {WS}/apps/generateBackupCodes", new { codes = new[] { "1111-2222", "3333-4444" } });
-        var vm = SecondFactor(0, new() { ["availability.auth.totp"] = "true" });
+        var vm = SecondFactor(0, new() { ["availability.auth.totp"] = "true" }, "Stadt Müllheim & Land");
 
         await vm.StartCommand.ExecuteAsync(null);
         Assert.Equal(new byte[] { 0x89, 0x50, 0x4E, 0x47 }, vm.QrCode);
         Assert.Equal("JBSWY3DP", vm.Secret);
-        Assert.Contains("secret%3DJBSWY3DP", Uri.EscapeDataString(System.Text.Encoding.ASCII.GetString(Convert.FromBase64String(server.Single($"GET {WS}/apps/generateQrCode").Query["data"]!))));
+        Assert.EndsWith("?secret=JBSWY3DP&issuer=Stadt%20M%C3%BCllheim%20%26%20Land", System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(server.Single($"GET {WS}/apps/generateQrCode").Query["data"]!)));
 
         vm.Code = "123456";
         await vm.CheckCodeCommand.ExecuteAsync(null);
