@@ -174,9 +174,16 @@ public sealed class MeetingsTests : IDisposable
     }
 
     [Fact]
-    public void AnAgendaItemOpensItsProceedingOrItself()
+    public void AnAgendaItemOpensItsProceedingOrItselfOrItsVorlageWithItsAttachments()
     {
         SeedMeeting();
+        using (var db = Open())
+        {
+            var vorlage = Doc(75, "Antrag 3/2026", 0, "T");
+            vorlage.Anlagen = [Doc(76, "Lageplan")];
+            db.Tops.Single(t => t.Idsitzung == 101).Vorlage = vorlage;
+            db.SaveChanges();
+        }
         using var vm = new TagesordnungViewModel(services, 7);
 
         // A proceeding not yet downloaded cannot be opened.
@@ -187,6 +194,10 @@ public sealed class MeetingsTests : IDisposable
         Assert.Equal(typeof(VorgangView), tabs[0].Type);
         Assert.Equal(new Dictionary<string, int> { { "idtop", 42 } }, tabs[0].Parameter);
         Assert.Equal(new Dictionary<string, int> { { "idsitzung", 103 } }, tabs[1].Parameter);
+
+        // An item without a proceeding shows its Vorlage first, then the Vorlage's attachments.
+        vm.Tops[0].OpenDocumentCommand.Execute(null);
+        Assert.Equal(["Antrag 3/2026", "Lageplan"], opened.Composed.Single().Anlagen.Select(m => m.Name));
     }
 
     [Fact]
@@ -258,9 +269,18 @@ public sealed class MeetingsTests : IDisposable
     }
 
     [Fact]
-    public async Task SavingAPrivateAndASharedNoteQueuesBothAndShowsOnTheItem()
+    public async Task SavingAPrivateAndASharedNoteQueuesBothAndShowsOnTheItemBesideEachColleaguesLatestNote()
     {
         SeedMeeting();
+        using (var seed = Open())
+        {
+            // A colleague in the faction changed their shared note on the item once.
+            seed.Koerperschaften.AddRange(new Koerperschaft { Id = 11, GesamteBezeichnung = "Ich", IdFraktion = 3 }, new Koerperschaft { Id = 12, GesamteBezeichnung = "Kollegin", IdFraktion = 3 });
+            seed.Annotations.AddRange(
+                new Annotation { Typherkunft = 505, Idherkunft = 42, Idfraktion = 3, Erstelltvonid = 12, Anzeigen = true, Notiz = "alt", Erstelltam = new DateTime(2020, 1, 1), Geaendertam = new DateTime(2020, 1, 2) },
+                new Annotation { Typherkunft = 505, Idherkunft = 42, Idfraktion = 3, Erstelltvonid = 12, Anzeigen = true, Notiz = "neu", Erstelltam = new DateTime(2020, 1, 1), Geaendertam = new DateTime(2020, 1, 3) });
+            seed.SaveChanges();
+        }
         using var agenda = new TagesordnungViewModel(services, 7);
         var item = agenda.Tops.Single(t => t.Topnrtext == "2");
         var dialog = new AnnotationDialogViewModel(services, 505, 42);
@@ -272,9 +292,10 @@ public sealed class MeetingsTests : IDisposable
         dialog.CloseWindowCommand.Execute(null);
         await item.LoadNotizenCommand.ExecuteAsync(null);
 
+        Assert.Equal(["für die Fraktion", "neu"], dialog.FactionAnnotations.Select(a => a.Notiz));
         using var db = Open();
         var queued = db.RichTasks.AsEnumerable().Where(t => t.Type == TaskType.CommitAnnotationTask).Select(t => (string)t.Parameters["idrich"]).ToList();
-        Assert.Equal(db.Annotations.Select(a => a.Idrich).OrderBy(i => i), queued.OrderBy(i => i));
+        Assert.Equal(db.Annotations.Where(a => a.Erstelltvonid == 11).Select(a => a.Idrich).OrderBy(i => i), queued.OrderBy(i => i));
         Assert.Equal(2, queued.Count);
         Assert.Equal(3, db.Annotations.Single(a => a.Notiz == "für die Fraktion").Idfraktion);
         Assert.Equal("nur für mich", item.Notiz);
