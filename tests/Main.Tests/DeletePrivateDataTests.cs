@@ -132,4 +132,22 @@ public sealed class DeletePrivateDataTests : IDisposable
         Assert.Equal([1], Ids(db => db.FavoritesItems, f => f.Id));
         Assert.Equal(default, userSettings.ReadDateTime("persDatenGeloeschtAmFavorites"));
     }
+
+    [Fact]
+    public async Task TheCommandEndsOnlyAfterTheServerAnswerIsShown()
+    {
+        server.On("POST /webservice/apps/deletePrivateData", _ => new Reply(200, "{\"success\":true,\"msg\":\"Antwort\"}", DelayMs: 300));
+        await viewModel.DeleteNotizenCommand.ExecuteAsync(null);
+        Assert.Contains("Antwort", shown);
+        Assert.Equal([3, 4], Ids(db => db.Annotations, a => a.Idherkunft));
+    }
+
+    [Fact]
+    public async Task WhenTheServerFailsTheCommandEndsQuietlyAndNothingLocalIsDeleted()
+    {
+        server.On("POST /webservice/apps/deletePrivateData", new { success = false }, 500);
+        await viewModel.DeleteFavoritenCommand.ExecuteAsync(null);
+        Assert.Equal([1], Ids(db => db.FavoritesItems, f => f.Id));
+        Assert.Equal([1], Ids(db => db.FavoritesCollections, f => f.Id));
+    }
 }

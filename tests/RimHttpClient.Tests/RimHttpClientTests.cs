@@ -4,6 +4,7 @@ using RimHttpClient.Exceptions;
 using RimHttpClient.Models;
 using RimHttpClient.Models.Chat;
 using RimHttpClient.Models.News;
+using System.Globalization;
 using System.Net;
 using System.Text;
 using Xunit;
@@ -204,6 +205,13 @@ public class RimHttpClientTests
         var first = server.Calls.First(c => c.Path == $"{WS}/chat/channels");
         Assert.Equal((SinceText, "True"), (first.Query["dateFrom"], first.Query["includeDeleted"]));
 
+        // Under a culture with another calendar the date is still sent as a Gregorian one.
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+        try { await client.GetChannels(Since); }
+        finally { CultureInfo.CurrentCulture = culture; }
+        Assert.Equal(SinceText, server.Calls.Last(c => c.Path == $"{WS}/chat/channels").Query["dateFrom"]);
+
         var message = await client.PostMessage(new { idChannel = 1, text = "Hallo" });
         Assert.Equal(5, message.Id);
         Assert.Equal("Hallo", (string?)server.Single($"POST {WS}/chat/messages").Json["text"]);
@@ -213,6 +221,20 @@ public class RimHttpClientTests
 
         await client.DeleteMember(1, 8);
         Assert.Single(server.Calls, c => c.Method == "DELETE");
+    }
+
+    [Fact]
+    public async Task Chat_NextPageMovedToAnotherBaseIsFetchedFromThere()
+    {
+        using var server = new LoopbackServer();
+        server.On($"GET {WS}/chat/messages", call => call.Query["lastSeenId"] == null
+                ? new Reply(200, $"{{\"data\":[{{\"id\":1}}],\"links\":{{\"next\":\"{server.Url}{WS}/chat/messages?lastSeenId=1\"}}}}")
+                : new Reply(301, "", Location: $"{server.Url}/moved{WS}/chat/messages?lastSeenId=1"))
+            .On($"GET /moved{WS}/chat/messages", new { data = new[] { new { id = 2 } }, links = new { } });
+        var client = server.Client();
+
+        var messages = await (await client.GetMessages(Since)).GetCompleteData(client).WaitAsync(TimeSpan.FromSeconds(10));
+        Assert.Equal([1, 2], messages.Select(m => m.Id));
     }
 
     [Fact]
