@@ -1103,7 +1103,7 @@ namespace QUANOLIO_RICH.ViewModels
                         ta.Dateiname = "http://" + ta.Dateiname;
                     }
 
-                    Process.Start(ta.Dateiname);
+                    Process.Start(new ProcessStartInfo(ta.Dateiname) { UseShellExecute = true });
                 }
                 catch (Exception exc)
                 {
@@ -1145,7 +1145,7 @@ namespace QUANOLIO_RICH.ViewModels
 
                     // Opens the file with the program associated with its extension.
                     var process = new Process();
-                    var startInfo = new ProcessStartInfo { FileName = file.FullName };
+                    var startInfo = new ProcessStartInfo { FileName = file.FullName, UseShellExecute = true };
                     process.StartInfo = startInfo;
                     process.Start();
                 }
@@ -1313,7 +1313,7 @@ namespace QUANOLIO_RICH.ViewModels
                         IsLink = isLink,
                         Erstelltam = DateTime.Now,
                         Geaendertam = DateTime.Now,
-                        Sortierung = Top.TopAnhaenge.Count
+                        Sortierung = Top.TopAnhaenge.Select(t => t.Sortierung + 1).DefaultIfEmpty(0).Max()
                     };
 
                     ctx.Tops.Include(t => t.TopAnhaenge).Single(t => t.TopId == Top.TopId).TopAnhaenge.Add(ta);
