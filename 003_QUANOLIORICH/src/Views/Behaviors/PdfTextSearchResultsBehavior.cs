@@ -19,7 +19,7 @@ namespace QUANOLIO_RICH.Views.Behaviors;
 /// </summary>
 public class PdfTextSearchResultsBehavior : Behavior<PdfViewerControl> {
 	AdornerLayer controlAdornerLayer;
-	RectanglesAdordner rectanglesAdorner;
+	RectanglesAdorner rectanglesAdorner;
 	DocumentViewerPanel documentPanel;
 	DXScrollViewer scrollViewer;
 
@@ -93,7 +93,7 @@ public class PdfTextSearchResultsBehavior : Behavior<PdfViewerControl> {
 		}
 		scrollViewer.ScrollChanged += PdfTextSearchResultsBehavior_ScrollChanged;
 		this.controlAdornerLayer = AdornerLayer.GetAdornerLayer(documentPanel);
-		rectanglesAdorner = new RectanglesAdordner(documentPanel);
+		rectanglesAdorner = new RectanglesAdorner(documentPanel);
 		this.controlAdornerLayer.Add(rectanglesAdorner);
 	}
 

@@ -7,10 +7,10 @@ namespace QUANOLIO_RICH.Views.Behaviors;
 /// <summary>
 /// Fills each rectangle in blue at half opacity; SetRects replaces the whole set and repaints.
 /// </summary>
-public class RectanglesAdordner : Adorner {
+public class RectanglesAdorner : Adorner {
 	Rect[] rects = [];
 
-	public RectanglesAdordner(UIElement adornedElement) : base(adornedElement) { }
+	public RectanglesAdorner(UIElement adornedElement) : base(adornedElement) { }
 
 	public void SetRects(Rect[] rects) {
 		this.rects = rects;
