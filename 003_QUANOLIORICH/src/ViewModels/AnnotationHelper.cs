@@ -24,7 +24,7 @@ public static partial class AnnotationHelper
             var p2 = new PdfPoint(x + width, y); // Bottom-right
             var p3 = new PdfPoint(x, y + height); // Top-left
             var p4 = new PdfPoint(x + width, y + height); // Top-right
-            // Points go in top-left, top-right, bottom-left, bottom-right order; FormatPdfQuds
+            // Points go in top-left, top-right, bottom-left, bottom-right order; FormatPdfQuads
             // reads back corners by X+Y, not by position.
             quads.Add(new PdfQuadrilateral(p3, p4, p1, p2));
         }
@@ -104,7 +104,7 @@ public static partial class AnnotationHelper
     }
 
     #region Format
-    public static string FormatPdfQuds(IList<PdfQuadrilateral> quads)
+    public static string FormatPdfQuads(IList<PdfQuadrilateral> quads)
     {
         // Output is "{" + quads joined by "}{" + "}"; one quad gives "{{x:y}{dx:dy}}", which
         // CreatePdfQuadrilateral parses back.
