@@ -23,7 +23,7 @@ namespace QUANOLIO_RICH.Views.Behaviors
     {
         public IList<IList<DevExpress.Pdf.PdfPoint>> Points { get; } = [];
         public System.Windows.Media.Color Color { get; }
-        public double Strengh { get; }
+        public double Strength { get; }
     }
 }
 

@@ -287,7 +287,7 @@ public partial class DokumentViewModel : ObservableObject, IDisposable
             { "page", CurrentPageNumber.ToString() },
             { "inks", AnnotationHelper.FormatInks(args.Points.Select(p => p.ToArray()).ToList()) },
             { "color", AnnotationHelper.FormatColorPt(color) },
-            { "width", args.Strengh.ToString(System.Globalization.CultureInfo.InvariantCulture) }
+            { "width", args.Strength.ToString(System.Globalization.CultureInfo.InvariantCulture) }
         });
         taskProvider.AddTask(CommitAnnotationTask.CreateRichTask(annotation.Idrich));
         AnnotationsChanged();
