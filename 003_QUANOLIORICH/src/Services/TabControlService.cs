@@ -385,7 +385,7 @@ namespace QUANOLIO_RICH.Services
             {
                 headerText = headerText.Substring(0, MAX_TAB_HEADER_LENGTH).Trim() + " ...";
             }
-            //Tooltip seems to be unsupported because of theme. https://supportcenter.devexpress.com/ticket/details/t1219770/how-to-style-header-text-and-set-tooltips-for-dxtabitems
+            //Tooltip seems to be unsupported because of theme.
             TextBlock headerTextBlock = new TextBlock()
             {
                 Text = headerText,
