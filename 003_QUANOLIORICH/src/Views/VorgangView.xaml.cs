@@ -14,9 +14,9 @@ namespace QUANOLIO_RICH.Views
             if (parameters.TryGetValue("idtop", out int idtop))
                 DataContext = new VorgangViewModel(idtop, null, null);
             else if (parameters.TryGetValue("iditsitzung", out int iditsitzung))
-                DataContext = new VorgangViewModel(null, null, (int?)iditsitzung); // iditsitzung mit Wert (Abruf aus Sitzungen)
+                DataContext = new VorgangViewModel(null, null, iditsitzung); // iditsitzung mit Wert (Abruf aus Sitzungen)
             else if (parameters.TryGetValue("idsitzung", out int idsitzung))
-                DataContext = new VorgangViewModel(null, (int?)idsitzung, null);
+                DataContext = new VorgangViewModel(null, idsitzung, null);
 
             InitializeComponent();
 

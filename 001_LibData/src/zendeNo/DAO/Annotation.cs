@@ -65,7 +65,7 @@ namespace LibData.zendeNo.DAO
             {
                 // Reads the "color" parameter. Unknown names fall back to dark grey in
                 // ParseStringToColor.
-                return AnnotationUtils.ParseStringToColor((string)Parameter.Get("color"));
+                return AnnotationUtils.ParseStringToColor(Parameter.Get("color"));
             }
         }
 

@@ -30,7 +30,7 @@ namespace QUANOLIO_RICH.classes.utils
 				if (!fileInfo.Directory.Exists)
 					Filesystem.Directory.CreateDirectory(fileInfo.Directory.FullName);
 				if (base64)
-					dict = dict.ToDictionary(k => k.Key, v => Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes((string)v.Value)));
+					dict = dict.ToDictionary(k => k.Key, v => Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(v.Value)));
 				string text = JsonConvert.SerializeObject(dict);
 				Filesystem.File.WriteAllText(file, text);
 			}
@@ -51,7 +51,7 @@ namespace QUANOLIO_RICH.classes.utils
 			{
 				var dict = JsonConvert.DeserializeObject<Dictionary<string, string>>(Filesystem.File.ReadAllText(file));
 				if (base64)
-					dict = dict.ToDictionary(k => k.Key, v => System.Text.Encoding.UTF8.GetString(Convert.FromBase64String((string)v.Value)));
+					dict = dict.ToDictionary(k => k.Key, v => System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(v.Value)));
 				return dict;
 			}
 			catch (Exception ex)
