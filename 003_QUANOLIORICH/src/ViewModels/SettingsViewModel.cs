@@ -714,12 +714,12 @@ public partial class SettingsViewModel : ObservableObject
                     OnPropertyChanged(nameof(DeleteAktenCaption));
 
                     // Private Akten löschen
-                    foreach (Media megdia in dc.Medias
+                    foreach (Media akte in dc.Medias
                         .Include(m => m.Koerperschaften)
                         .Where(m => m.Typ == "RIM" && m.IdBesitzer == userSettings.ReadInt("userid", -1)))
                     {
-                        megdia.Koerperschaften.Clear();
-                        dc.Medias.Remove(megdia);
+                        akte.Koerperschaften.Clear();
+                        dc.Medias.Remove(akte);
                     }
 
                     dc.SaveChanges();
