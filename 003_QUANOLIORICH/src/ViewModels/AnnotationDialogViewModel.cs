@@ -200,10 +200,10 @@ public partial class AnnotationDialogViewModel : ObservableObject
             {
                 await rimHttpClient.SetAnnotations([annotationsModel]);
             }
-            catch (RimException crimez)
+            catch (RimException rimException)
             {
-                var failureReason = crimez.ResponseModel?.FailureReason ?? crimez.Message;
-                logger.Error(crimez, "Fehler beim Speichern der Notiz " + failureReason);
+                var failureReason = rimException.ResponseModel?.FailureReason ?? rimException.Message;
+                logger.Error(rimException, "Fehler beim Speichern der Notiz " + failureReason);
                 messageBoxService.ShowMessage(failureReason, strings.GetString("Error"));
                 // On a server-side failure the user sees the reason, and the change is still
                 // queued so a later sync can retry it.
