@@ -209,9 +209,9 @@ public partial class AnnotationDialogViewModel : ObservableObject
                 // queued so a later sync can retry it.
                 CreateAnnotTask(annot.Idrich);
             }
-            catch (Exception clientez)
+            catch (Exception ex)
             {
-                logger.Error(clientez, "Fehler beim Speichern der Notiz " + clientez.Message);
+                logger.Error(ex, "Fehler beim Speichern der Notiz " + ex.Message);
                 CreateAnnotTask(annot.Idrich);
             }
         }
