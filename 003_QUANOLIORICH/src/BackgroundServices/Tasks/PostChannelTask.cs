@@ -83,10 +83,10 @@ namespace QUANOLIO_RICH.BackgroundServices.Tasks
 
                 // channelId still holds the local id here, so this finds the messages that point
                 // to the old channel row.
-                var messagesOfToadChannel = db.Messages.Where(m => m.IdChannel == this.channelId);
-                foreach(var messageOfToadChannel in messagesOfToadChannel)
+                var messagesOfLocalChannel = db.Messages.Where(m => m.IdChannel == this.channelId);
+                foreach(var messageOfLocalChannel in messagesOfLocalChannel)
                 {
-                    messageOfToadChannel.IdChannel = wsChannel.Id;
+                    messageOfLocalChannel.IdChannel = wsChannel.Id;
                 }
                 // Saved even when the id did not change; the loop then writes back the same value.
                 await db.SaveChangesAsync(CancellationToken.None);
