@@ -68,22 +68,22 @@ namespace QUANOLIO_RICH.Services
 
             // tenant.cfg is two text lines: the Base64 salt, then the Base64 of the version name.
             // The readers split on lines, so a salt of 32 bytes gives a 44-character first line.
-            byte[] salty = Encoding.UTF8.GetBytes(Convert.ToBase64String(salt));
+            byte[] saltBase64Bytes = Encoding.UTF8.GetBytes(Convert.ToBase64String(salt));
             byte[] newline = Encoding.UTF8.GetBytes(Environment.NewLine);
-            byte[] vsn = Encoding.UTF8.GetBytes(Convert.ToBase64String(Encoding.UTF8.GetBytes("2019")));
-            List<byte> combined = new(salty.Length + newline.Length + vsn.Length);
+            byte[] versionBase64Bytes = Encoding.UTF8.GetBytes(Convert.ToBase64String(Encoding.UTF8.GetBytes("2019")));
+            List<byte> combined = new(saltBase64Bytes.Length + newline.Length + versionBase64Bytes.Length);
             // SetCount sizes the list so AsSpan can be filled in place; without it the span would
             // be empty.
-            CollectionsMarshal.SetCount(combined, salty.Length + newline.Length + vsn.Length);
+            CollectionsMarshal.SetCount(combined, saltBase64Bytes.Length + newline.Length + versionBase64Bytes.Length);
             Span<byte> combinedSpan = CollectionsMarshal.AsSpan(combined);
 
             int offset = 0;
-            new ReadOnlySpan<byte>(salty).CopyTo(combinedSpan.Slice(offset, salty.Length));
-            offset += salty.Length;
+            new ReadOnlySpan<byte>(saltBase64Bytes).CopyTo(combinedSpan.Slice(offset, saltBase64Bytes.Length));
+            offset += saltBase64Bytes.Length;
             new ReadOnlySpan<byte>(newline).CopyTo(combinedSpan.Slice(offset, newline.Length));
             offset += newline.Length;
-            new ReadOnlySpan<byte>(vsn).CopyTo(combinedSpan.Slice(offset, vsn.Length));
-            offset += vsn.Length;
+            new ReadOnlySpan<byte>(versionBase64Bytes).CopyTo(combinedSpan.Slice(offset, versionBase64Bytes.Length));
+            offset += versionBase64Bytes.Length;
 
             byte[] finalValue = combined.ToArray();
 
