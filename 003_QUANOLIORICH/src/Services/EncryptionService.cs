@@ -157,11 +157,11 @@ namespace QUANOLIO_RICH.Services
 
             try
             {
-                using var argon2A = new Argon2(config);
+                using var argon2 = new Argon2(config);
 
-                using SecureArray<byte> hashA = argon2A.Hash();
+                using SecureArray<byte> hash = argon2.Hash();
 
-                return hashA.Buffer.ToArray();
+                return hash.Buffer.ToArray();
             }
             finally
             {
