@@ -231,12 +231,12 @@ namespace QUANOLIO_RICH.Services
 
             myAes.IV = iv.ToArray();
 
-            using var decryptorBis = myAes.CreateDecryptor();
-            using CryptoStream csBis = new(fs, decryptorBis, CryptoStreamMode.Read);
+            using var decryptor = myAes.CreateDecryptor();
+            using CryptoStream cryptoStream = new(fs, decryptor, CryptoStreamMode.Read);
             MemoryStream memoryStream = new();
             int data;
 
-            while ((data = csBis.ReadByte()) != -1)
+            while ((data = cryptoStream.ReadByte()) != -1)
             {
                 memoryStream.WriteByte((byte)data);
             }
