@@ -182,19 +182,19 @@ namespace QUANOLIO_RICH.Services
         /// </summary>
         public void WriteFile(byte[] bytes, string filename, byte[] key)
         {
-            using Aes myAes = Aes.Create();
+            using Aes aes = Aes.Create();
             // generate a new IV
-            myAes.GenerateIV();
+            aes.GenerateIV();
 
-            myAes.Key = key;
+            aes.Key = key;
 
-            ICryptoTransform encryptor = myAes.CreateEncryptor(myAes.Key, myAes.IV);
+            ICryptoTransform encryptor = aes.CreateEncryptor(aes.Key, aes.IV);
 
             // write the IV to the output file
             using (var outFs = new FileStream(filename, FileMode.Create, FileAccess.Write))
             {
                 // The IV comes first so the readers can take it from the first 16 bytes.
-                outFs.Write(myAes.IV, 0, IV_LENGTH);
+                outFs.Write(aes.IV, 0, IV_LENGTH);
                 outFs.Flush();
             }
 
@@ -216,9 +216,9 @@ namespace QUANOLIO_RICH.Services
         /// </summary>
         public Stream ReadFile(string filename, byte[] key)
         {
-            using Aes myAes = Aes.Create();
+            using Aes aes = Aes.Create();
 
-            myAes.Key = key;
+            aes.Key = key;
 
             using var fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
             // read the IV from the beginning of the input file
@@ -229,9 +229,9 @@ namespace QUANOLIO_RICH.Services
                 throw new IOException("Fehler bei der Entschlüsselung: Der IV konnte nicht eingelesen werden.");
             }
 
-            myAes.IV = iv.ToArray();
+            aes.IV = iv.ToArray();
 
-            using var decryptor = myAes.CreateDecryptor();
+            using var decryptor = aes.CreateDecryptor();
             using CryptoStream cryptoStream = new(fs, decryptor, CryptoStreamMode.Read);
             MemoryStream memoryStream = new();
             int data;
@@ -256,9 +256,9 @@ namespace QUANOLIO_RICH.Services
         /// </summary>
         public byte[] ReadFileBytes(string filename, byte[] key)
         {
-            using Aes myAes = Aes.Create();
+            using Aes aes = Aes.Create();
 
-            myAes.Key = key;
+            aes.Key = key;
 
             using var fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
             // read the IV from the beginning of the input file
@@ -268,9 +268,9 @@ namespace QUANOLIO_RICH.Services
                 throw new IOException("Fehler bei der Entschlüsselung: Der IV konnte nicht eingelesen werden.");
             }
 
-            myAes.IV = iv.ToArray();
+            aes.IV = iv.ToArray();
 
-            ICryptoTransform decryptor = myAes.CreateDecryptor(myAes.Key, myAes.IV);
+            ICryptoTransform decryptor = aes.CreateDecryptor(aes.Key, aes.IV);
 
             using CryptoStream cs = new(fs, decryptor, CryptoStreamMode.Read);
             using MemoryStream memoryStream = new();
