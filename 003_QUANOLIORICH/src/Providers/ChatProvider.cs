@@ -340,34 +340,34 @@ public class ChatProvider : IChatProvider
         using (var db = dbFactory.CreateDbContext())
         {
             var allMessages = db.Messages.Where(m => m.Geloescht == null);
-            var gfic = db.Channels.Include(c => c.Systemgroup).Where(c => c.TypHerkunft == 100);
-            var ftc = db.Channels.Include(c => c.Systemgroup).Where(c => c.TypHerkunft == 200);
-            var itc = db.Channels.Include(c => c.Systemgroup).Where(c => c.TypHerkunft == 205);
-            var rc = db.Channels.Include(c => c.Systemgroup).Where(c => c.TypHerkunft == 505);
-            var nic = db.Channels.Include(c => c.Systemgroup).Where(c => c.TypHerkunft == 900);
+            var terminChannels = db.Channels.Include(c => c.Systemgroup).Where(c => c.TypHerkunft == 100);
+            var topChannels = db.Channels.Include(c => c.Systemgroup).Where(c => c.TypHerkunft == 200);
+            var factionTopChannels = db.Channels.Include(c => c.Systemgroup).Where(c => c.TypHerkunft == 205);
+            var vorgangChannels = db.Channels.Include(c => c.Systemgroup).Where(c => c.TypHerkunft == 505);
+            var newsChannels = db.Channels.Include(c => c.Systemgroup).Where(c => c.TypHerkunft == 900);
 
             // Each origin type is joined to its source table so only channels whose meeting,
             // agenda item, proceeding or news attachment still exists locally contribute messages.
-            var termins = gfic.Join(db.Termine, c => c.IdHerkunft, t => t.Id, (c, t) => c);
+            var termins = terminChannels.Join(db.Termine, c => c.IdHerkunft, t => t.Id, (c, t) => c);
 
             var gcm = termins.Join(allMessages, c => c.Id, m => m.IdChannel, (c, m) => new { Channel = c, Message = m });
 
             // Agenda items with Iditsitzung at or below zero belong to the 200 channels keyed by
             // Idsitzung; those above zero belong to the 205 channels keyed by Iditsitzung.
             var tas = db.Tops.Where(t => t.Iditsitzung <= 0);
-            var tic = ftc.Join(tas, c => c.IdHerkunft, t => t.Idsitzung, (c, t) => c);
+            var tic = topChannels.Join(tas, c => c.IdHerkunft, t => t.Idsitzung, (c, t) => c);
 
             var tcm = tic.Join(allMessages, c => c.Id, m => m.IdChannel, (c, m) => new { Channel = c, Message = m });
 
             var itas = db.Tops.Where(t => t.Iditsitzung > 0);
-            var itic = itc.Join(itas, c => c.IdHerkunft, t => t.Iditsitzung, (c, t) => c);
+            var itic = factionTopChannels.Join(itas, c => c.IdHerkunft, t => t.Iditsitzung, (c, t) => c);
 
             var itcm = itic.Join(allMessages, c => c.Id, m => m.IdChannel, (c, m) => new { Channel = c, Message = m });
 
-            var vfic = rc.Join(db.Vorgaenge.Where(t => t.Idtop != null), c => c.IdHerkunft, v => v.Idtop, (c, v) => c);
+            var vfic = vorgangChannels.Join(db.Vorgaenge.Where(t => t.Idtop != null), c => c.IdHerkunft, v => v.Idtop, (c, v) => c);
             var vonly = vfic.Join(allMessages, c => c.Id, m => m.IdChannel, (c, m) => new { Channel = c, Message = m });
 
-            var nonly = nic.Join(db.Medias.Where(m => m.Typ == "A" && m.Doktyp == "X"), c => c.IdHerkunft, v => v.Id, (c, v) => c);
+            var nonly = newsChannels.Join(db.Medias.Where(m => m.Typ == "A" && m.Doktyp == "X"), c => c.IdHerkunft, v => v.Id, (c, v) => c);
             var noChatData = nonly.Join(allMessages, c => c.Id, m => m.IdChannel, (c, m) => new { Channel = c, Message = m });
 
             // Sorting happens in memory after the union, newest first by change time or else
