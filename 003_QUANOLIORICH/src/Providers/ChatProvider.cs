@@ -348,32 +348,32 @@ public class ChatProvider : IChatProvider
 
             // Each origin type is joined to its source table so only channels whose meeting,
             // agenda item, proceeding or news attachment still exists locally contribute messages.
-            var termins = terminChannels.Join(db.Termine, c => c.IdHerkunft, t => t.Id, (c, t) => c);
+            var liveTerminChannels = terminChannels.Join(db.Termine, c => c.IdHerkunft, t => t.Id, (c, t) => c);
 
-            var gcm = termins.Join(allMessages, c => c.Id, m => m.IdChannel, (c, m) => new { Channel = c, Message = m });
+            var terminChannelMessages = liveTerminChannels.Join(allMessages, c => c.Id, m => m.IdChannel, (c, m) => new { Channel = c, Message = m });
 
             // Agenda items with Iditsitzung at or below zero belong to the 200 channels keyed by
             // Idsitzung; those above zero belong to the 205 channels keyed by Iditsitzung.
-            var tas = db.Tops.Where(t => t.Iditsitzung <= 0);
-            var tic = topChannels.Join(tas, c => c.IdHerkunft, t => t.Idsitzung, (c, t) => c);
+            var sessionTops = db.Tops.Where(t => t.Iditsitzung <= 0);
+            var liveTopChannels = topChannels.Join(sessionTops, c => c.IdHerkunft, t => t.Idsitzung, (c, t) => c);
 
-            var tcm = tic.Join(allMessages, c => c.Id, m => m.IdChannel, (c, m) => new { Channel = c, Message = m });
+            var topChannelMessages = liveTopChannels.Join(allMessages, c => c.Id, m => m.IdChannel, (c, m) => new { Channel = c, Message = m });
 
-            var itas = db.Tops.Where(t => t.Iditsitzung > 0);
-            var itic = factionTopChannels.Join(itas, c => c.IdHerkunft, t => t.Iditsitzung, (c, t) => c);
+            var factionTops = db.Tops.Where(t => t.Iditsitzung > 0);
+            var liveFactionTopChannels = factionTopChannels.Join(factionTops, c => c.IdHerkunft, t => t.Iditsitzung, (c, t) => c);
 
-            var itcm = itic.Join(allMessages, c => c.Id, m => m.IdChannel, (c, m) => new { Channel = c, Message = m });
+            var factionTopChannelMessages = liveFactionTopChannels.Join(allMessages, c => c.Id, m => m.IdChannel, (c, m) => new { Channel = c, Message = m });
 
-            var vfic = vorgangChannels.Join(db.Vorgaenge.Where(t => t.Idtop != null), c => c.IdHerkunft, v => v.Idtop, (c, v) => c);
-            var vonly = vfic.Join(allMessages, c => c.Id, m => m.IdChannel, (c, m) => new { Channel = c, Message = m });
+            var liveVorgangChannels = vorgangChannels.Join(db.Vorgaenge.Where(t => t.Idtop != null), c => c.IdHerkunft, v => v.Idtop, (c, v) => c);
+            var vorgangChannelMessages = liveVorgangChannels.Join(allMessages, c => c.Id, m => m.IdChannel, (c, m) => new { Channel = c, Message = m });
 
-            var nonly = newsChannels.Join(db.Medias.Where(m => m.Typ == "A" && m.Doktyp == "X"), c => c.IdHerkunft, v => v.Id, (c, v) => c);
-            var noChatData = nonly.Join(allMessages, c => c.Id, m => m.IdChannel, (c, m) => new { Channel = c, Message = m });
+            var liveNewsChannels = newsChannels.Join(db.Medias.Where(m => m.Typ == "A" && m.Doktyp == "X"), c => c.IdHerkunft, v => v.Id, (c, v) => c);
+            var newsChannelMessages = liveNewsChannels.Join(allMessages, c => c.Id, m => m.IdChannel, (c, m) => new { Channel = c, Message = m });
 
             // Sorting happens in memory after the union, newest first by change time or else
             // creation time; grouping then keeps that order, so the first item of each group is
             // the channel's latest message and groups come out ordered by their latest activity.
-            var groupedByChannel = gcm.Union(tcm).Union(itcm).Union(vonly).Union(noChatData).AsEnumerable().OrderByDescending(cm => cm.Message.Geaendert ?? cm.Message.Erstellt).GroupBy(cm => cm.Channel, (cm) => cm);
+            var groupedByChannel = terminChannelMessages.Union(topChannelMessages).Union(factionTopChannelMessages).Union(vorgangChannelMessages).Union(newsChannelMessages).AsEnumerable().OrderByDescending(cm => cm.Message.Geaendert ?? cm.Message.Erstellt).GroupBy(cm => cm.Channel, (cm) => cm);
 
             // Take(count) applies to channels, not messages: count 3 yields the latest message
             // from each of the three most recently active channels.
