@@ -195,11 +195,11 @@ namespace QUANOLIO_RICH.Providers
         /// </summary>
         private static IQueryable<NewInformationMediaTermin> GetNewInformationMediaListA(RichDbContextBase db)
         {
-            var aa = db.Medias.Where(m => m.Typ == "A" && m.Doktyp == "T");
-            var ab = db.Medias.Where(m => m.Typ == "A" && m.Doktyp == "B");
-            var ad = db.Medias.Where(m => m.Typ == "A" && m.Doktyp == "B");
+            var vorlagenAnlagen = db.Medias.Where(m => m.Typ == "A" && m.Doktyp == "T");
+            var bearbeitungsitemBeschlussAnlagen = db.Medias.Where(m => m.Typ == "A" && m.Doktyp == "B");
+            var sitzungstopBeschlussAnlagen = db.Medias.Where(m => m.Typ == "A" && m.Doktyp == "B");
 
-            var mediaInformationen1 = aa.Join(db.Tops.Where(t => t.Idtermin != null),
+            var mediaInformationen1 = vorlagenAnlagen.Join(db.Tops.Where(t => t.Idtermin != null),
                 m => m.Idherkunft,
                 t => t.Idtop,
                 (m, t) => new
@@ -210,7 +210,7 @@ namespace QUANOLIO_RICH.Providers
 
             // An attachment and a T document with the same Idherkunft belong together. The
             // document is then used to find its meeting through the Vorlagen.
-            var mediaInformationen2 = aa
+            var mediaInformationen2 = vorlagenAnlagen
                 .Join(db.Medias.Where(m => m.Typ == "D" && m.Doktyp == "T"),
                     a => a.Idherkunft, m => m.Idherkunft,
                     (a, m) => new
@@ -246,7 +246,7 @@ namespace QUANOLIO_RICH.Providers
             var termineMediaUnion = mediaInformationen1.Union(terminMediaInformationen);
 
             //Anlagen zu Bearbeitungsitems mit Sitzung
-            var mediaInformationen2a = ab.Join(db.Tops.Where(t => t.Idtop == null && t.Idtermin != null),
+            var mediaInformationen2a = bearbeitungsitemBeschlussAnlagen.Join(db.Tops.Where(t => t.Idtop == null && t.Idtermin != null),
                 m => m.Idherkunft,
                 t => t.Idsitzung,
                 (m, t) => new
@@ -255,7 +255,7 @@ namespace QUANOLIO_RICH.Providers
                     Termin = t.Termin
                 });
             //Anlagen zu Sitzungstops
-            var mediaInformationen2c = ad.Join(db.Tops.Where(t => t.Idtop != null && t.Idtermin != null),
+            var mediaInformationen2c = sitzungstopBeschlussAnlagen.Join(db.Tops.Where(t => t.Idtop != null && t.Idtermin != null),
                 m => m.Idherkunft,
                 t => t.Idsitzung,
                 (m, t) => new
