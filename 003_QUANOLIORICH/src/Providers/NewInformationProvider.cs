@@ -199,7 +199,7 @@ namespace QUANOLIO_RICH.Providers
             var bearbeitungsitemBeschlussAnlagen = db.Medias.Where(m => m.Typ == "A" && m.Doktyp == "B");
             var sitzungstopBeschlussAnlagen = db.Medias.Where(m => m.Typ == "A" && m.Doktyp == "B");
 
-            var mediaInformationen1 = vorlagenAnlagen.Join(db.Tops.Where(t => t.Idtermin != null),
+            var topMediaInformationen = vorlagenAnlagen.Join(db.Tops.Where(t => t.Idtermin != null),
                 m => m.Idherkunft,
                 t => t.Idtop,
                 (m, t) => new
@@ -210,7 +210,7 @@ namespace QUANOLIO_RICH.Providers
 
             // An attachment and a T document with the same Idherkunft belong together. The
             // document is then used to find its meeting through the Vorlagen.
-            var mediaInformationen2 = vorlagenAnlagen
+            var anlagenMitVorlage = vorlagenAnlagen
                 .Join(db.Medias.Where(m => m.Typ == "D" && m.Doktyp == "T"),
                     a => a.Idherkunft, m => m.Idherkunft,
                     (a, m) => new
@@ -233,7 +233,7 @@ namespace QUANOLIO_RICH.Providers
                         Media = v
                     });
 
-            var terminMediaInformationen = mediaInformationen2
+            var terminMediaInformationen = anlagenMitVorlage
                 .Join(terminMedien,
                     am => am.Vorlage.MediaId,
                     tm => tm.Media.MediaId,
@@ -243,10 +243,10 @@ namespace QUANOLIO_RICH.Providers
                         tm.Termin
                     });
 
-            var termineMediaUnion = mediaInformationen1.Union(terminMediaInformationen);
+            var termineMediaUnion = topMediaInformationen.Union(terminMediaInformationen);
 
             //Anlagen zu Bearbeitungsitems mit Sitzung
-            var mediaInformationen2a = bearbeitungsitemBeschlussAnlagen.Join(db.Tops.Where(t => t.Idtop == null && t.Idtermin != null),
+            var bearbeitungsitemMediaInformationen = bearbeitungsitemBeschlussAnlagen.Join(db.Tops.Where(t => t.Idtop == null && t.Idtermin != null),
                 m => m.Idherkunft,
                 t => t.Idsitzung,
                 (m, t) => new
@@ -255,7 +255,7 @@ namespace QUANOLIO_RICH.Providers
                     Termin = t.Termin
                 });
             //Anlagen zu Sitzungstops
-            var mediaInformationen2c = sitzungstopBeschlussAnlagen.Join(db.Tops.Where(t => t.Idtop != null && t.Idtermin != null),
+            var sitzungstopMediaInformationen = sitzungstopBeschlussAnlagen.Join(db.Tops.Where(t => t.Idtop != null && t.Idtermin != null),
                 m => m.Idherkunft,
                 t => t.Idsitzung,
                 (m, t) => new
@@ -266,7 +266,7 @@ namespace QUANOLIO_RICH.Providers
 
             var informationen = db.NewInformationItems.Where(n => n.Ablage == false);
 
-            return termineMediaUnion.Union(mediaInformationen2a).Union(mediaInformationen2c).Join(informationen,
+            return termineMediaUnion.Union(bearbeitungsitemMediaInformationen).Union(sitzungstopMediaInformationen).Join(informationen,
                 mt => new { mt.Media.Id, mt.Media.Typ },
                 n => new { n.Id, n.Typ },
                 (mt, n) => new NewInformationMediaTermin
