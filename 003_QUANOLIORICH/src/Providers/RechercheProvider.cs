@@ -766,11 +766,11 @@ public class RechercheProvider : IRechercheProvider
 		{
 			using var db = dbFactory.CreateDbContext();
 
-			var aTickAnlage = db.Annotations.Where(a => a.Idfraktion == null || a.Idfraktion == -1);
+			var privateAnnotations = db.Annotations.Where(a => a.Idfraktion == null || a.Idfraktion == -1);
 
 
 			var res =
-				aTickAnlage.Where(a => a.Typherkunft == 200 && !string.IsNullOrEmpty(a.Notiz))
+				privateAnnotations.Where(a => a.Typherkunft == 200 && !string.IsNullOrEmpty(a.Notiz))
 				  .Join(
 					db.Tops,
 					a => a.Idherkunft,
@@ -780,7 +780,7 @@ public class RechercheProvider : IRechercheProvider
 						 Annotation = a,
 						 Top        = t,
 					 })
-				  .Union(aTickAnlage.Where(a => a.Typherkunft == 505 && !string.IsNullOrEmpty(a.Notiz))
+				  .Union(privateAnnotations.Where(a => a.Typherkunft == 505 && !string.IsNullOrEmpty(a.Notiz))
 					   .Join(
 						   db.Tops,
 						   a => (int?)a.Idherkunft,
@@ -820,11 +820,11 @@ public class RechercheProvider : IRechercheProvider
 			// Shared annotations have a positive faction and were created by the current user.
 			// Together with GetAnnotationsFaction this splits the faction annotations by creator.
 			// The -1 is passed to ReadInt as the fallback user id.
-			var aTickAnlage = db.Annotations.Where(a => a.Idfraktion != null && a.Idfraktion > 0 && a.Erstelltvonid == userSettings.ReadInt("userid", -1));
+			var sharedAnnotations = db.Annotations.Where(a => a.Idfraktion != null && a.Idfraktion > 0 && a.Erstelltvonid == userSettings.ReadInt("userid", -1));
 
 
 			var res =
-				aTickAnlage.Where(a => a.Typherkunft == 200 && !string.IsNullOrEmpty(a.Notiz))
+				sharedAnnotations.Where(a => a.Typherkunft == 200 && !string.IsNullOrEmpty(a.Notiz))
 				  .Join(
 					db.Tops,
 					a => a.Idherkunft,
@@ -834,7 +834,7 @@ public class RechercheProvider : IRechercheProvider
 						Annotation = a,
 						Top        = t,
 					})
-				  .Union(aTickAnlage.Where(a => a.Typherkunft == 505 && !string.IsNullOrEmpty(a.Notiz))
+				  .Union(sharedAnnotations.Where(a => a.Typherkunft == 505 && !string.IsNullOrEmpty(a.Notiz))
 					   .Join(
 						   db.Tops,
 						   a => (int?)a.Idherkunft,
@@ -873,11 +873,11 @@ public class RechercheProvider : IRechercheProvider
 
 			// Faction annotations have a positive faction and a creator other than the current
 			// user, the exact counterpart of GetAnnotationsShared.
-			var aTickAnlage = db.Annotations.Where(a => a.Idfraktion != null && a.Idfraktion > 0 && a.Erstelltvonid != userSettings.ReadInt("userid", -1));
+			var factionAnnotations = db.Annotations.Where(a => a.Idfraktion != null && a.Idfraktion > 0 && a.Erstelltvonid != userSettings.ReadInt("userid", -1));
 
 
 			var res =
-				aTickAnlage.Where(a => a.Typherkunft == 200 && !string.IsNullOrEmpty(a.Notiz))
+				factionAnnotations.Where(a => a.Typherkunft == 200 && !string.IsNullOrEmpty(a.Notiz))
 				  .Join(
 					db.Tops,
 					a => a.Idherkunft,
@@ -887,7 +887,7 @@ public class RechercheProvider : IRechercheProvider
 						Annotation = a,
 						Top        = t,
 					})
-				  .Union(aTickAnlage.Where(a => a.Typherkunft == 505 && !string.IsNullOrEmpty(a.Notiz))
+				  .Union(factionAnnotations.Where(a => a.Typherkunft == 505 && !string.IsNullOrEmpty(a.Notiz))
 					   .Join(
 						   db.Tops,
 						   a => (int?)a.Idherkunft,
