@@ -141,8 +141,8 @@ namespace QUANOLIO_RICH.Windows
         {
             try
             {
-                var success = await rimHttpClient.PatchMessage(id, text);
-                return success;
+                var patchedMessage = await rimHttpClient.PatchMessage(id, text);
+                return patchedMessage;
             }
             catch (Exception ex)
             {
