@@ -248,10 +248,10 @@ namespace QUANOLIO_RICH.Services
                 return;
             }
 
-            DXTabItem tabIt = new DXTabItem() { Tag = tag, Height = 40 };
-            tabIt.CloseCommand = TabCloseCommand;
+            DXTabItem tabItem = new DXTabItem() { Tag = tag, Height = 40 };
+            tabItem.CloseCommand = TabCloseCommand;
             // The item passes itself, so TabClose receives exactly this tab.
-            tabIt.CloseCommandParameter = tabIt;
+            tabItem.CloseCommandParameter = tabItem;
 
             // Dispatch uses only the simple type name, so each case must match the view's class
             // name.
@@ -260,10 +260,10 @@ namespace QUANOLIO_RICH.Services
                 case nameof(TagesordnungView):
                     // Direct casts throw InvalidCastException for a wrong parameter type and
                     // NullReferenceException when an int is expected but null is given.
-                    tabIt.Content = new TagesordnungView((int)parameter);
+                    tabItem.Content = new TagesordnungView((int)parameter);
                     break;
                 case nameof(VorgangView):
-                    tabIt.Content = new VorgangView((Dictionary<string, int>)parameter);
+                    tabItem.Content = new VorgangView((Dictionary<string, int>)parameter);
                     break;
                 case nameof(DokumentView):
                     // Überladung finden in der DokumentView
@@ -271,19 +271,19 @@ namespace QUANOLIO_RICH.Services
                     {
                         // aus DB geladene Media von Akte oder Vorgang
                         // das ist null, wenn die View aus Cache geladen wird und die Eigenschaft Media am Fenster gesetzt wird
-                        tabIt.Content = new DokumentView(media);
+                        tabItem.Content = new DokumentView(media);
                     }
                     else if (parameter is Uri uri)
                     {
                         // Remotefile
-                        tabIt.Content = new DokumentView(uri);
+                        tabItem.Content = new DokumentView(uri);
                     }
                     else if (parameter is Tuple<Media, List<string>>)
                     {
                         // Media mit der Liste der Datei-Extensions, die separat gesetzt/getoggelt werden kann
                         // verwendet an der NewsDetailView
                         Tuple<Media, List<string>> param = (Tuple<Media, List<string>>)parameter;
-                        tabIt.Content = new DokumentView(param.Item1, param.Item2);
+                        tabItem.Content = new DokumentView(param.Item1, param.Item2);
                     }
                     else
                     {
@@ -291,54 +291,54 @@ namespace QUANOLIO_RICH.Services
                     }
                     break;
                 case nameof(AktenView):
-                    tabIt.Content = new AktenView();
+                    tabItem.Content = new AktenView();
                     break;
                 case nameof(RechercheView):
-                    tabIt.Content = new RechercheView();
+                    tabItem.Content = new RechercheView();
                     break;
                 case nameof(SettingsView):
-                    tabIt.Content = new SettingsView();
+                    tabItem.Content = new SettingsView();
                     break;
                 case nameof(NeueInformationenView):
-                    tabIt.Content = new NeueInformationenView();
+                    tabItem.Content = new NeueInformationenView();
                     break;
                 case nameof(NotizenUebersichtView):
-                    tabIt.Content = new NotizenUebersichtView();
+                    tabItem.Content = new NotizenUebersichtView();
                     break;
                 case nameof(NewsUebersichtView):
                     if (parameter is bool showOnlyFavorites)
-                        tabIt.Content = new NewsUebersichtView(showOnlyFavorites);
+                        tabItem.Content = new NewsUebersichtView(showOnlyFavorites);
                     else
                         throw new NotImplementedException("NewsUebersichtView mit ungültigen Parametern aufgerufen");
                     break;
                 case nameof(NewsDetailView):
-                    tabIt.Content = new NewsDetailView((int)parameter);
+                    tabItem.Content = new NewsDetailView((int)parameter);
                     break;
                 case nameof(AkteFreigabenView):
-                    tabIt.Content = new AkteFreigabenView((Media)parameter);
+                    tabItem.Content = new AkteFreigabenView((Media)parameter);
                     break;
                 case nameof(RimView):
                     if(parameter is string titel)
                     {
-                        tabIt.Content = new RimView(titel);
+                        tabItem.Content = new RimView(titel);
                     }
                     else
                     {
-                        tabIt.Content = new RimView();
+                        tabItem.Content = new RimView();
                     }
                     break;
                 case nameof(FavoritenView):
                     if (parameter is FavoritesItemModel selection)
                     {
-                        tabIt.Content = new FavoritenView(selection);
+                        tabItem.Content = new FavoritenView(selection);
                     }
                     else if (parameter is int idFavorite)
                     {
-                        tabIt.Content = new FavoritenView(idFavorite);
+                        tabItem.Content = new FavoritenView(idFavorite);
                     }
                     else
                     {
-                        tabIt.Content = new FavoritenView();
+                        tabItem.Content = new FavoritenView();
                     }
                     break;
                 case nameof(ChatView):
@@ -348,7 +348,7 @@ namespace QUANOLIO_RICH.Services
                         // boxed ints, or the unboxing casts throw.
                         if (param.TryGetValue("typherkunft", out var herkunftTyp) && param.TryGetValue("idherkunft", out var herkunftId))
                         {
-                            tabIt.Content = new ChatView((int)herkunftTyp, (int)herkunftId);
+                            tabItem.Content = new ChatView((int)herkunftTyp, (int)herkunftId);
                         }
                         // Neue Ansicht über Notification ausgelöst
                         else if (param.TryGetValue("idchannel", out var idChannel))
@@ -357,11 +357,11 @@ namespace QUANOLIO_RICH.Services
                             {
                                 // The message id is unboxed as int first and then widened to int?,
                                 // which selects the overload with an optional message.
-                                tabIt.Content = new ChatView((int)idChannel, (int?)(int)idMessage);
+                                tabItem.Content = new ChatView((int)idChannel, (int?)(int)idMessage);
                             }
                             else
                             {
-                                tabIt.Content = new ChatView((int)idChannel);
+                                tabItem.Content = new ChatView((int)idChannel);
                             }
                         }
                         else
@@ -378,7 +378,7 @@ namespace QUANOLIO_RICH.Services
 
             // Every view must put its header text into its own Tag as a string. A null or
             // non-string Tag throws here.
-            string headerText = (string)((UserControl)tabIt.Content).Tag;
+            string headerText = (string)((UserControl)tabItem.Content).Tag;
             // Longer headers are cut: 250 characters become the first 100, trimmed, plus " ...",
             // so at most 104 characters.
             if (headerText.Length > MAX_TAB_HEADER_LENGTH)
@@ -392,16 +392,16 @@ namespace QUANOLIO_RICH.Services
                 ContextMenu = new ContextMenu()
             };
 
-            tabIt.Header = headerTextBlock;
+            tabItem.Header = headerTextBlock;
 
             // MenuItem für die Tabmethoden hinzufügen
-            headerTextBlock.ContextMenu.Items.Add(new MenuItem() { Header = strings.GetString("CommonCloseTab"), Command = TabCloseCommand, CommandParameter = tabIt });
-            headerTextBlock.ContextMenu.Items.Add(new MenuItem() { Header = strings.GetString("CommonCloseOtherTabs"), Command = CloseOtherTabsCommand, CommandParameter = tabIt });
+            headerTextBlock.ContextMenu.Items.Add(new MenuItem() { Header = strings.GetString("CommonCloseTab"), Command = TabCloseCommand, CommandParameter = tabItem });
+            headerTextBlock.ContextMenu.Items.Add(new MenuItem() { Header = strings.GetString("CommonCloseOtherTabs"), Command = CloseOtherTabsCommand, CommandParameter = tabItem });
 
             // Adding the tab raises ItemsChanged, which updates AllowHide and the commands before
             // the new tab is selected.
-            TabControl.Items.Add(tabIt);
-            TabControl.SelectedItem = tabIt; // Den neuen Tab aktivieren
+            TabControl.Items.Add(tabItem);
+            TabControl.SelectedItem = tabItem; // Den neuen Tab aktivieren
         }
 
         /// <summary>
