@@ -20,9 +20,9 @@ public class PdfPasswordCache : IPdfPasswordCache
 
     public void AddPassword(string typ, int id, string password)
     {
-        var del = Passwords.Where(pw => pw.Typ == typ && pw.Id == id).FirstOrDefault();
+        var existing = Passwords.Where(pw => pw.Typ == typ && pw.Id == id).FirstOrDefault();
 
-        if (del != null) Passwords.Remove(del);
+        if (existing != null) Passwords.Remove(existing);
 
         Passwords.Add(new DocumentPassword(typ, id, password));
     }
