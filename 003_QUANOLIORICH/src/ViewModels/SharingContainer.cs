@@ -44,7 +44,7 @@ public partial class SharingContainer : ObservableObject
     /// Groups always count as active; a Koerperschaft also needs an "AK00" right above zero, and a
     /// missing key counts as no right.
     /// </summary>
-    public bool Active => Koerperschaft == null || Koerperschaft.Active && Koerperschaft.Rights.TryGetValue("AK00", out int rrAK00) && rrAK00 > 0;
+    public bool Active => Koerperschaft == null || Koerperschaft.Active && Koerperschaft.Rights.TryGetValue("AK00", out int ak00Right) && ak00Right > 0;
     public string Tooltip
     {
         get
