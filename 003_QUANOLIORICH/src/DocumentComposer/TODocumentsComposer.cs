@@ -159,12 +159,12 @@ namespace QUANOLIO_RICH.DocumentComposer
                 // value includes only those flagged abweichend. The Rim flag must also be true.
                 if (includeBeschlusse > 0)
                 {
-                    var ak = top.Vorgang?.Beratungsfolge;
-                    if (ak != null)
+                    var beratungsfolge = top.Vorgang?.Beratungsfolge;
+                    if (beratungsfolge != null)
                     {
                         // Only Beschluesse from Termine before this Termin's Beginn are taken,
                         // oldest first.
-                        var beschluesse = ak
+                        var beschluesse = beratungsfolge
                             .Where(b => b.Beschluss != null && b.Termin < termin.Beginn)
                             .Where(b => (b.Beschluss.Parameters.TryGetValue("abweichend", out var _abweichend) && bool.TryParse(_abweichend, out var abweichend) && abweichend == true) || includeBeschlusse == 2)
                             .OrderBy(b => b.Termin)
