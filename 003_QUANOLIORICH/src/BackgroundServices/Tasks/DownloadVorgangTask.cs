@@ -177,12 +177,12 @@ namespace QUANOLIO_RICH.BackgroundServices.Tasks
                         // beratungsfolge
                         if (model.Beratungsfolge != null)
                         {
-                            foreach (BeratungModel fhw in model.Beratungsfolge)
+                            foreach (BeratungModel beratungModel in model.Beratungsfolge)
                             {
-                                Beratung beratung = Beratung.CreateFromModel(fhw, vorgang);
-                                if (fhw.Beschluss != null)
+                                Beratung beratung = Beratung.CreateFromModel(beratungModel, vorgang);
+                                if (beratungModel.Beschluss != null)
                                 {
-                                    beratung.Beschluss = Media.CreateOrUpdateFromModel(db, fhw.Beschluss, mediasToDownload);
+                                    beratung.Beschluss = Media.CreateOrUpdateFromModel(db, beratungModel.Beschluss, mediasToDownload);
                                 }
                                 vorgang.Beratungsfolge.Add(beratung);
                             }
