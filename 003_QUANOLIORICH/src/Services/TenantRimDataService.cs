@@ -101,10 +101,7 @@ namespace QUANOLIO_RICH.Services
             }
             else if (serverSaveLevel == -1)
             {
-                if (fileSystem.File.Exists(Path.Combine(dataPathService.TenantDataPath(selectedTenantId), "strings", "ds.json")))
-                {
-                    fileSystem.File.Delete(Path.Combine(dataPathService.TenantDataPath(selectedTenantId), "strings", "ds.json"));
-                }
+                DeleteJsonConfig(Path.Combine(dataPathService.TenantDataPath(selectedTenantId), "strings", "ds.json"));
             }
             return false;
         }
@@ -135,10 +132,7 @@ namespace QUANOLIO_RICH.Services
             }
             else
             {
-                if (fileSystem.File.Exists(Path.Combine(dataPathService.TenantDataPath(selectedTenantId), "strings", "impressum.json")))
-                {
-                    fileSystem.File.Delete(Path.Combine(dataPathService.TenantDataPath(selectedTenantId), "strings", "impressum.json"));
-                }
+                DeleteJsonConfig(Path.Combine(dataPathService.TenantDataPath(selectedTenantId), "strings", "impressum.json"));
             }
             if (properties.TryGetValue("barrierefreiheit.url", out string accessibilityData))
             {
@@ -147,10 +141,18 @@ namespace QUANOLIO_RICH.Services
             }
             else
             {
-                if (fileSystem.File.Exists(Path.Combine(dataPathService.TenantDataPath(selectedTenantId), "strings", "accessibility.json")))
-                {
-                    fileSystem.File.Delete(Path.Combine(dataPathService.TenantDataPath(selectedTenantId), "strings", "accessibility.json"));
-                }
+                DeleteJsonConfig(Path.Combine(dataPathService.TenantDataPath(selectedTenantId), "strings", "accessibility.json"));
+            }
+        }
+
+        /// <summary>
+        /// Deletes the file if it is there; a tenant may have no strings folder yet.
+        /// </summary>
+        private void DeleteJsonConfig(string path)
+        {
+            if (fileSystem.File.Exists(path))
+            {
+                fileSystem.File.Delete(path);
             }
         }
 
