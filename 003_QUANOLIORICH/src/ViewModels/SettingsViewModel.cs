@@ -302,9 +302,9 @@ public partial class SettingsViewModel : ObservableObject
     [RelayCommand]
     private Task ReloadEvents()
     {
-        // RunLoggingFailure runs the lambda on a pool thread, so every message box here goes through
-        // dispatcherService.Invoke. The Task returned to the command ends when the reload has
-        // finished.
+        // RunLoggingFailure runs the lambda on a pool thread, so every message box here goes
+        // through dispatcherService.Invoke. The Task returned to the command ends when the reload
+        // has finished.
         return RunLoggingFailure(async () =>
         {
             if (onlineStatusService.ForceOfflineMode)
