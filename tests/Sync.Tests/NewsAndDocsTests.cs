@@ -13,24 +13,25 @@ namespace Sync.Tests;
 
 public class NewsAndDocsTests
 {
-    private static object Item(int id, string betreff) => new { id, betreff, inhalt = "Text", erstelltam = "2024-04-01T08:00:00" };
+    private static object Item(int id, string betreff, object[]? anlagen = null) => new { id, betreff, inhalt = "Text", erstelltam = "2024-04-01T08:00:00", anlagen };
 
     [Fact]
     public async Task News_TheServerVersionPicksIncrementalOrMultiCategory_AndEachKeepsTheStoreInStep()
     {
         using var f = new Fixture();
-        f.Server.On($"GET {WS}/apps/news", new
-        {
-            data = new
-            {
-                categories = new[] { new { id = 1, typ = "N", bezeichnung = "Aktuelles", elemente = new[] { Item(50, "Sitzungstermine"), Item(51, "Baustelle") } } },
-                deleted = Array.Empty<int>()
-            },
-            serverDateTime = "2024-05-01T12:00:00"
-        });
         f.Settings.Write("rimversion", "24.1.0");
-        for (int run = 0; run < 2; run++) // the second run gets the same items again
+        for (int run = 0; run < 2; run++) // the second run gets the same items again, with no attachment list
         {
+            object[]? anlagen = run == 0 ? [new { id = 900, typ = "A", doktyp = "X", name = "Plan" }] : null;
+            f.Server.On($"GET {WS}/apps/news", new
+            {
+                data = new
+                {
+                    categories = new[] { new { id = 1, typ = "N", bezeichnung = "Aktuelles", elemente = new[] { Item(50, "Sitzungstermine", anlagen), Item(51, "Baustelle") } } },
+                    deleted = Array.Empty<int>()
+                },
+                serverDateTime = "2024-05-01T12:00:00"
+            });
             f.Tasks.AddTask(DownloadNewsTaskIncremental.CreateRichTask());
             await f.RunQueued(TaskType.DownloadNewsTask);
         }
@@ -39,6 +40,7 @@ public class NewsAndDocsTests
         using (var db = f.Db())
         {
             Assert.Equal([50, 51], db.NewsItems.Where(n => n.Kategorien.Any(k => k.Id == 1)).Select(n => n.Id).OrderBy(i => i));
+            Assert.Equal([900], db.NewsItems.Where(n => n.Id == 50).SelectMany(n => n.Anlagen).Select(m => m.Id));
         }
         Assert.Equal(new DateTime(2024, 5, 1, 12, 0, 0), f.Settings.ReadDateTime("LastUpdateNews"));
         Assert.True(f.Tasks.HasRichTasks(TaskType.CheckMediasTask));
@@ -67,6 +69,7 @@ public class NewsAndDocsTests
             Assert.Equal(50, item.Id);
             Assert.Equal("Neu", item.Inhalt);
             Assert.Equal([1, 2], item.Kategorien.Select(k => k.Id).OrderBy(i => i));
+            Assert.Equal([900], db.NewsItems.Where(n => n.Id == 50).SelectMany(n => n.Anlagen).Select(m => m.Id));
         }
         Assert.Equal(new DateTime(2024, 6, 1, 12, 0, 1), f.Settings.ReadDateTime("LastUpdateNews"));
         Assert.False(f.Tasks.HasRichTasks(TaskType.DownloadNewsTask));

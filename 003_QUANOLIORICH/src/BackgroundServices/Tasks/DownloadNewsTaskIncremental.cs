@@ -122,11 +122,11 @@ namespace QUANOLIO_RICH.BackgroundServices.Tasks
                                     db.Remove(anlageLocal);
                                 }
                             }
-                            // The link list is always cleared and then rebuilt from the server
-                            // data. A null server list leaves the item with no attachments.
-                            newsItem.Anlagen.Clear();
+                            // The link list is rebuilt from the server data. A null server list
+                            // leaves the current attachments in place.
                             if (newsItemModel.Anlagen is not null)
                             {
+                                newsItem.Anlagen.Clear();
                                 foreach (RimHttpClient.Models.MediaModel anlage in newsItemModel.Anlagen)
                                 {
                                     newsItem.Anlagen.Add(Media.CreateOrForceUpdateFromModel(db, anlage, mediasToDownload));

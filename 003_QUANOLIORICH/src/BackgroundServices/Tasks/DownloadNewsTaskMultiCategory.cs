@@ -163,11 +163,10 @@ namespace QUANOLIO_RICH.BackgroundServices.Tasks
                             db.Remove(anlage);
                         }
                     }
-                    // The clear also runs when Anlagen is null. In that case the item ends with no
-                    // attachment links, but no Media rows are deleted.
-                    newsItem.Anlagen.Clear();
+                    // A null Anlagen from the server leaves the current attachment links in place.
                     if (newsItemModel.Anlagen != null)
                     {
+                        newsItem.Anlagen.Clear();
                         foreach (MediaModel a in newsItemModel.Anlagen!)
                         {
                             newsItem.Anlagen.Add(Media.CreateOrForceUpdateFromModel(db, a, mediasToDownload));
