@@ -85,9 +85,9 @@ namespace QUANOLIO_RICH.BackgroundServices
 
         private Task runningTask;
         /// <summary>
-        /// The loop survives cancellation and connection errors and ends only when the token is
-        /// cancelled. On an HttpRequestException it probes the server once more. Only if that probe
-        /// also fails does it mark the worker offline and send empty status messages for both
+        /// The loop survives cancellation, connection and other errors and ends only when the token
+        /// is cancelled. On an HttpRequestException it probes the server once more. Only if that
+        /// probe also fails does it mark the worker offline and send empty status messages for both
         /// workers.
         /// </summary>
         public Task Run(CancellationToken cancellationToken)
@@ -118,6 +118,12 @@ namespace QUANOLIO_RICH.BackgroundServices
                             messenger.Send(new DataServiceWorkerStatus());
                             messenger.Send(new DocsServiceWorkerStatus());
                         }
+                    }
+                    catch (Exception ex)
+                    {
+                        // Any other failure is logged and the next pass starts a second later.
+                        logger.Error(ex, "Fehler im DataServiceWorker");
+                        await Task.Delay(1_000, CancellationToken.None);
                     }
                 }
             }, TaskCreationOptions.LongRunning).Unwrap();

@@ -57,6 +57,11 @@ namespace QUANOLIO_RICH.BackgroundServices
                         // The loop itself starts the next pass, a second later.
                         await Task.Delay(1_000, CancellationToken.None);
                     }
+                    catch (Exception ex)
+                    {
+                        logger.Error(ex, "Fehler im DocsServiceWorker");
+                        await Task.Delay(1_000, CancellationToken.None);
+                    }
                 }
             }, TaskCreationOptions.LongRunning).Unwrap();
         }
