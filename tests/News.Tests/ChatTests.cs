@@ -161,6 +161,27 @@ public class ChatTests
     }
 
     [Fact]
+    public void ChatScreen_ListsTheChannelWithTheNewestMessageFirst()
+    {
+        using var env = new TestEnvironment("25.1.0");
+        using (var db = env.Db())
+        {
+            db.Termine.Add(new Termin { Id = 1, GesamteUebersicht = "Rat" });
+            db.Channels.AddRange(new Channel { Id = 41, TypHerkunft = 100, IdHerkunft = 1, Name = "Dezember" },
+                                 new Channel { Id = 42, TypHerkunft = 100, IdHerkunft = 1, Name = "Januar" });
+            db.Messages.AddRange(new Message { Id = 1, IdChannel = 41, Text = "alt", Geaendert = new DateTime(2025, 12, 30) },
+                                 new Message { Id = 2, IdChannel = 42, Text = "neu", Geaendert = new DateTime(2026, 1, 5) });
+            db.SaveChanges();
+        }
+
+        var area = new ChatViewModel(env.Services, 100, 1).ChannelAreas[2];
+        var byDate = area.ChannelsSorted.SortDescriptions[1];
+        var sorted = area.Channels.OrderByDescending(c => typeof(UIChannel).GetProperty(byDate.PropertyName)!.GetValue(c));
+
+        Assert.Equal([42, 41], sorted.Select(c => c.Channel.Id));
+    }
+
+    [Fact]
     public void DeletingAMessageTheServerNeverGot_DropsIt()
     {
         using var env = WithPrivateChannel();

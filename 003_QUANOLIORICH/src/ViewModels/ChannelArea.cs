@@ -62,10 +62,8 @@ namespace QUANOLIO_RICH.ViewModels
             // General channel first: true sorts before false when descending, so the one general
             // channel stays on top.
             ChannelsSorted.SortDescriptions.Add(new System.ComponentModel.SortDescription(nameof(UIChannel.IsGeneralChannel), System.ComponentModel.ListSortDirection.Descending));
-            // This sorts the formatted date text, not a DateTime. The strings compare as text, so
-            // the "today" text and dd.MM.yyyy values do not order chronologically, and an empty
-            // string (no messages) sorts last.
-            ChannelsSorted.SortDescriptions.Add(new System.ComponentModel.SortDescription(nameof(UIChannel.LastModifiedMessageDateString), System.ComponentModel.ListSortDirection.Descending));
+            // Newest last message first; a channel without messages (DateTime.MinValue) sorts last.
+            ChannelsSorted.SortDescriptions.Add(new System.ComponentModel.SortDescription(nameof(UIChannel.LastModifiedMessageDate), System.ComponentModel.ListSortDirection.Descending));
         }
     }
 }

@@ -75,6 +75,11 @@ namespace QUANOLIO_RICH.ViewModels
         }
 
         /// <summary>
+        /// Modifikationsdatum des Channels; DateTime.MinValue, wenn er keine Nachrichten hat
+        /// </summary>
+        public DateTime LastModifiedMessageDate => chatProvider.LastModifiedMessageDate(Channel);
+
+        /// <summary>
         /// Gibt das Modifikationsdatum des Channels zurück. Ist heute es Modifikationsdatum, dann wird der Text für
         /// Heute zurückgegeben
         /// </summary>
