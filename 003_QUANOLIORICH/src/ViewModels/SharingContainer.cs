@@ -36,10 +36,10 @@ public partial class SharingContainer : ObservableObject
 
     public string Bezeichnung => Koerperschaft?.GesamteBezeichnung ?? Gruppe?.Name ?? string.Empty;
     /// <summary>
-    /// With no Koerperschaft the icon is Regular_User; type 5 gives Regular_Building, any other
-    /// type gives Regular_People_Group.
+    /// A group gets Regular_People_Group, type 5 (a user, i.e. administration staff)
+    /// Regular_Building, any other type (a person) Regular_User.
     /// </summary>
-    public EFontAwesomeIcon Icon => Koerperschaft == null ? EFontAwesomeIcon.Regular_User : Koerperschaft.IdTypKoerperschaft == 5 ? EFontAwesomeIcon.Regular_Building : EFontAwesomeIcon.Regular_People_Group;
+    public EFontAwesomeIcon Icon => Koerperschaft == null ? EFontAwesomeIcon.Regular_People_Group : Koerperschaft.IdTypKoerperschaft == 5 ? EFontAwesomeIcon.Regular_Building : EFontAwesomeIcon.Regular_User;
     /// <summary>
     /// Groups always count as active; a Koerperschaft also needs an "AK00" right above zero, and a
     /// missing key counts as no right.
@@ -54,11 +54,11 @@ public partial class SharingContainer : ObservableObject
             {
                 if (Koerperschaft.IdTypKoerperschaft == 5)
                 {
-                    type = strings.GetString("Person");
+                    type = strings.GetString("Verwaltungsmitarbeiter");
                 }
                 else
                 {
-                    type = strings.GetString("Verwaltungsmitarbeiter");
+                    type = strings.GetString("Person");
                 }
                 if (!Koerperschaft.Active)
                 {
