@@ -445,7 +445,6 @@ public partial class Initial : global::Microsoft.EntityFrameworkCore.Migrations.
                 stockHolderBondAmount = table.Column<double>(type: "REAL", nullable: false),
                 stockHolderUpkId = table.Column<string>(type: "TEXT", nullable: false, collation: "NOCASE"),
                 dateCapped = table.Column<string>(type: "TEXT", nullable: false),
-                stockHolderUpkid = table.Column<string>(type: "TEXT", nullable: false),
             },
             constraints: table =>
             {
@@ -539,11 +538,10 @@ public partial class Initial : global::Microsoft.EntityFrameworkCore.Migrations.
                 table.PrimaryKey("PK_evtavio_TenderOption", x => x.Id);
             });
 
-        // Only five columns here may be NULL: productUpkid, transactionSummaryUpkId,
-        // amountExcludingVat, vat and vatRate. A transaction row can therefore exist without a
-        // summary, and with amountWithVat set but no VAT breakdown. Readers must handle null for
-        // those values. The unit columns and amount are separate doubles, each rounded
-        // independently.
+        // Only four columns here may be NULL: transactionSummaryUpkId, amountExcludingVat, vat
+        // and vatRate. A transaction row can therefore exist without a summary, and with
+        // amountWithVat set but no VAT breakdown. Readers must handle null for those values. The
+        // unit columns and amount are separate doubles, each rounded independently.
         migrationBuilder.CreateTable(
             name: "evtavio_Transaction",
             columns: table => new
@@ -570,7 +568,6 @@ public partial class Initial : global::Microsoft.EntityFrameworkCore.Migrations.
                 unitRebate = table.Column<double>(type: "REAL", nullable: false),
                 unitCommission = table.Column<double>(type: "REAL", nullable: false),
                 unitDiscount = table.Column<double>(type: "REAL", nullable: false),
-                productUpkid = table.Column<string>(type: "TEXT", nullable: true),
                 serverSent = table.Column<bool>(type: "INTEGER", nullable: false),
                 lastUpdateDate = table.Column<string>(type: "TEXT", nullable: false),
                 amount = table.Column<double>(type: "REAL", nullable: false),
