@@ -63,11 +63,13 @@ namespace QUANOLIO_RICH
                 Broadcaster.UpdatedChannel -= Broadcaster_UpdatedChannel;
                 Broadcaster.UpdatedMessage += Broadcaster_UpdatedMessage;
                 Broadcaster.UpdatedChannel += Broadcaster_UpdatedChannel;
+                (IcAnlagen.ItemsSource as List<NewsAnlageItem>)?.ForEach(a => a.SubscribeBroadcaster());
             };
             Unloaded += (s, e) =>
             {
                 Broadcaster.UpdatedMessage -= Broadcaster_UpdatedMessage;
                 Broadcaster.UpdatedChannel -= Broadcaster_UpdatedChannel;
+                (IcAnlagen.ItemsSource as List<NewsAnlageItem>)?.ForEach(a => a.UnsubscribeBroadcaster());
             };
         }
 
@@ -90,10 +92,11 @@ namespace QUANOLIO_RICH
         private void LoadNotizen()
         {
             // Each load builds new NewsAnlageItem objects, so every NotizIcon getter queries the
-            // database again. Select is lazy, and Refresh makes the control enumerate it again.
+            // database again. The items of the previous load let go of their broadcaster event.
             if (News.Anlagen is null)
                 return;
-            IcAnlagen.ItemsSource = News.Anlagen.Select(a => new NewsAnlageItem(a));
+            (IcAnlagen.ItemsSource as List<NewsAnlageItem>)?.ForEach(a => a.UnsubscribeBroadcaster());
+            IcAnlagen.ItemsSource = News.Anlagen.Select(a => new NewsAnlageItem(a)).ToList();
             IcAnlagen.Items.Refresh();
         }
 
@@ -208,6 +211,21 @@ namespace QUANOLIO_RICH
         {
             Anlage = anlage;
 
+            Broadcaster.ChangeFavorite += Broadcaster_ChangeFavorite;
+        }
+
+        /// <summary>
+        /// Releases the favourite event; the control calls this when it drops or unloads the item,
+        /// and SubscribeBroadcaster when it is loaded again.
+        /// </summary>
+        public void UnsubscribeBroadcaster()
+        {
+            Broadcaster.ChangeFavorite -= Broadcaster_ChangeFavorite;
+        }
+
+        public void SubscribeBroadcaster()
+        {
+            UnsubscribeBroadcaster();
             Broadcaster.ChangeFavorite += Broadcaster_ChangeFavorite;
         }
 
