@@ -12,6 +12,9 @@ namespace QUANOLIO_RICH
 			// reloadChannelMessages is accepted but never passed on; -1 for idChannel and
 			// idMessage means none was supplied.
 			DataContext = new MessagesViewModel(typHerkunft, idHerkunft, idChannel, idMessage, headline);
+			// The view model listens to broadcaster events only while this control is loaded.
+			Loaded += (s, e) => ((MessagesViewModel)DataContext).SubscribeBroadcaster();
+			Unloaded += (s, e) => ((MessagesViewModel)DataContext).UnsubscribeBroadcaster();
 		}
 	}
 }

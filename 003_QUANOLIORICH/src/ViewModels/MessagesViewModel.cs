@@ -1832,6 +1832,23 @@ namespace QUANOLIO_RICH.ViewModels
 			base.OnPropertyChanged("EditedChannelName");
 		}
 
+		/// <summary>
+		/// Releases the broadcaster events while the view is unloaded; SubscribeBroadcaster takes
+		/// them up again when it is loaded.
+		/// </summary>
+		public void UnsubscribeBroadcaster()
+		{
+			global::LibData.Service.Broadcaster.UpdatedMessage -= this.Broadcaster_UpdatedMessage;
+			global::LibData.Service.Broadcaster.UpdatedChannel -= this.Broadcaster_UpdatedChannel;
+		}
+
+		public void SubscribeBroadcaster()
+		{
+			this.UnsubscribeBroadcaster();
+			global::LibData.Service.Broadcaster.UpdatedMessage += this.Broadcaster_UpdatedMessage;
+			global::LibData.Service.Broadcaster.UpdatedChannel += this.Broadcaster_UpdatedChannel;
+		}
+
 		private void Broadcaster_UpdatedMessage(LibData.zendeNo.DAO.Message message)
 		{
 			// Updates are applied only when they concern a tracked channel with the same system
