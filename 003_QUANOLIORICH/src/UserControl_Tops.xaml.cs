@@ -35,6 +35,10 @@ namespace QUANOLIO_RICH
         public UserControl_Tops()
         {
             InitializeComponent();
+            // The meeting's view model and its agenda items listen to broadcaster events only
+            // while this control is loaded.
+            Loaded += (s, e) => (DataContext as TerminViewModel)?.SubscribeBroadcaster();
+            Unloaded += (s, e) => (DataContext as TerminViewModel)?.UnsubscribeBroadcaster();
         }
 
         /// <summary>
@@ -103,7 +107,9 @@ namespace QUANOLIO_RICH
                                          .AsEnumerable()
                                          .Any(p => ContainsIdParameter(p, idKey));
             }
-            // Replacing the DataContext rebinds the whole control to the freshly loaded meeting.
+            // Replacing the DataContext rebinds the whole control to the freshly loaded meeting;
+            // the old view model lets go of its broadcaster events first.
+            (DataContext as TerminViewModel)?.UnsubscribeBroadcaster();
             DataContext = new TerminViewModel(Termin, editable);
         }
 

@@ -67,8 +67,8 @@ public class TerminViewModel : BaseViewModel
 
         HasModulAkte = UserSettings.ReadBool("akte", false);
 
-        // Subscribes to application-wide broadcast events; nothing here unsubscribes, so the
-        // broadcaster keeps this instance reachable.
+        // Subscribes to application-wide broadcast events; the view releases them through
+        // UnsubscribeBroadcaster.
         Broadcaster.UpdatedMessage += OnMessageUpdated;
         Broadcaster.OnlineStatusChanged += OnlineStatusChanged;
 
@@ -776,6 +776,26 @@ public class TerminViewModel : BaseViewModel
             // finish.
             Reloading = false;
         }
+    }
+
+    /// <summary>
+    /// Called by the view when it is unloaded or replaces this view model: releases the broadcaster
+    /// events of this meeting and of its agenda items. SubscribeBroadcaster takes them up again
+    /// when the view is loaded.
+    /// </summary>
+    public void UnsubscribeBroadcaster()
+    {
+        Broadcaster.UpdatedMessage -= OnMessageUpdated;
+        Broadcaster.OnlineStatusChanged -= OnlineStatusChanged;
+        _Tops?.ForEach(t => t.UnsubscribeBroadcaster());
+    }
+
+    public void SubscribeBroadcaster()
+    {
+        UnsubscribeBroadcaster();
+        Broadcaster.UpdatedMessage += OnMessageUpdated;
+        Broadcaster.OnlineStatusChanged += OnlineStatusChanged;
+        _Tops?.ForEach(t => t.SubscribeBroadcaster());
     }
 
     public void InitiateUpdate()

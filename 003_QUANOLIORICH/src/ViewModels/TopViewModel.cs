@@ -926,6 +926,21 @@ namespace QUANOLIO_RICH.ViewModels
         }
 
         /// <summary>
+        /// Releases the broadcaster event; the meeting's view model calls this and
+        /// SubscribeBroadcaster for its agenda items.
+        /// </summary>
+        public void UnsubscribeBroadcaster()
+        {
+            Broadcaster.UpdatedMessage -= OnMessageUpdated;
+        }
+
+        public void SubscribeBroadcaster()
+        {
+            UnsubscribeBroadcaster();
+            Broadcaster.UpdatedMessage += OnMessageUpdated;
+        }
+
+        /// <summary>
         /// Reloads notes or chat only when the updated message's channel belongs to this top. The
         /// matching key depends on the channel's TypHerkunft.
         /// </summary>
