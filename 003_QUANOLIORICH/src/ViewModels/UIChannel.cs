@@ -89,7 +89,7 @@ namespace QUANOLIO_RICH.ViewModels
             {
                 // DateTime.MinValue means the channel has no messages, and it is shown as an empty
                 // string.
-                DateTime modifiedDate = chatProvider.LastModifiedMessageDate(Channel);
+                DateTime modifiedDate = LastModifiedMessageDate;
                 if (modifiedDate == DateTime.MinValue)
                 {
                     return string.Empty;
